@@ -1,0 +1,776 @@
+using System.Collections.Generic;
+using UnityEngine;
+public class Game
+{
+	public bool isonline;
+
+	public string serverurl = "http://game-server.example/game_xc/xcservice.do";
+
+	public string appid = "cn.ixrano.fightingpet";
+
+	public string curVersion = "1.0.4";
+
+	public string def_language = "zh";
+
+	public string versionCheckURL = "http://game-server.example/fightingpet";
+
+	public int appChannelID;
+
+	public int mailUpdateTime = 60;
+
+	public long serverTime;
+
+	private long localTimeWhenGetServer;
+
+	public int lifeUpdateTime = 60;
+
+	public int lifePerLevel = 5;
+
+	public string qdjianli;
+
+	public int qdIndex = -1;
+
+	public int jingdu;
+
+	public int weidu;
+
+	public string todaygift = string.Empty;
+
+	public string libao1 = "0,天天礼包,50,20,20,20,20,20,20,0,0,0,0";
+
+	public string libao18 = "2,首充,2000,50,50,50,50,50,50,2,2,2,2";
+
+	public string pid = "0";
+
+	public string account = string.Empty;
+
+	public string telphone = string.Empty;
+
+	public string psw = string.Empty;
+
+	public string pname = "0";
+
+	public string phead = string.Empty;
+
+	public string playerid2 = "0";
+
+	public EncryptValue localdata_version;
+
+	public EncryptValue diamond;
+
+	public EncryptValue gold;
+
+	public EncryptValue life;
+
+	public EncryptValue maxlife;
+
+	public long nextUpdateLifeTime;
+
+	public long vipPowerEndTime;
+
+	public EncryptValue curLevel;
+
+	public Item[] items;
+
+	public Pet[] pets;
+
+	public int curpet_index;
+
+	public EncryptValue[] lifeBottle;
+
+	public EncryptValue pstar;
+
+	public string firstRecharge = "0";
+
+	public Dictionary<string, EncryptValue[]> scores;
+
+	public Sprite imgHead;
+
+	public Dictionary<string, StoreItem> storeItems;
+
+	public Dictionary<string, GoldBuyItem> goldBuyItems;
+
+	public Dictionary<string, EncryptValue> lastAreaLevel;
+
+	public bool musicIsOn = true;
+
+	public bool soundIsOn = true;
+
+	public string language = "zh";
+
+	public List<string> funcs = new List<string>();
+
+	public EncryptValue[] pops = new EncryptValue[6];
+
+	public Dictionary<string, Sprite> levelTypeIcon = new Dictionary<string, Sprite>();
+
+	public string zdid = "0";
+
+	public string playerid2_type = "ios";
+
+	public string playerid2_name = string.Empty;
+
+	public List<EncryptValue> levelStars = new List<EncryptValue>();
+
+	public EncryptValue baseAttack = new EncryptValue();
+
+	public string LOCAL_BASEPATH = string.Empty;
+
+	public string savepath = string.Empty;
+
+	private string uid = string.Empty;
+
+	private static Game instance;
+
+	private static string secstr = "YOUR_SAVE_CHECKSUM_SALT";
+
+	private Game()
+	{
+		LOCAL_BASEPATH = Application.persistentDataPath;
+		savepath = LOCAL_BASEPATH + "/ph.dat";
+	}
+
+	public static Game Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				instance = new Game();
+				instance.checkData();
+			}
+			return instance;
+		}
+	}
+
+	private void checkData()
+	{
+		if (!System.IO.Directory.Exists(LOCAL_BASEPATH))
+		{
+			System.IO.Directory.CreateDirectory(LOCAL_BASEPATH);
+		}
+		if (!System.IO.File.Exists(savepath))
+		{
+			string languageCode = HnNativeAPIUtil.getLanguageCode();
+			Debug.Log("country code:" + languageCode);
+			if (languageCode.StartsWith("zh"))
+			{
+				language = "zh";
+			}
+			else
+			{
+				language = "en";
+			}
+			Debug.Log("global config create:" + savepath);
+			createFile();
+		}
+	}
+
+	private void createFile()
+	{
+		string text = "initData/users/sysdata_pub";
+		TextAsset textAsset = Resources.Load<TextAsset>(text);
+		Debug.Log("dataPath:" + text);
+		if (textAsset != null)
+		{
+			Debug.Log("www.text:" + textAsset.text);
+			string text2 = FileReader.Decrypt(textAsset.text);
+			Debug.Log("data:" + text2);
+			System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
+			xmlDocument.LoadXml(text2);
+			System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
+			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(xmlNode.ToString());
+			xmlDocument.SelectSingleNode("root/ck").InnerText = uid;
+			text2 = xmlDocument.InnerXml;
+			Debug.Log("CreateXML:" + text2);
+			FileReader.CreateXML(savepath, text2);
+			Debug.Log("global config saved to:" + savepath);
+		}
+		else
+		{
+			Debug.Log("not found resource:" + text);
+		}
+	}
+
+	public void loadData()
+	{
+		loadDefines();
+		string xmldatastr = FileReader.LoadXML(savepath);
+		parseData(xmldatastr);
+	}
+
+	public void parseData(string xmldatastr)
+	{
+		System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
+		xmlDocument.LoadXml(xmldatastr);
+		if (xmlDocument != null)
+		{
+			Debug.Log("loadData:" + xmlDocument.InnerXml.Length);
+		}
+		System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
+		string innerText = xmlDocument.SelectSingleNode("root/code").InnerText;
+		string code = getCode(xmlNode.ToString());
+		if (code.Equals(innerText))
+		{
+			string innerText2 = xmlNode.SelectSingleNode("base").InnerText;
+			parseBaseData(innerText2);
+			string innerText3 = xmlNode.SelectSingleNode("config").InnerText;
+			parseConfig(innerText3);
+			string innerText4 = xmlNode.SelectSingleNode("func").InnerText;
+			parseFunc(innerText4);
+			string innerText5 = xmlNode.SelectSingleNode("item").InnerText;
+			parseItem(innerText5);
+			string innerText6 = xmlNode.SelectSingleNode("pop").InnerText;
+			parsePop(innerText6);
+			string innerText7 = xmlNode.SelectSingleNode("bottle").InnerText;
+			parseBottle(innerText7);
+			string innerText8 = xmlNode.SelectSingleNode("sign").InnerText;
+			parseSign(innerText8);
+			string innerText9 = xmlNode.SelectSingleNode("giftbag").InnerText;
+			parseGiftbag(innerText9);
+			System.Xml.XmlNode xmlNode2 = xmlNode.SelectSingleNode("pets");
+			parsePets(xmlNode2);
+			System.Xml.XmlNode xmlNode3 = xmlNode.SelectSingleNode("scores");
+			if (xmlNode3 != null)
+			{
+				Debug.Log("!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!\n" + xmlNode3.InnerXml);
+			}
+			parseScores(xmlNode3);
+		}
+	}
+
+	private void parseBaseData(string data)
+	{
+		string[] array = data.Split("!".ToCharArray());
+		pid = array[0];
+		account = array[1];
+		pname = array[2];
+		phead = array[3];
+		playerid2 = array[4];
+		localdata_version = new EncryptValue(int.Parse(array[5]));
+		diamond = new EncryptValue(int.Parse(array[6]));
+		gold = new EncryptValue(int.Parse(array[7]));
+		life = new EncryptValue(int.Parse(array[8]));
+		maxlife = new EncryptValue(int.Parse(array[9]));
+		nextUpdateLifeTime = System.Convert.ToInt64(array[10]);
+		vipPowerEndTime = System.Convert.ToInt64(array[11]);
+		curLevel = new EncryptValue(int.Parse(array[12]));
+		curpet_index = int.Parse(array[13]);
+		pstar = new EncryptValue(int.Parse(array[14]));
+		firstRecharge = array[15];
+		for (int i = 16; i < array.Length; i++)
+		{
+			switch (i)
+			{
+			case 16:
+				zdid = array[i];
+				break;
+			case 17:
+				psw = array[i];
+				break;
+			case 18:
+				telphone = array[i];
+				break;
+			}
+		}
+	}
+
+	private void parseConfig(string data)
+	{
+		string[] array = data.Split("!".ToCharArray());
+		musicIsOn = ((array[0] == "1") ? true : false);
+		soundIsOn = ((array[1] == "1") ? true : false);
+		if (array[2] != string.Empty)
+		{
+			language = array[2];
+		}
+	}
+
+	private void parseFunc(string data)
+	{
+		string[] array = data.Split(",".ToCharArray());
+		funcs = new List<string>();
+		for (int i = 0; i < array.Length; i++)
+		{
+			funcs.Add(array[i]);
+		}
+	}
+
+	private void parseItem(string data)
+	{
+		string[] array = data.Split(";".ToCharArray());
+		for (int i = 0; i < array.Length; i++)
+		{
+			string[] array2 = array[i].Split(",".ToCharArray());
+			Item item = items[int.Parse(array2[0])];
+			item.number.value = int.Parse(array2[1]);
+		}
+	}
+
+	private void parsePop(string data)
+	{
+		string[] array = data.Split(",".ToCharArray());
+		for (int i = 0; i < 6; i++)
+		{
+			pops[i] = new EncryptValue(System.Convert.ToInt16(array[i]));
+		}
+	}
+
+	private void parseBottle(string data)
+	{
+		string[] array = data.Split(";".ToCharArray());
+		lifeBottle = new EncryptValue[array.Length];
+		for (int i = 0; i < array.Length; i++)
+		{
+			string[] array2 = array[i].Split(",".ToCharArray());
+			lifeBottle[i] = new EncryptValue(System.Convert.ToInt16(array2[1]));
+		}
+	}
+
+	private void parseSign(string data)
+	{
+		if (data.Length > 0)
+		{
+			int num = data.IndexOf(",");
+			if (num > -1)
+			{
+				qdIndex = int.Parse(data.Substring(0, num));
+				qdjianli = data.Substring(num + 1, data.Length - num - 1);
+			}
+		}
+	}
+
+	private void parseGiftbag(string data)
+	{
+		if (data.Length > 0)
+		{
+			todaygift = data;
+		}
+	}
+
+	private void parsePets(System.Xml.XmlNode node)
+	{
+		System.Xml.XmlNodeList xmlNodeList = node.SelectNodes("pet");
+		pets = new Pet[xmlNodeList.Count];
+		for (int num = xmlNodeList.Count - 1; num >= 0; num--)
+		{
+			System.Xml.XmlNode xmlNode = xmlNodeList[num];
+			string[] array = xmlNode.InnerText.Split(",".ToCharArray());
+			int type_id_ = int.Parse(array[0]);
+			bool a_lock_ = int.Parse(array[1]) == 1;
+			int num2 = int.Parse(array[2]);
+			int num3 = int.Parse(array[3]);
+			int base_level_ = int.Parse(array[4]);
+			int num4 = int.Parse(array[5]);
+			int num5 = int.Parse(array[6]);
+			int num6 = int.Parse(array[7]);
+			int num7 = int.Parse(array[8]);
+			int num8 = int.Parse(array[9]);
+			int num9 = int.Parse(array[10]);
+			Pet pet = new Pet(type_id_, a_lock_, num2, base_level_, num3, new int[6] { num4, num5, num6, num7, num8, num9 });
+			pets[num] = pet;
+		}
+	}
+
+	private void parseScores(System.Xml.XmlNode node)
+	{
+		System.Xml.XmlNodeList childNodes = node.ChildNodes;
+		scores = new Dictionary<string, EncryptValue[]>();
+		lastAreaLevel = new Dictionary<string, EncryptValue>();
+		for (int num = childNodes.Count - 1; num >= 0; num--)
+		{
+			System.Xml.XmlNode xmlNode = childNodes[num];
+			string name = xmlNode.Name;
+			string[] array = xmlNode.InnerText.Split(",".ToCharArray());
+			lastAreaLevel.Add(name, new EncryptValue(array.Length));
+			scores.Add(name, new EncryptValue[array.Length]);
+			for (int num2 = array.Length - 1; num2 >= 0; num2--)
+			{
+				scores[name][num2] = new EncryptValue(int.Parse(array[num2]));
+			}
+		}
+	}
+
+	public void loadDefines()
+	{
+		string text = "initData/users/defines_pub";
+		TextAsset textAsset = Resources.Load<TextAsset>(text);
+		if (textAsset == null)
+		{
+			Debug.Log("not found defines data:" + text);
+			return;
+		}
+		string value = FileReader.Decrypt(textAsset.text);
+		Debug.Log("defines data:" + value);
+		System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
+		xmlDocument.LoadXml(value);
+		System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
+		parsePetDefines(xmlNode.SelectNodes("pets/pet"));
+		parseItemDefines(xmlNode.SelectNodes("items/item"));
+	}
+
+	private void parsePetDefines(System.Xml.XmlNodeList pets)
+	{
+		foreach (System.Xml.XmlNode pet in pets)
+		{
+			Debug.Log(pet.InnerText);
+		}
+	}
+
+	private void parseItemDefines(System.Xml.XmlNodeList itemNodes)
+	{
+		items = new Item[itemNodes.Count];
+		for (int num = itemNodes.Count - 1; num >= 0; num--)
+		{
+			System.Xml.XmlNode xmlNode = itemNodes[num];
+			string[] array = xmlNode.InnerText.Split(",".ToCharArray());
+			Item item = new Item(array[0], array[1], int.Parse(array[2]), 0);
+			items[num] = item;
+		}
+	}
+
+	public void save()
+	{
+		string text = ToString(false);
+		if (text != string.Empty)
+		{
+			FileReader.CreateXML(savepath, text);
+		}
+	}
+
+	public override string ToString()
+	{
+		return ToString(true);
+	}
+
+	public string ToString(bool encrypt = true)
+	{
+		string xmldatastr = FileReader.LoadXML(savepath);
+		System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
+		xmlDocument.LoadXml(xmldatastr);
+		System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
+		string innerText = xmlDocument.SelectSingleNode("root/code").InnerText;
+		string code = getCode(xmlNode.ToString());
+		if (code.Equals(innerText))
+		{
+			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(string.Empty);
+			stringBuilder.Append(pid);
+			stringBuilder.Append("!");
+			stringBuilder.Append(account);
+			stringBuilder.Append("!");
+			stringBuilder.Append(pname);
+			stringBuilder.Append("!");
+			stringBuilder.Append(phead);
+			stringBuilder.Append("!");
+			stringBuilder.Append(playerid2);
+			stringBuilder.Append("!");
+			stringBuilder.Append(localdata_version.value);
+			stringBuilder.Append("!");
+			stringBuilder.Append(diamond.value);
+			stringBuilder.Append("!");
+			stringBuilder.Append(gold.value);
+			stringBuilder.Append("!");
+			stringBuilder.Append(life.value);
+			stringBuilder.Append("!");
+			stringBuilder.Append(maxlife.value);
+			stringBuilder.Append("!");
+			stringBuilder.Append(nextUpdateLifeTime);
+			stringBuilder.Append("!");
+			stringBuilder.Append(vipPowerEndTime);
+			stringBuilder.Append("!");
+			stringBuilder.Append(curLevel.value);
+			stringBuilder.Append("!");
+			stringBuilder.Append(curpet_index);
+			stringBuilder.Append("!");
+			stringBuilder.Append(pstar.value);
+			stringBuilder.Append("!");
+			stringBuilder.Append(firstRecharge);
+			stringBuilder.Append("!");
+			stringBuilder.Append(zdid);
+			stringBuilder.Append("!");
+			stringBuilder.Append(psw);
+			stringBuilder.Append("!");
+			stringBuilder.Append(telphone);
+			xmlNode.SelectSingleNode("base").InnerText = stringBuilder.ToString();
+			stringBuilder = new System.Text.StringBuilder(string.Empty);
+			stringBuilder.Append((musicIsOn ? "1" : "0"));
+			stringBuilder.Append("!");
+			stringBuilder.Append((soundIsOn ? "1" : "0"));
+			stringBuilder.Append("!");
+			stringBuilder.Append(language);
+			xmlNode.SelectSingleNode("config").InnerText = stringBuilder.ToString();
+			stringBuilder = new System.Text.StringBuilder();
+			for (int i = 0; i < funcs.Count; i++)
+			{
+				if (i > 0)
+				{
+					stringBuilder.Append(",");
+				}
+				stringBuilder.Append(funcs[i]);
+			}
+			xmlNode.SelectSingleNode("func").InnerText = stringBuilder.ToString();
+			stringBuilder = new System.Text.StringBuilder();
+			for (int i = 0; i < items.Length; i++)
+			{
+				if (i > 0)
+				{
+					stringBuilder.Append(";");
+				}
+				stringBuilder.Append(items[i].ToString());
+			}
+			xmlNode.SelectSingleNode("item").InnerText = stringBuilder.ToString();
+			stringBuilder = new System.Text.StringBuilder();
+			for (int i = 0; i < pops.Length; i++)
+			{
+				if (i > 0)
+				{
+					stringBuilder.Append(",");
+				}
+				stringBuilder.Append(pops[i].value);
+			}
+			xmlNode.SelectSingleNode("pop").InnerText = stringBuilder.ToString();
+			stringBuilder = new System.Text.StringBuilder();
+			for (int i = 0; i < lifeBottle.Length; i++)
+			{
+				if (i > 0)
+				{
+					stringBuilder.Append(";");
+				}
+				stringBuilder.Append(i + "," + lifeBottle[i].value);
+			}
+			xmlNode.SelectSingleNode("bottle").InnerText = stringBuilder.ToString();
+			xmlNode.SelectSingleNode("sign").InnerText = qdIndex + "," + qdjianli;
+			xmlNode.SelectSingleNode("giftbag").InnerText = todaygift;
+			stringBuilder = new System.Text.StringBuilder();
+			for (int i = 0; i < pets.Length; i++)
+			{
+				stringBuilder.Append("<pet>");
+				stringBuilder.Append(pets[i].ToString());
+				stringBuilder.Append("</pet>");
+			}
+			xmlNode.SelectSingleNode("pets").InnerXml = stringBuilder.ToString();
+			stringBuilder = new System.Text.StringBuilder();
+			foreach (string key in scores.Keys)
+			{
+				stringBuilder.Append("<" + key + ">");
+				stringBuilder.Append(GetAreaScores(key));
+				stringBuilder.Append("</" + key + ">");
+			}
+			xmlNode.SelectSingleNode("scores").InnerXml = stringBuilder.ToString();
+			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(xmlNode.ToString());
+			xmldatastr = xmlDocument.InnerXml;
+			Debug.Log("xml save:" + xmldatastr.Length);
+		}
+		else
+		{
+			return string.Empty;
+		}
+		return encrypt ? FileReader.Encrypt(xmldatastr, true) : xmldatastr;
+	}
+
+	public string GetAreaScores(string key)
+	{
+		if (!scores.ContainsKey(key))
+		{
+			return string.Empty;
+		}
+		System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(string.Empty);
+		EncryptValue[] array = scores[key];
+		for (int i = 0; i < array.Length; i++)
+		{
+			stringBuilder.Append(array[i].value);
+			stringBuilder.Append(",");
+		}
+		stringBuilder.Remove(stringBuilder.Length - 1, 1);
+		return stringBuilder.ToString();
+	}
+
+	public void setServerTime(string servernowtime)
+	{
+		serverTime = System.Convert.ToInt64(servernowtime);
+		localTimeWhenGetServer = System.DateTime.Now.Ticks;
+	}
+
+	private long getServerTime()
+	{
+		long num = System.Convert.ToInt64((System.DateTime.Now.Ticks - localTimeWhenGetServer) / 10000);
+		if (num < 0)
+		{
+			num = 0L;
+		}
+		num += serverTime;
+		return num;
+	}
+
+	public int getUpdteLifeTimeLeft()
+	{
+		long num = getServerTime();
+		long num2 = System.Convert.ToInt64((nextUpdateLifeTime - num) / 1000);
+		if (num2 < 0 || num2 > lifeUpdateTime)
+		{
+			nextUpdateLifeTime = num + lifeUpdateTime * 1000L;
+			num2 = lifeUpdateTime;
+		}
+		return (int)num2;
+	}
+
+	public void setServerTimeToInitLife(string servernowtime)
+	{
+		long num = 0L;
+		if (servernowtime == null)
+		{
+			num = getServerTime();
+		}
+		else
+		{
+			setServerTime(servernowtime);
+			num = System.Convert.ToInt64(servernowtime);
+		}
+		if (nextUpdateLifeTime <= 0)
+		{
+			nextUpdateLifeTime = num + lifeUpdateTime * 1000L;
+		}
+		else if (num >= nextUpdateLifeTime)
+		{
+			int num2 = Mathf.FloorToInt((float)((num - nextUpdateLifeTime) / (lifeUpdateTime * 1000L)));
+			num2++;
+			int num3 = life.value + num2;
+			if (num3 > maxlife.value)
+			{
+				num3 = maxlife.value;
+				nextUpdateLifeTime = num + lifeUpdateTime * 1000L;
+			}
+			else
+			{
+				nextUpdateLifeTime = nextUpdateLifeTime + lifeUpdateTime * 1000L * num2;
+			}
+			life.value = num3;
+		}
+		if (num > vipPowerEndTime)
+		{
+			vipPowerEndTime = 0L;
+		}
+	}
+
+	public int updateLife()
+	{
+		if (!isonline)
+		{
+			return -1;
+		}
+		long num = getServerTime();
+		int num2 = life.value + 1;
+		if (num2 <= maxlife.value)
+		{
+			Instance.life.change(1);
+		}
+		nextUpdateLifeTime = num + lifeUpdateTime * 1000L;
+		return lifeUpdateTime;
+	}
+
+	public void changeLingZhu(int addvalue)
+	{
+		for (int i = 0; i < 6; i++)
+		{
+			EncryptValue encryptValue = Instance.pops[i];
+			int num = encryptValue.value + addvalue;
+			if (num > 99)
+			{
+				num = 99;
+			}
+			encryptValue.value = num;
+		}
+	}
+
+	public void changeDJ(int addvalue)
+	{
+		for (int i = 0; i < 4; i++)
+		{
+			EncryptValue encryptValue = Instance.items[i].number;
+			int num = encryptValue.value + addvalue;
+			if (num > 99)
+			{
+				num = 99;
+			}
+			encryptValue.value = num;
+		}
+	}
+
+	public void offLife()
+	{
+		if (!isonline || serverTime > vipPowerEndTime)
+		{
+			int value = life.value - lifePerLevel;
+			if (value >= 0)
+			{
+				if (life.value == maxlife.value)
+				{
+					nextUpdateLifeTime = getServerTime() + lifeUpdateTime * 1000L;
+					MainScript.updateLifeLeftTime = lifeUpdateTime;
+				}
+				Instance.life.value = value;
+				save();
+			}
+		}
+	}
+
+	public void updateFullLife()
+	{
+		Instance.life.value = maxlife.value;
+	}
+
+	public bool isVipStatus()
+	{
+		Debug.Log("-------:" + serverTime + "," + vipPowerEndTime);
+		if (isonline && serverTime <= vipPowerEndTime)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	public void recountPetAttByStar()
+	{
+		baseAttack.value = Mathf.CeilToInt(pstar.value / 3);
+	}
+
+	public void changeLevelStar(int level, int newStar)
+	{
+		int value = levelStars[level].value;
+		pstar.change(newStar - value);
+		levelStars[level].value = newStar;
+		recountPetAttByStar();
+	}
+
+	public bool funcIsOpened(string funcid)
+	{
+		return funcs.Contains(funcid);
+	}
+
+	public void openFunc(string funcid)
+	{
+		if (!funcs.Contains(funcid))
+		{
+			funcs.Add(funcid);
+		}
+		save();
+	}
+
+	public static string getCode(string data)
+	{
+		string result = CommonUtils.md5Digest(secstr + data);
+		return result;
+	}
+
+	public bool isDefaultLanguage()
+	{
+		return language.Equals(def_language);
+	}
+
+	public void setVipEndTime(int vipdate)
+	{
+		updateFullLife();
+		vipPowerEndTime = getServerTime() + vipdate * 24L * 60 * 60000;
+		Debug.Log("vipPowerEndTime 结束时间:" + vipPowerEndTime);
+	}
+}

@@ -1,0 +1,789 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using UnityEngine;
+
+/// <summary>
+/// Parses one level's win conditions and layout from decrypted XML, queues its images in one batch,
+/// and once the batch finishes builds hidden template objects for the tiles the level uses.
+/// </summary>
+public class LevelWinCondition
+{
+
+	public const int maxShadedLevel = 3;
+
+	public const int maxDishLevel = 3;
+
+	public const int maxRockLevel = 5;
+
+	public const int maxJailLevel = 3;
+
+	private string levelName;
+
+	public string bgName;
+
+	public string content = string.Empty;
+
+	public int boardW = 9;
+
+	public int boardH = 9;
+
+	public string panelName = "golden99";
+
+	public int panelOffsetX = 5;
+
+	public int panelOffsetY = 223;
+
+	public float gmPanelOffsetY = -66f;
+
+	public float gmPanelSize = 2.39f;
+
+	public int realLevelType;
+
+	public int NumOfActiveType = 5;
+
+	public float pieceScale = 78;
+
+	public float panelScale = 60;
+
+	public bool isTimerGame = false;
+
+	public float TimeGiven = 120f;
+
+	public bool isMaxMovesGame = false;
+
+	public int allowedMoves = 40;
+
+	public bool isScoreGame = true;
+
+	public int scoreToReach = 10000;
+
+	public int scoreMilestone2 = 20000;
+
+	public int scoreMilestone3 = 30000;
+
+	public bool isClearShadedGame = false;
+
+	public int shadeCount = 0;
+
+	public int maxShade = 0;
+
+	public GameObject[] shadeDefines = null;
+
+	public bool isFindDishGame = false;
+
+	public int dishCount;
+
+	public int maxDish;
+
+	public GameObject[] dishDefines = null;
+
+
+
+
+	public bool isClearRockGame = false;
+
+	public int rockCount = 0;
+
+	public int maxStrength = 0;
+
+	public GameObject[] rockDefines = null;
+
+	public bool isJailGame = false;
+
+    public int JailCount = 0;
+
+	public int maxJailStrength = 0;
+
+	public GameObject[] jailDefines = null;
+
+	public bool isGetTypesGame = false;
+
+	public int[] numToGet = new int[9];
+
+	public bool isTreasureGame = false;
+
+	public int numOfTreasures = 3;
+
+	public int maxOnScreen = 2;
+
+	[Range(0, 30)]
+	public int chanceToSpawn = 10;
+
+
+	public string[] treasureImg;
+
+
+	public List<Vector2> treasureEntry = new List<Vector2>();
+
+	public List<Vector2> treasureGoal = new List<Vector2>();
+
+	public GameObject[] treasureDefines = null;
+
+	public int numOfSprites = 0;
+
+	public int chanceToSpawnSprite = 10;
+
+
+
+	public int spawnSpriteLife = 5;
+
+    public SpriteControl.SpriteType spawnSpriteType = SpriteControl.SpriteType.Gold;
+    
+
+    public bool isKillBossGame = false;
+
+	public string[] bossVals;
+
+	public Sprite bossSprite;
+
+	public string bossID;
+
+	public bool isKillMonsterGame = false;
+
+	public int monsterCount = 0;
+
+	public Sprite monsterSprite;
+
+	public string monsterID = string.Empty;
+    
+    public bool isDigGame = false;
+
+    public System.Collections.Generic.Dictionary<int, int> digTreasure;
+
+    public UnityEngine.Vector2[] digTreasurePositions;
+
+    public int[] digTreasureType;
+
+    public System.Collections.Generic.SortedDictionary<int, GameObject> digTreasureDefines;
+
+    private Action onLoaded;
+    
+    public bool isDomainGame = false;
+
+	public int needDomain;
+
+	public PanelDefinition domainPanelScript;
+
+	public LevelWinCondition(string levelName, Action onLoaded)
+	{
+		this.levelName = levelName;
+		this.onLoaded = onLoaded;
+	}
+	public void load()
+	{
+		this.load(this.levelName);
+	}
+
+	public void loadForTest(string content)
+	{
+		Debug.Log("loading level for test...");
+		content = FileReader.Decrypt(content);
+		this.content = content;
+		this.parseContent(content);
+	}
+
+	private void load(string levelName)
+	{
+
+        // Both branches yield "levels"; only levelName changes, gaining a panelIndex folder prefix
+        // above 20 (e.g. 25 gives "25/name").
+        string modeType = MainScript.panelIndex > 20 ? "levels" : "levels";
+
+		if (MainScript.panelIndex > 20)	{
+			levelName = MainScript.panelIndex + "/" +levelName;
+		}
+        // Loading is asynchronous: fields keep their defaults until the callback runs, so callers
+        // must wait for onLoaded.
+        ResourcesManager.Instance.LoadTextFromResource("initData/" + modeType, modeType, levelName, (content) =>
+        {
+            content = FileReader.Decrypt(content);
+            this.parseContent(content);
+        }, ".xml");
+    }
+
+	private void parseContent(string content)
+	{
+        this.content = content;
+		XmlDocument xmlDocument = new XmlDocument();
+		xmlDocument.LoadXml(content);
+
+		XmlNode xmlNode = xmlDocument.SelectSingleNode("root/bg");
+		this.bgName = xmlNode.InnerText;
+
+		XmlNode xmlNode2 = xmlDocument.SelectSingleNode("root/panel");
+		// Panel fields are positional:
+		// width;height;panelName;offsetX;offsetY;gmOffsetY;gmSize;panelScale. A shorter list
+		// throws IndexOutOfRangeException.
+		string[] array = xmlNode2.InnerText.Split(";".ToCharArray());
+		this.boardW = int.Parse(array[0]);
+		this.boardH = int.Parse(array[1]);
+		this.panelName = array[2];
+		this.panelOffsetX = int.Parse(array[3]);
+		this.panelOffsetY = int.Parse(array[4]);
+		this.gmPanelOffsetY = float.Parse(array[5]);
+		this.gmPanelSize = float.Parse(array[6]);
+		this.panelScale = float.Parse(array[7]);
+
+        XmlNode xmlNode3 = xmlDocument.SelectSingleNode("root/pieces");
+		string[] array2 = xmlNode3.InnerText.Split(";".ToCharArray());
+		// Only a three-part pieces entry is used; its first part is ignored, and a type count of
+		// zero or less keeps the default of 5.
+		if (array2.Length == 3)
+		{
+			int num = int.Parse(array2[1]);
+			this.pieceScale = float.Parse(array2[2]);
+			if (num > 0)
+			{
+				this.NumOfActiveType = num;
+			}
+		}
+
+		// Must run after bg and panel are read, since the image paths are built from bgName and
+		// panelName.
+		this.cacheLevelImages();
+
+		XmlNode node = xmlDocument.SelectSingleNode("root/wc");
+		// fromXML queues the goal images and sizes the define arrays, so it must finish before
+		// batchLoadStart or those images are not in the batch.
+		this.fromXML(node);
+
+        // Templates can only be built after the batch is loaded, because preCreateGameObject reads
+        // sprites from the cache.
+        ResourcesManager.Instance.batchLoadStart(() =>
+        {
+            this.preCreateGameObject();
+            if (onLoaded != null) onLoaded();
+        });
+	}
+
+	/// <summary>
+	/// Each template is parked at (100,100,100), off the board, and kept across scene loads;
+	/// clear() destroys them. A missing sprite is logged and leaves that slot null.
+	/// </summary>
+	private void preCreateGameObject()
+	{
+		if (this.isClearShadedGame)
+		{
+			for (int j = 1; j <= 3; j++)
+			{
+				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_panel7_" + j) as Sprite;
+				if (sprite != null)
+				{
+					GameObject gameObject = new GameObject();
+					SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+					gameObject.name = "shade" + j;
+					gameObject.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer.sprite = sprite;
+					UnityEngine.Object.DontDestroyOnLoad(gameObject);
+					this.shadeDefines[j - 1] = gameObject;
+				}
+				else
+				{
+					Debug.LogError("can not find the shaded sprite with type:" + j);
+				}
+			}
+		}
+		if (this.isFindDishGame)
+		{
+			for (int k = 1; k <= 3; k++)
+			{
+				Sprite sprite2 = ResourcesManager.Instance.loadFromCache("level_panel12_" + k) as Sprite;
+				if (sprite2 != null)
+				{
+					GameObject gameObject2 = new GameObject();
+					SpriteRenderer spriteRenderer2 = gameObject2.AddComponent<SpriteRenderer>();
+					gameObject2.name = "dish" + k;
+					gameObject2.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer2.sprite = sprite2;
+					spriteRenderer2.sortingLayerName = "Background";
+					UnityEngine.Object.DontDestroyOnLoad(gameObject2);
+					this.dishDefines[k - 1] = gameObject2;
+				}
+				else
+				{
+					Debug.LogError("can not find the dish sprite with type:" + k);
+				}
+			}
+		}
+		if (this.isClearRockGame)
+		{
+			for (int l = 1; l <= 5; l++)
+			{
+				Sprite sprite3 = ResourcesManager.Instance.loadFromCache("level_panel6_" + l) as Sprite;
+				if (sprite3 != null)
+				{
+					GameObject gameObject3 = new GameObject();
+					SpriteRenderer spriteRenderer3 = gameObject3.AddComponent<SpriteRenderer>();
+					gameObject3.name = "rock" + l;
+					gameObject3.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer3.sprite = sprite3;
+					UnityEngine.Object.DontDestroyOnLoad(gameObject3);
+					this.rockDefines[l - 1] = gameObject3;
+				}
+				else
+				{
+					Debug.LogError("can not find the rock sprite with type:" + l);
+				}
+			}
+		}
+		if (this.isJailGame)
+		{
+			for (int i = 1; i <= 3; i++) {
+				Sprite sprite33 = ResourcesManager.Instance.loadFromCache("level_JailPanel"+i) as Sprite;
+				if (sprite33 != null)
+				{
+					GameObject gameObject33 = new GameObject();
+					SpriteRenderer spriteRenderer33 = gameObject33.AddComponent<SpriteRenderer>();
+					gameObject33.name = "jail" + i;
+					gameObject33.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer33.sprite = sprite33;
+					UnityEngine.Object.DontDestroyOnLoad(gameObject33);
+					this.jailDefines[i - 1] = gameObject33;
+				}
+				else
+				{
+					Debug.LogError("can not find the jail sprite with type:" + i);
+				}
+			}
+		}
+		if (this.isTreasureGame)
+		{
+			// Index 0 of treasureImg is the folder name, so images start at 1 and go into
+			// treasureDefines[m - 1].
+			for (int m = 1; m <= this.treasureImg.Length - 1; m++)
+			{
+				string text = this.treasureImg[m];
+				Sprite sprite4 = ResourcesManager.Instance.loadFromCache("level_treasures" + m) as Sprite;
+				if (sprite4 != null)
+				{
+					GameObject gameObject4 = new GameObject();
+					SpriteRenderer spriteRenderer4 = gameObject4.AddComponent<SpriteRenderer>();
+					gameObject4.name = "treasure" + m;
+					gameObject4.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer4.sprite = sprite4;
+					UnityEngine.Object.DontDestroyOnLoad(gameObject4);
+					this.treasureDefines[m - 1] = gameObject4;
+				}
+				else
+				{
+					Debug.LogError("can not find the treasure sprite:" + text);
+				}
+			}
+		}
+        if (isDigGame)
+        {
+            // A missing dig sprite is not checked here, so the object is still made with a null
+            // sprite. Keys come from fromXML, so each type appears once.
+            foreach(int itemType in digTreasure.Keys)
+            {
+                Sprite sprite4 = ResourcesManager.Instance.loadFromCache("level_dig" + itemType) as Sprite;
+                GameObject gameObject4 = new GameObject();
+                SpriteRenderer spriteRenderer4 = gameObject4.AddComponent<SpriteRenderer>();
+                gameObject4.name = "dig" + itemType;
+                gameObject4.transform.position = new Vector3(100f, 100f, 100f);
+                spriteRenderer4.sprite = sprite4;
+                UnityEngine.Object.DontDestroyOnLoad(gameObject4);
+                this.digTreasureDefines.Add(itemType, gameObject4);
+            }
+        }
+
+		if (this.isDomainGame)
+		{
+			Sprite spriteNormal = ResourcesManager.Instance.loadFromCache("level_domain_normal") as Sprite;
+			Sprite spriteA = ResourcesManager.Instance.loadFromCache("level_domain_a") as Sprite;
+			Sprite spriteB = ResourcesManager.Instance.loadFromCache("level_domain_b") as Sprite;
+
+			DomainPanel domainPanel = new DomainPanel();
+
+			domainPanel.skin = new GameObject[1];
+			domainPanel.skin[0] = new GameObject();
+			domainPanel.skin[0].AddComponent<SpriteRenderer>();
+			(domainPanel.skin[0].renderer as SpriteRenderer).sprite = spriteNormal;
+			(domainPanel.skin[0].renderer as SpriteRenderer).sortingLayerName = "Background";
+
+			domainPanel.sprites = new Sprite[2];
+			domainPanel.sprites[0] = spriteA;
+			domainPanel.sprites[1] = spriteB;
+			
+			domainPanelScript = domainPanel;
+			UnityEngine.Object.DontDestroyOnLoad(domainPanelScript);
+		}
+	}
+
+	/// <summary>
+	/// All goal flags are reset first so each flag reflects only this XML. isDigGame and
+	/// isDomainGame are not reset, so they can stay true from an earlier parse on the same
+	/// instance.
+	/// </summary>
+	private void fromXML(XmlNode wcNode)
+	{
+		this.isTimerGame = false;
+		this.isScoreGame = false;
+		this.isMaxMovesGame = false;
+		this.isClearShadedGame = false;
+		this.isFindDishGame = false;
+		this.isClearRockGame = false;
+		this.isJailGame = false;
+		this.isGetTypesGame = false;
+		this.isTreasureGame = false;
+		this.isKillBossGame = false;
+		this.isKillMonsterGame = false;
+
+		XmlNode xmlNode = wcNode.SelectSingleNode("time");
+		if (xmlNode != null)
+		{
+			float num = float.Parse(xmlNode.InnerText);
+			// A time, score or move value of zero or less leaves that goal off and keeps its
+			// default value.
+			if (num > 0f)
+			{
+				this.isTimerGame = true;
+				this.TimeGiven = num;
+			}
+		}
+		XmlNode xmlNode2 = wcNode.SelectSingleNode("score");
+		if (xmlNode2 != null)
+		{
+			int num2 = int.Parse(xmlNode2.InnerText);
+			if (num2 > 0)
+			{
+				this.isScoreGame = true;
+				this.scoreToReach = num2;
+			}
+		}
+		XmlNode xmlNode3 = wcNode.SelectSingleNode("move");
+		if (xmlNode3 != null)
+		{
+			int num3 = int.Parse(xmlNode3.InnerText);
+			if (num3 > 0)
+			{
+				this.isMaxMovesGame = true;
+				this.allowedMoves = num3;
+			}
+		}
+		XmlNode xmlNode4 = wcNode.SelectSingleNode("clear");
+		if (xmlNode4 != null)
+		{
+			string[] array = xmlNode4.InnerText.Split(";".ToCharArray());
+			// The clear, water, rock, jail and kill entries need exactly two parts; any other
+			// count turns the goal off without an error.
+			if (array.Length == 2)
+			{
+				this.isClearShadedGame = true;
+				this.shadeCount = int.Parse(array[0]);
+				this.maxShade = int.Parse(array[1]);
+				this.shadeDefines = new GameObject[3];
+				for (int i = 1; i <= 3; i++)
+				{
+					ResourcesManager.Instance.batchLoadAdd("level_panel7_" + i, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/panel7_" + i, ".png");
+				}
+			}
+		}
+		XmlNode xmlNode5 = wcNode.SelectSingleNode("water");
+		if (xmlNode5 != null)
+		{
+			string[] array2 = xmlNode5.InnerText.Split(";".ToCharArray());
+			if (array2.Length == 2)
+			{
+				this.isFindDishGame = true;
+				this.dishCount = int.Parse(array2[0]);
+				this.maxDish = int.Parse(array2[1]);
+				this.dishDefines = new GameObject[3];
+				for (int j = 1; j <= 3; j++)
+				{
+					ResourcesManager.Instance.batchLoadAdd("level_panel12_" + j, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/panel12_" + j + "/1", ".png");
+				}
+			}
+		}
+		XmlNode xmlNode6 = wcNode.SelectSingleNode("rock");
+		if (xmlNode6 != null)
+		{
+			string[] array3 = xmlNode6.InnerText.Split(";".ToCharArray());
+			if (array3.Length == 2)
+			{
+				this.isClearRockGame = true;
+				this.rockCount = int.Parse(array3[0]);
+				this.maxStrength = int.Parse(array3[1]);
+				this.rockDefines = new GameObject[5];
+				for (int k = 1; k <= 5; k++)
+				{
+					ResourcesManager.Instance.batchLoadAdd("level_panel6_" + k, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/panel6_" + k + "/1", ".png");
+				}
+			}
+		}
+		XmlNode xmlNode37 = wcNode.SelectSingleNode("jail");
+		if (xmlNode37 != null)
+		{
+			string[] array37 = xmlNode37.InnerText.Split(";".ToCharArray());
+			if (array37.Length == 2)
+			{
+				this.isJailGame = true;
+				this.JailCount = int.Parse(array37[0]);
+				this.maxJailStrength = int.Parse(array37[1]);
+				this.jailDefines = new GameObject[3];
+				for (int k = 1; k <= 3; k++)
+				{
+					ResourcesManager.Instance.batchLoadAdd("level_JailPanel"+k, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/JailPanel"+k, ".png");
+				}
+			}
+		}
+		XmlNode xmlNode7 = wcNode.SelectSingleNode("kill");
+		if (xmlNode7 != null)
+		{
+			string[] array6 = xmlNode7.InnerText.Split(";".ToCharArray());
+			if (array6.Length == 2)
+			{
+				this.isKillMonsterGame = true;
+				this.monsterCount = int.Parse(array6[0]);
+				this.monsterID = array6[1];
+			}
+		}
+		XmlNode xmlNode8 = wcNode.SelectSingleNode("get");
+		if (xmlNode8 != null)
+		{
+			string[] array7 = xmlNode8.InnerText.Split(";".ToCharArray());
+			// A single value is not enough to turn this goal on. Each part is a count per type, by
+			// index, e.g. "0;5;3" needs five of type 1 and three of type 2.
+			if (array7.Length > 1)
+			{
+				this.isGetTypesGame = true;
+				this.numToGet = new int[array7.Length];
+				for (int l = array7.Length - 1; l >= 0; l--)
+				{
+					int num4 = int.Parse(array7[l]);
+					this.numToGet[l] = num4;
+				}
+			}
+		}
+
+		XmlNode xmlNode9 = wcNode.SelectSingleNode("treasure");
+		if (xmlNode9 != null)
+		{
+			string[] array10 = xmlNode9.InnerText.Split(";".ToCharArray());
+			// Five or more parts are needed. Parts 4 and 5 are "x,y|x,y" lists; pairs without
+			// exactly two numbers are skipped. treasureEntry and treasureGoal are only ever added
+			// to, so a second parse adds to the old points.
+			if (array10.Length > 4)
+			{
+				this.isTreasureGame = true;
+				for (int l = 0; l < array10.Length; l++)
+				{
+					switch (l)
+					{
+					case 0:
+						this.numOfTreasures = int.Parse(array10[l]);
+						break;
+					case 1:
+						this.maxOnScreen = int.Parse(array10[l]);
+						break;
+					case 2:
+						this.chanceToSpawn = int.Parse(array10[l]);
+						break;
+					case 3:
+						// Format "folder,img1,img2,...": the first entry names the folder and the
+						// rest are images, keyed level_treasures1, level_treasures2, and so on.
+						this.treasureImg = array10[l].Split(",".ToCharArray());
+						string treasureType = treasureImg[0];
+						int num5 = this.treasureImg.Length - 1;
+						if (num5 > 0)
+						{
+							this.treasureDefines = new GameObject[num5];
+							for (int m = 1; m <= num5; m++)
+							{
+								string text = this.treasureImg[m];
+								ResourcesManager.Instance.batchLoadAdd("level_treasures" + m, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/treasures/" + treasureType + "/" + text, ".png");
+							}
+						}
+						break;
+					case 4:
+					{
+						string[] array11 = array10[l].Split("|".ToCharArray());
+						string[] array12 = array11;
+						for (int n = 0; n < array12.Length; n++)
+						{
+							string text2 = array12[n];
+							string[] array13 = text2.Split(",".ToCharArray());
+							if (array13.Length == 2)
+							{
+								this.treasureEntry.Add(new Vector2((float)int.Parse(array13[0]), (float)int.Parse(array13[1])));
+							}
+						}
+						break;
+					}
+					case 5:
+					{
+						string[] array14 = array10[l].Split("|".ToCharArray());
+						string[] array15 = array14;
+						for (int num6 = 0; num6 < array15.Length; num6++)
+						{
+							string text3 = array15[num6];
+							string[] array16 = text3.Split(",".ToCharArray());
+							if (array16.Length == 2)
+							{
+								this.treasureGoal.Add(new Vector2((float)int.Parse(array16[0]), (float)int.Parse(array16[1])));
+							}
+						}
+						break;
+					}
+					}
+				}
+			}
+		}
+		XmlNode xmlNode10 = wcNode.SelectSingleNode("boss");
+		if (xmlNode10 != null)
+		{
+			string[] array18 = xmlNode10.InnerText.Split(";".ToCharArray());
+			// Exactly eight parts are needed; all are kept in bossVals, with the first used as
+			// bossID.
+			if (array18.Length == 8)
+			{
+				this.isKillBossGame = true;
+				this.bossVals = array18;
+				this.bossID = this.bossVals[0];
+			}
+		}
+
+        #region dig behaivor
+        var digNode = wcNode.SelectSingleNode("dig");
+        if (digNode != null)
+        {
+            isDigGame = true;
+            // Each entry is "x,y,type" with at least three numbers; an entry with fewer throws.
+            // Empty entries from trailing bars are dropped.
+            string[] array23 = digNode.InnerText.Split("|".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            digTreasure = new System.Collections.Generic.Dictionary<int, int>();
+            digTreasurePositions = new UnityEngine.Vector2[array23.Length];
+            digTreasureType = new int[array23.Length];
+            for (int num27 = 0; num27 < array23.Length; num27++)
+            {
+                string[] array27Step1 = array23[num27].Split(",".ToCharArray());
+                this.digTreasurePositions[num27] = new UnityEngine.Vector2((float)int.Parse(array27Step1[0]), (float)int.Parse(array27Step1[1]));
+                int digType = int.Parse(array27Step1[2]);
+                
+                digTreasureType[num27] = digType;
+                
+                // Counts cells per type and queues each type's sprite only once; type t uses the
+                // panel19_(t+1) folder, e.g. type 0 uses panel19_1.
+                if (digTreasure.ContainsKey(digType))
+                {
+                    digTreasure[digType] += 1;
+                }
+                else
+                {
+                    digTreasure.Add(digType, 1);
+                    string colorIndex = "panel19_" + (digType + 1);
+                    ResourcesManager.Instance.batchLoadAdd("level_dig" + digType, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + colorIndex + "/1", ".png");
+                }
+            }
+            // Created empty here and filled in preCreateGameObject, one template per distinct dig
+            // type.
+            digTreasureDefines = new System.Collections.Generic.SortedDictionary<int, UnityEngine.GameObject>();
+        }
+
+        #endregion
+
+		XmlNode xmlNode11 = wcNode.SelectSingleNode("domain");
+		if (xmlNode11 != null)
+		{
+			string[] array19 = xmlNode11.InnerText.Split(";".ToCharArray());
+			// Format "count;normal;a;b" with three sprite paths. A count of zero or less leaves
+			// the domain goal off.
+			if (array19.Length == 4)
+			{
+				int num8 = int.Parse(array19[0]);
+				if (num8 > 0)
+				{
+					this.isDomainGame = true;
+					this.needDomain = num8;
+					ResourcesManager.Instance.batchLoadAdd("level_domain_normal", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + array19[1], ".png");
+					ResourcesManager.Instance.batchLoadAdd("level_domain_a", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + array19[2], ".png");
+					ResourcesManager.Instance.batchLoadAdd("level_domain_b", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + array19[3], ".png");
+					
+					// Setting this swaps the shared AI as soon as the XML is parsed.
+					JMFRelay.curAI = new BaseAI();
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Queues the background and the eight board edge and corner textures, all taken from
+	/// panelName.
+	/// </summary>
+	public void cacheLevelImages()
+	{
+		ResourcesManager.Instance.batchLoadAdd("level_bgTexture", ResourcesManager.ResourceType.Texture2D, "i18n", "i18n", "zh/Sprite/" + this.bgName, ".jpg");
+		ResourcesManager.Instance.batchLoadAdd("level_b_0_0", ResourcesManager.ResourceType.Texture2D, "i18n", "i18n", "zh/Sprite/" + this.panelName + "/0", ".png");
+		ResourcesManager.Instance.batchLoadAdd("level_b_0_1", ResourcesManager.ResourceType.Texture2D, "i18n", "i18n", "zh/Sprite/" + this.panelName + "/1", ".png");
+		ResourcesManager.Instance.batchLoadAdd("level_b_00_0", ResourcesManager.ResourceType.Texture2D, "i18n", "i18n", "zh/Sprite/" + this.panelName + "/00_0", ".png");
+		ResourcesManager.Instance.batchLoadAdd("level_b_00_1", ResourcesManager.ResourceType.Texture2D, "i18n", "i18n", "zh/Sprite/" + this.panelName + "/00_1", ".png");
+		ResourcesManager.Instance.batchLoadAdd("level_b_01_0", ResourcesManager.ResourceType.Texture2D, "i18n", "i18n", "zh/Sprite/" + this.panelName + "/01_0", ".png");
+		ResourcesManager.Instance.batchLoadAdd("level_b_01_1", ResourcesManager.ResourceType.Texture2D, "i18n", "i18n", "zh/Sprite/" + this.panelName + "/01_1", ".png");
+		ResourcesManager.Instance.batchLoadAdd("level_b_11_0", ResourcesManager.ResourceType.Texture2D, "i18n", "i18n", "zh/Sprite/" + this.panelName + "/11_0", ".png");
+		ResourcesManager.Instance.batchLoadAdd("level_b_11_1", ResourcesManager.ResourceType.Texture2D, "i18n", "i18n", "zh/Sprite/" + this.panelName + "/11_1", ".png");
+	}
+
+	/// <summary>
+	/// Destroys every template this instance made. Destroy ignores null slots left by missing
+	/// sprites.
+	/// </summary>
+	public void clear()
+	{
+		if (isDomainGame)
+		{
+			MonoBehaviour.Destroy(domainPanelScript);
+		}
+
+        if (this.treasureDefines != null)
+        {
+            foreach (GameObject item in this.treasureDefines)
+            {
+                MonoBehaviour.Destroy(item);
+            }
+        }
+		if (digTreasureDefines != null)
+		{
+			foreach (var item in digTreasureDefines.Values)
+			{
+				MonoBehaviour.Destroy(item);
+			}
+		}
+
+		if (this.shadeDefines != null)
+		{
+			GameObject[] array2 = this.shadeDefines;
+			for (int i = 0; i < array2.Length; i++)
+			{
+				GameObject item2 = array2[i];
+				MonoBehaviour.Destroy(item2);
+			}
+		}
+		if (this.dishDefines != null)
+		{
+			GameObject[] array3 = this.dishDefines;
+			for (int j = 0; j < array3.Length; j++)
+			{
+				GameObject item3 = array3[j];
+				MonoBehaviour.Destroy(item3);
+			}
+		}
+		if (this.rockDefines != null)
+		{
+			GameObject[] array4 = this.rockDefines;
+			for (int k = 0; k < array4.Length; k++)
+			{
+				GameObject item4 = array4[k];
+				MonoBehaviour.Destroy(item4);
+			}
+		}
+		if (this.jailDefines != null) {
+			GameObject[] array5 = this.jailDefines;
+			for (int l = 0; l < array5.Length; l++)
+			{
+				GameObject item5 = array5[l];
+				MonoBehaviour.Destroy(item5);
+			}
+		}
+	}
+}

@@ -323,3 +323,22 @@ public class SwitchTool : BaseTool {
 		control.afterUse();
 	}
 }
+
+public class GameToolsScript : MonoBehaviour {
+
+	public void reset() {
+		throw new System.NotImplementedException();
+	}
+
+	public void showToolTip(string tip) {
+		throw new System.NotImplementedException();
+	}
+
+	public void hideToolTip() {
+		throw new System.NotImplementedException();
+	}
+
+	public void afterUse() {
+		throw new System.NotImplementedException();
+	}
+}

@@ -11,6 +11,16 @@ using System.Collections.Generic;
 /// </summary>
 public class MailDataManager
 {
+    public class MailType
+    {
+        public const int COMMON_MAIL = 1;
+        public const int GIFT = 2;
+        public const int FRIEND_INVITE = 3;
+        public const int SYSTEM_AWARD = 4;
+        public const int REQUEST = 5;
+        public const int RESPONSE = 6;
+    }
+
     public class MailData
     {
         public string id;
@@ -221,7 +231,7 @@ public class MailDataManager
 
         string[] pros = data.Split("#".ToCharArray());
         mails = new List<MailData>();
-        for (int j = pros.Length - 1; j >= 0; j--)
+        for (int j = 0; j < pros.Length; j++)
         {
             MailData mailData = MailData.fromString(pros[j]);
             if (mailData != null)

@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using Nova;
 using UnityEngine.UI;
-using BestHTTP;
-using LitJson;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using PlatformSDK.Scripts;

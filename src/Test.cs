@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SimpleJSON;
 
 /// <summary>
 /// Developer script that logs level XML and the encrypt/decrypt results for the sysdata resources.

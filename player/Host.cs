@@ -1,0 +1,102 @@
+// The host's part of the engine stand-in: the scene list, the first scene, the frames and the commands that stand
+// for the player's taps, keys and eyes.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Host
+{
+	public const string DefaultServer = "http://127.0.0.1:8642/game_xc/xcservice.do";
+
+	/// <summary>Registers the game's scenes; index 0 is the map, 1 the level.</summary>
+	public static void RegisterScenes()
+	{
+		Engine.RegisterScene("main", "Main", "UICanvas", "PopupCanvas");
+		Engine.RegisterScene("level", "GameCanvas", "UICanvas_Level", "PopupCanvas");
+		Engine.RegisterScene("testlevel", "GameCanvas", "UICanvas_Level", "PopupCanvas");
+		Engine.RegisterScene("devtools", "DevTools");
+		Engine.RegisterScene("leveltester", "LevelTester");
+	}
+
+	/// <summary>Points the game at its data folder and server, then loads the first scene.</summary>
+	public static void Start(string dataDir, string serverUrl, string firstScene)
+	{
+		Engine.PersistentDataPath = Path.GetFullPath(dataDir);
+		Game.Instance.serverurl = serverUrl;
+		Engine.LoadScene(firstScene);
+	}
+
+	/// <summary>Runs one command; false for quit.</summary>
+	public static bool Execute(string line, TextWriter output)
+	{
+		string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length == 0) return true;
+		string arg = parts.Length > 1 ? parts[1] : string.Empty;
+		switch (parts[0])
+		{
+		case "click":
+			if (!Pointer.Click(GameObject.Find(arg))) output.WriteLine("nothing to click at " + arg);
+			Engine.Frame();
+			break;
+		case "type":
+			string[] typed = arg.Split(new[] { ' ' }, 2);
+			GameObject field = GameObject.Find(typed[0]);
+			InputField input = field == null ? null : field.GetComponent<InputField>();
+			if (input == null) output.WriteLine("no input field at " + typed[0]);
+			else
+			{
+				input.text = typed.Length > 1 ? typed[1] : string.Empty;
+				input.onEndEdit.Invoke(input.text);
+			}
+			Engine.Frame();
+			break;
+		case "key":
+			Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+			Engine.Frame();
+			break;
+		case "wait":
+			Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+			break;
+		case "show":
+			Show(output, arg);
+			break;
+		case "quit":
+			return false;
+		default:
+			output.WriteLine("unknown command: " + parts[0]);
+			break;
+		}
+		return !Engine.QuitRequested;
+	}
+
+	static void Show(TextWriter output, string path)
+	{
+		if (path.Length == 0)
+		{
+			foreach (GameObject root in Engine.RootObjects()) Describe(root.transform, 0, output);
+			return;
+		}
+		GameObject go = GameObject.Find(path);
+		if (go == null) output.WriteLine("nothing active at " + path);
+		else Describe(go.transform, 0, output);
+	}
+
+	static void Describe(Transform t, int depth, TextWriter output)
+	{
+		if (!t.gameObject.activeSelf) return;
+		StringBuilder sb = new StringBuilder(new string(' ', depth * 2)).Append(t.name);
+		foreach (Component c in t.GetComponents<Component>())
+		{
+			if (c is Text text) sb.Append(" text=\"").Append(text.text.Replace("\n", "\\n")).Append('"');
+			else if (c is Image image) sb.Append(" image=").Append(image.sprite == null ? "none" : image.sprite.name);
+			else if (c is Toggle toggle) sb.Append(" toggle=").Append(toggle.isOn ? "on" : "off");
+			else if (c is Slider slider) sb.Append(" slider=").Append(slider.value.ToString(CultureInfo.InvariantCulture));
+			else if (c is Button button && !button.interactable) sb.Append(" button=off");
+		}
+		output.WriteLine(sb.ToString());
+		foreach (Transform child in t) Describe(child, depth + 1, output);
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DomainPanel : PanelDefinition
+{
+	public Sprite[] sprites;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PlayerInfoPanelScript : MonoBehaviour
+{
+	public void show()
+	{
+		throw new System.NotImplementedException();
+	}
+}

@@ -1,0 +1,7 @@
+public class ProductItem
+{
+	public static void buyToUpdateClient(string productId)
+	{
+		throw new System.NotImplementedException();
+	}
+}

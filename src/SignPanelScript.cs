@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SignPanelScript : MonoBehaviour
+{
+	public void show()
+	{
+		throw new System.NotImplementedException();
+	}
+}

@@ -14,9 +14,9 @@ public static class Host
 	/// <summary>Registers the game's scenes; index 0 is the map, 1 the level.</summary>
 	public static void RegisterScenes()
 	{
-		Engine.RegisterScene("main", "Main", "UICanvas", "PopupCanvas");
-		Engine.RegisterScene("level", "GameCanvas", "UICanvas_Level", "PopupCanvas");
-		Engine.RegisterScene("testlevel", "GameCanvas", "UICanvas_Level", "PopupCanvas");
+		Engine.RegisterScene("main", "Main", "UICanvas", "PopupCanvas", "Audio");
+		Engine.RegisterScene("level", "GameCanvas", "UICanvas_Level", "PopupCanvas", "Audio");
+		Engine.RegisterScene("testlevel", "GameCanvas", "UICanvas_Level", "PopupCanvas", "Audio");
 		Engine.RegisterScene("devtools", "DevTools");
 		Engine.RegisterScene("leveltester", "LevelTester");
 	}

@@ -116,6 +116,7 @@ public class BossControl : MonoBehaviour
 
         hurtText.transform.localPosition = new Vector3(Random.Range(-30f, 30f), 0);
         hurtText.GetComponent<Text>().text = "-" + val.ToString();
+        LeanTween.textAlpha(hurtText.GetComponent<RectTransform>(), 1, 0.2f);
         LeanTween.moveLocal(hurtText.gameObject, new Vector3(hurtText.transform.localPosition.x, 150, 0), 1.5f).setDelay(delaytime);
         // The scale tween has no delay, so a delayed number pops to full size in place before it
         // starts rising.

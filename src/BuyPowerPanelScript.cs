@@ -282,10 +282,7 @@ public class BuyPowerPanelScript : MonoBehaviour {
 
 		if(Game.Instance.isVipStatus()){
 
-			// The stored end time is multiplied by 10000 to give DateTime ticks of 100 ns, so it
-			// is read as milliseconds counted from 0001-01-01; 1000 becomes 10,000,000 ticks,
-			// which is one second.
-			System.DateTime endDT = new DateTime(Game.Instance.vipPowerEndTime * 10000L);
+			System.DateTime endDT = new DateTime((Game.Instance.vipPowerEndTime + 62135625600000) * 10000L);
 			lifeTipTrans.GetComponent< Text >().text = "无限体力截止时间：" + endDT.ToString() ;
 			lifeTipTrans.GetComponent< Text>().fontSize = 23;
 

@@ -123,7 +123,7 @@ public class ClientPanelScript : MonoBehaviour
             if (Game.Instance.pets[index].locked.value == 0)
             {
                 Game.Instance.curpet_index = petIndex;
-                Game.Instance.phead = petIndex.ToString();
+                Game.Instance.phead = Game.Instance.pets[petIndex].type.value.ToString();
                 MainScript.instance.initUiData();
                 Game.Instance.save();
                 s204_savePlayerInfo();

@@ -136,7 +136,7 @@ public class FriendPanelScript : MonoBehaviour {
 
 	public void Invite(FriendItemScript item){
 		Debug.Log("Invite");
-		if(FriendDataManager.Instance.friendIDs.Count+1>=FriendDataManager.Instance.maxFriendCount){
+		if(FriendDataManager.Instance.friendIDs.Count>=FriendDataManager.Instance.maxFriendCount){
 			ShowTip("你只能添加"+FriendDataManager.Instance.maxFriendCount+"位好友", 1, Color.red);
 			return;
 		}

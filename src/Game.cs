@@ -731,7 +731,7 @@ public class Game
 
 	public void recountPetAttByStar()
 	{
-		baseAttack.value = Mathf.CeilToInt(pstar.value / 3);
+		baseAttack.value = Mathf.CeilToInt(pstar.value / 3f);
 	}
 
 	public void changeLevelStar(int level, int newStar)

@@ -369,7 +369,7 @@ public class GamePanelScript : MonoBehaviour
 			}
 		}
 		if (JMFUtils.wc.lwc.shadeDefines != null) {
-			ShadedPanel sp = JMFUtils.gm.frontPanelManager.GetComponent<ShadedPanel>();
+			ShadedPanel sp = JMFUtils.gm.backPanelManager.GetComponent<ShadedPanel>();
 			sp.skin = JMFUtils.wc.lwc.shadeDefines;
 		}
 		if (JMFUtils.wc.lwc.rockDefines != null) {
@@ -515,7 +515,7 @@ public class GamePanelScript : MonoBehaviour
 					lastPixels[i].g=(bgArr[i].g+levelPanelPixArr[i].g)/2;
 					lastPixels[i].b=(bgArr[i].b+levelPanelPixArr[i].b)/2;
 					lastPixels[i].a=bgArr[i].a+levelPanelPixArr[i].a;
-					lastPixels[i].a = bgArr[i].a>1 ? 1 : bgArr[i].a;
+					lastPixels[i].a = lastPixels[i].a>1 ? 1 : lastPixels[i].a;
 				}
 			}
 			
@@ -1299,7 +1299,7 @@ public class GamePanelScript : MonoBehaviour
 		{
 			if(focusOuted)
 			{
-				if((DateTime.Now-dataTime).Minutes>10)
+				if((DateTime.Now-dataTime).TotalMinutes>10)
 				{
 					Debug.Log("切出超时，返回主界面");
 					// The "00000" level name makes initGameData skip setup when the main scene

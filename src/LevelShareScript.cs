@@ -18,7 +18,7 @@ public class LevelShareScript : MonoBehaviour {
         // during the capture frame.
         shareButon.interactable = false;
         CoroutineHelper.StartCoroutine(SharePanelScript.GetCapture((imgBytes) => {
-            string title = "消消部落第" + MainScript.curLevelIndex + "关！";
+            string title = "消消部落第" + MainScript.curLevelIndex.value + "关！";
             string content = string.Empty;
             AndroidPluginManager.Instance.wxShareImage(true, title, content, imgBytes);
             shareButon.interactable = true;

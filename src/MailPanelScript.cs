@@ -18,7 +18,6 @@ public class MailPanelScript : MonoBehaviour {
         tipPos = txtTip.position;
         txtTip.GetComponent<Text>().color = new Color(0, 0, 0, 0);
         txtTip.transform.localScale = new Vector3(0, 0, 1);
-        MailDataManager.Instance.loadData();
     }
 
     public static string getMailTypeDesc(int type)

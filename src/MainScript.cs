@@ -178,7 +178,7 @@ public class MainScript : MonoBehaviour {
 		ResmgrNative.Instance.Update ();
 
 		if (UPDATE_EMAIL > 0) {
-			UPDATE_EMAIL-=Time.fixedDeltaTime;
+			UPDATE_EMAIL-=Time.deltaTime;
 		} else {
 			updateEmail();
 			UPDATE_EMAIL = Game.Instance.mailUpdateTime;

@@ -32,7 +32,7 @@ public class PausePanelShareScript : SharePanelScript {
 
     public override WXMessage GetWXMessage() {
         WXMessage msg = new WXMessage();
-        msg.title = "消消部落第" + MainScript.curLevelIndex + "关！";
+        msg.title = "消消部落第" + MainScript.curLevelIndex.value + "关！";
         msg.content = "You can you up！";
         msg.url = getUrl(1);
         return msg;

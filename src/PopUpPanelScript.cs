@@ -491,6 +491,9 @@ public class PopUpPanelScript : MonoBehaviour {
 				break;
 			case "PropPanel":
 				obj.GetComponent<PropPanelScript>().show();
+				if(param != null && param.Length > 0){
+					obj.GetComponent<PropPanelScript>().show((int)param[0]);
+				}
 				break;
 			case "InputPanel":
 				obj.GetComponent<InputPanelScript>().show();

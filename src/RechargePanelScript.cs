@@ -40,7 +40,6 @@ public class RechargePanelScript : MonoBehaviour {
 			serverStr = Game.Instance.libao18;
 		}
 		if(!init(serverStr)){
-			hide();
 			return;
 		}
 	}
@@ -49,6 +48,7 @@ public class RechargePanelScript : MonoBehaviour {
 		string[] datas = new string[13];
 		if(serverStr == null || serverStr.Split(",".ToCharArray()).Length != 13){
 			//做个容错
+			hide();
 			GameObject go = GameObject.Find("PopupPanel");
 			go.GetComponent<PopUpPanelScript>().showModal("TipPanel",new object[]{"数据异常，请重新打开！"});
 			return false;

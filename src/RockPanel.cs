@@ -15,10 +15,10 @@ public class RockPanel : PanelDefinition
         base.onPanelCreate(bp);
         if(treasureObj != null && bp.treasureType > -1)
         {
-            // Treasure sprites are picked by the position of treasureType among the digTreasure
-            // keys, so treasureObj must follow the same key order, and treasureType must be one of
-            // those keys.
-            var idx = new List<int>(JMFUtils.wc.lwc.digTreasure.Keys).IndexOf(bp.treasureType);
+            // Treasure sprites are picked by the position of treasureType among the
+            // digTreasureDefines keys, the order in which treasureObj was filled; treasureType must
+            // be one of those keys.
+            var idx = new List<int>(JMFUtils.wc.lwc.digTreasureDefines.Keys).IndexOf(bp.treasureType);
             GameObject obj = Instantiate(treasureObj[idx]) as GameObject;
             Color c = (obj.renderer as SpriteRenderer).color;
             obj.renderer.sortingLayerName = "Default";

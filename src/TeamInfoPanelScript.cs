@@ -276,6 +276,7 @@ public class TeamInfoPanelScript : MonoBehaviour
 			ZDDataManager.Instance.deleteZd_s409(teamData.teamID, Game.Instance.pid, teamData.psw, (succ, info) => {
 				if (succ) {
 					teamData = null;
+					Game.Instance.save ();
 					hide ();
 				} else {
 					ShowTip (info, 1.0f, Color.red);

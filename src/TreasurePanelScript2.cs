@@ -265,8 +265,8 @@ public class TreasurePanelScript2 : MonoBehaviour {
 
         spriteList[7] = getIconSprite("tool01", "i18n/zh/sprite/InGame/bottom/tool01");
         spriteList[8] = getIconSprite("tool02", "i18n/zh/sprite/InGame/bottom/tool02");
-        spriteList[9] = getIconSprite("tool03", "i18n/zh/sprite/InGame/bottom/tool04");
-        spriteList[10] = getIconSprite("tool04", "i18n/zh/sprite/InGame/bottom/tool05");
+        spriteList[9] = getIconSprite("tool03", "i18n/zh/sprite/InGame/bottom/tool03");
+        spriteList[10] = getIconSprite("tool04", "i18n/zh/sprite/InGame/bottom/tool04");
     }
 
 

@@ -2,8 +2,7 @@ using UnityEngine;
 
 public class VIPPanelScript : MonoBehaviour {
 	public void hide(){
-		transform.gameObject.SetActive(false);
-		GameObject.Find("PopupPanel").GetComponent<PopUpPanelScript>().hideMask();
+		GameObject.Find("PopupPanel").GetComponent<PopUpPanelScript>().hideCurrent(null);
 	}
 
 	public void show(){

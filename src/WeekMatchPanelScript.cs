@@ -284,8 +284,7 @@ public class WeekMatchPanelScript : MonoBehaviour {
         clearItems(1);
         createObj(listItem, ZDDataManager.seasonList, 0);
         createObj(listItem, ZDDataManager.weekList, 1);
-        // ZDDataManager.version must parse as a long, or long.Parse throws. The format uses "hh",
-        // a 12-hour clock with no AM/PM marker.
-        transform.FindChild("Info/Time").GetComponent<Text>().text = new DateTime((long.Parse(ZDDataManager.version) + 62135625600000) * 10000).ToString("yyyy/MM/dd hh:mm:ss");
+        // ZDDataManager.version must parse as a long, or long.Parse throws.
+        transform.FindChild("Info/Time").GetComponent<Text>().text = new DateTime((long.Parse(ZDDataManager.version) + 62135625600000) * 10000).ToString("yyyy/MM/dd HH:mm:ss");
     }
 }

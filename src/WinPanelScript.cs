@@ -125,10 +125,14 @@ public class WinPanelScript : MonoBehaviour {
 
         init();
 
-        // Week-match wins are not uploaded as level data.
+        // Week-match wins are not uploaded as level data; they go to the team's week score.
         if (!MainScript.isWeekMatch)
         {
             sendDataToServer();
+        }
+        else
+        {
+            ZDDataManager.Instance.winForZhandui_s405(Game.Instance.zdid, MainScript.curLevelIndex.value, score, null);
         }
     }
 

@@ -253,6 +253,7 @@ public class ZDDataManager
 			if(strs[3]!=string.Empty)
 			{
 				weekList.Clear();
+				weekTeamID.Clear();
 				weekList=getListFromString(strs[3],0);
 				for(int i=0;i<weekList.Count;i++)
 				{
@@ -262,6 +263,7 @@ public class ZDDataManager
 			if(strs[4]!=string.Empty)
 			{
 				seasonList.Clear();
+				seasonTeamID.Clear();
 				seasonList=getListFromString(strs[4],1);
 				for(int i=0;i<seasonList.Count;i++)
 				{
@@ -308,7 +310,7 @@ public class ZDDataManager
 					weekscores[lvidx-1] = new EncryptValue(newTeamData.levelScores[lvidx].score.value);
 					if(oldscoresDIC.ContainsKey(lvidx))
 					{
-						if(oldscoresDIC[lvidx]>newTeamData.levelScores[lvidx].score.value)
+						if(oldscoresDIC[lvidx]<newTeamData.levelScores[lvidx].score.value)
 						{
 							teamLevelScoresChange.Add(lvidx,newTeamData.levelScores[lvidx]);
 						}

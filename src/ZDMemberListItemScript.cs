@@ -24,7 +24,7 @@ public class ZDMemberListItemScript : MonoBehaviour {
         if (data.pid == Game.Instance.pid)
             transform.FindChild("bg").GetComponent<Image>().color = new Color(1f, 0.89f, 0.88f);
         // Invite is hidden for the player, for members already invited and for existing friends.
-        if (data.pid == Game.Instance.pid || FriendDataManager.Instance.cacheInvite.ContainsKey(data.pid) || FriendDataManager.Instance.friendIDs.Contains(data.pid))
+        if (data.pid == Game.Instance.pid || FriendDataManager.Instance.invited(data.pid) || FriendDataManager.Instance.friendIDs.Contains(data.pid))
             transform.FindChild("btnInvite").gameObject.SetActive(false);
         // Only the team leader sees delete, and never on their own row. ZDDataManager.myTeam must
         // be non-null here.

@@ -124,7 +124,7 @@ namespace UnityEngine.Events
 			foreach (PersistentCall p in persistentCalls.ToArray())
 			{
 				Object target = p.target;
-				if (target == null && p.origin != null) target = p.origin.GetComponentInParent(p.targetType);
+				if (target == null && p.origin != null) target = p.origin.GetComponentInParent(p.targetType) ?? Object.FindObjectOfType(p.targetType);
 				if (target == null) continue;
 				MethodInfo m = null;
 				foreach (MethodInfo candidate in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))

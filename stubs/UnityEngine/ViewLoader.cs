@@ -2,9 +2,9 @@
 // the place of prefabs and scenes. One object a line, two spaces of indent a level:
 //   [-]Name [: Component Component Type.field=value event=Type.method(arg) ...]
 // A leading '-' makes the object start inactive; RectTransform is implied. Values: numbers, true/false, "text",
-// (x,y[,z[,w]]), [v,v,...], @View (another view), #path (an object of this view, from its root), res:path (a
-// Resources asset). An event setting adds a persistent listener that calls the component of that type found on the
-// object or its parents. Lines starting with '#' are comments.
+// (x,y[,z[,w]]), [v,v,...], @View (another view), #path (an object of this view, from its root; #. the object of the
+// line), res:path (a Resources asset). An event setting adds a persistent listener that calls the component of that
+// type found on the object or its parents, else anywhere in the scene. Lines starting with '#' are comments.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -107,7 +107,7 @@ namespace UnityEngine
 				else
 				{
 					Component t = target;
-					late.Add(() => SetMember(t, member, Value(value, memberType, root(), where)));
+					late.Add(() => SetMember(t, member, Value(value, memberType, root(), go, where)));
 				}
 			}
 		}
@@ -125,7 +125,7 @@ namespace UnityEngine
 				if (arg.Length > 0)
 				{
 					p.hasArgument = true;
-					late.Add(() => p.argument = Value(arg, typeof(object), root(), where));
+					late.Add(() => p.argument = Value(arg, typeof(object), root(), go, where));
 				}
 			}
 			late.Add(() =>
@@ -135,7 +135,7 @@ namespace UnityEngine
 			ev.AddPersistentListener(p);
 		}
 
-		static object Value(string text, Type type, GameObject root, string where)
+		static object Value(string text, Type type, GameObject root, GameObject self, string where)
 		{
 			if (text.StartsWith("@"))
 			{
@@ -145,7 +145,7 @@ namespace UnityEngine
 			if (text.StartsWith("#"))
 			{
 				string path = text.Substring(1);
-				Transform t = path.Length == 0 ? root.transform : root.transform.Find(path);
+				Transform t = path.Length == 0 ? root.transform : path == "." ? self.transform : root.transform.Find(path);
 				if (t == null) throw new FormatException(where + ": no object " + text);
 				if (type == typeof(GameObject) || type == typeof(object) || type == typeof(Object)) return t.gameObject;
 				if (typeof(Transform).IsAssignableFrom(type)) return t;
@@ -157,7 +157,7 @@ namespace UnityEngine
 			{
 				string[] items = Split(text.Substring(1, text.Length - 2));
 				Array array = Array.CreateInstance(type.GetElementType(), items.Length);
-				for (int i = 0; i < items.Length; i++) array.SetValue(Value(items[i], type.GetElementType(), root, where), i);
+				for (int i = 0; i < items.Length; i++) array.SetValue(Value(items[i], type.GetElementType(), root, self, where), i);
 				return array;
 			}
 			if (text.StartsWith("("))

@@ -3,9 +3,11 @@
 //   GAME_SERVER_URL  the game server (default the stand-in on 127.0.0.1:8642)
 //   GAME_DATA_DIR    the persistent data folder (default ./save)
 //   GAME_SCENE       the first scene (default main; leveltester for the level tester, devtools for the developer scripts)
+//   GAME_LOCATION    the device's position, "latitude,longitude" in degrees (default none)
 // Commands on standard input, one a line: click PATH, type PATH TEXT, key NAME, wait SECONDS, show [PATH], quit.
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.Threading;
 using UnityEngine;
 
@@ -19,6 +21,8 @@ public static class Program
 
 	public static int Main()
 	{
+		string[] location = Setting("GAME_LOCATION", string.Empty).Split(',');
+		if (location.Length == 2) Input.SetLocation(float.Parse(location[0], CultureInfo.InvariantCulture), float.Parse(location[1], CultureInfo.InvariantCulture));
 		Host.RegisterScenes();
 		Host.Start(Setting("GAME_DATA_DIR", "save"), Setting("GAME_SERVER_URL", Host.DefaultServer), Setting("GAME_SCENE", "main"));
 		BlockingCollection<string> commands = new BlockingCollection<string>();

@@ -179,36 +179,31 @@ public class LeanTween : MonoBehaviour
 		return Vector(gameObject, time, () => t.localPosition, to, v => t.localPosition = v);
 	}
 
-	public static LTDescr moveLocalX(GameObject gameObject, float to, float time)
+	static LTDescr MoveLocalAxis(GameObject gameObject, bool x, float to, float time)
 	{
 		Transform t = gameObject.transform;
 		return Add(gameObject, time, d =>
 		{
 			float start = 0f;
-			d.onStart = () => start = t.localPosition.x;
+			d.onStart = () => start = x ? t.localPosition.x : t.localPosition.y;
 			d.onUpdate = k =>
 			{
 				Vector3 p = t.localPosition;
-				p.x = Mathf.LerpUnclamped(start, to, k);
+				if (x) p.x = Mathf.LerpUnclamped(start, to, k);
+				else p.y = Mathf.LerpUnclamped(start, to, k);
 				t.localPosition = p;
 			};
 		});
 	}
 
+	public static LTDescr moveLocalX(GameObject gameObject, float to, float time)
+	{
+		return MoveLocalAxis(gameObject, true, to, time);
+	}
+
 	public static LTDescr moveLocalY(GameObject gameObject, float to, float time)
 	{
-		Transform t = gameObject.transform;
-		return Add(gameObject, time, d =>
-		{
-			float start = 0f;
-			d.onStart = () => start = t.localPosition.y;
-			d.onUpdate = k =>
-			{
-				Vector3 p = t.localPosition;
-				p.y = Mathf.LerpUnclamped(start, to, k);
-				t.localPosition = p;
-			};
-		});
+		return MoveLocalAxis(gameObject, false, to, time);
 	}
 
 	public static LTDescr delayedCall(float delayTime, Action callback)

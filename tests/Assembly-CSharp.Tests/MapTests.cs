@@ -162,7 +162,9 @@ public class MapTests
 	{
 		Play.StartWithPet();
 		Game.Instance.isonline = false;
-		Play.Do("click UICanvas/FuncBox/Friend");
+		Play.Do("click UICanvas/FuncBox/FirRecharge");
+		Assert.False(Play.Active(Popup + "TipPanel"));
+		Play.Do("wait 1.2");
 		Assert.Equal("此功能需要联网才能使用！", Play.Text(Popup + "TipPanel/Text"));
 	}
 

@@ -185,8 +185,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static IEnumerable<GameObject> Roots() { return roots.ToArray(); }
-
 		/// <summary>The objects at the top of the scene, in order.</summary>
 		public static GameObject[] RootObjects() { return roots.ToArray(); }
 

@@ -142,7 +142,7 @@ namespace UnityEngine
 			{
 				string path = name.TrimStart('/');
 				int slash = path.IndexOf('/');
-				foreach (GameObject root in Engine.Roots())
+				foreach (GameObject root in Engine.RootObjects())
 				{
 					if (root.name != path.Substring(0, slash) || !root.activeInHierarchy) continue;
 					Transform t = root.transform.Find(path.Substring(slash + 1));
@@ -150,7 +150,7 @@ namespace UnityEngine
 				}
 				return null;
 			}
-			foreach (GameObject root in Engine.Roots())
+			foreach (GameObject root in Engine.RootObjects())
 			{
 				GameObject found = FindActive(root, name);
 				if (found != null) return found;

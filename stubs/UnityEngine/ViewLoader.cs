@@ -237,43 +237,40 @@ namespace UnityEngine
 			}
 		}
 
-		static Type MemberType(Type type, string member)
+		/// <summary>The field (of any visibility) or public property of that name, the nearest in the type's hierarchy.</summary>
+		static MemberInfo Member(Type type, string member)
 		{
 			for (Type t = type; t != null; t = t.BaseType)
 			{
-				FieldInfo f = t.GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) return f.FieldType;
-				PropertyInfo p = t.GetProperty(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
-				if (p != null) return p.PropertyType;
+				MemberInfo m = (MemberInfo)t.GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					?? t.GetProperty(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (m != null) return m;
 			}
 			return null;
+		}
+
+		static Type MemberType(Type type, string member)
+		{
+			MemberInfo m = Member(type, member);
+			return m is FieldInfo f ? f.FieldType : (m as PropertyInfo)?.PropertyType;
 		}
 
 		static object GetMember(object target, string member)
 		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			MemberInfo m = Member(target.GetType(), member);
+			if (m is FieldInfo f)
 			{
-				FieldInfo f = t.GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					if (f.GetValue(target) == null) f.SetValue(target, Activator.CreateInstance(f.FieldType));
-					return f.GetValue(target);
-				}
-				PropertyInfo p = t.GetProperty(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
-				if (p != null) return p.GetValue(target);
+				if (f.GetValue(target) == null) f.SetValue(target, Activator.CreateInstance(f.FieldType));
+				return f.GetValue(target);
 			}
-			return null;
+			return ((PropertyInfo)m).GetValue(target);
 		}
 
 		static void SetMember(object target, string member, object value)
 		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(target, value); return; }
-				PropertyInfo p = t.GetProperty(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
-				if (p != null) { p.SetValue(target, value); return; }
-			}
+			MemberInfo m = Member(target.GetType(), member);
+			if (m is FieldInfo f) f.SetValue(target, value);
+			else ((PropertyInfo)m).SetValue(target, value);
 		}
 	}
 }

@@ -85,6 +85,7 @@ public class FriendItemScript : MonoBehaviour {
 					updateTime = false;
 					txtRemain.gameObject.SetActive(false);
 					btn.gameObject.SetActive(true);
+					btn.interactable = true;
                     txtTip.gameObject.SetActive(false);
 				}else{
 					btn.interactable = false;

@@ -292,6 +292,7 @@ public class FriendPanelScript : MonoBehaviour {
 				FriendDataManager.Instance.canRequestTimes.value = int.Parse(limitStr);
 				FriendDataManager.Instance.parseBaseData(friendsInfo);
 				refreshData();
+				selectPanel(1);
 			}else{
 				ShowTip("没有任何好友信息\n快去邀请好友吧", 1, Color.red);
 				FriendDataManager.Instance.parseBaseData(string.Empty);

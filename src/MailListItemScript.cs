@@ -136,7 +136,7 @@ public class MailListItemScript : MonoBehaviour, IPointerClickHandler
     public void onOK()
     {
         this.btnOK.interactable = false;
-        this.btnOK.GetComponentInChildren<Text>().text = "处理中";
+        this.btnOK.GetComponentInChildren<Text>(true).text = "处理中";
         HnAudioPlayer.instance.playSoundGiftTip();
         MailDataManager.Instance.mailReaded_s206(data.id, (succ, info) => {
             if (succ)

@@ -45,7 +45,9 @@ public static class Host
 			string[] typed = arg.Split(new[] { ' ' }, 2);
 			GameObject field = GameObject.Find(typed[0]);
 			InputField input = field == null ? null : field.GetComponent<InputField>();
-			if (input == null) output.WriteLine("no input field at " + typed[0]);
+			Slider slider = field == null ? null : field.GetComponent<Slider>();
+			if (slider != null) slider.value = float.Parse(typed[1], CultureInfo.InvariantCulture);
+			else if (input == null) output.WriteLine("no input field at " + typed[0]);
 			else
 			{
 				input.text = typed.Length > 1 ? typed[1] : string.Empty;

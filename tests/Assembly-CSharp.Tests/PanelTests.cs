@@ -1,0 +1,176 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The map's panels and the pay flow, from the start.</summary>
+public class PanelTests
+{
+	const string Top = "UICanvas/Top/";
+	const string Popup = "PopupCanvas/PopupPanel/";
+	const string Floors = "Main/Panel/ScrollRect/Panel/";
+
+	/// <summary>The scene that Application.LoadLevel asked for, before a frame loads it.</summary>
+	static string RequestedScene()
+	{
+		return (string)typeof(Engine).GetField("pendingScene", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+	}
+
+	static void Paid(params string[] commands)
+	{
+		PayPlugin.AnswerPaid = true;
+		try
+		{
+			Play.Do(commands);
+		}
+		finally
+		{
+			PayPlugin.AnswerPaid = false;
+		}
+	}
+
+	[Fact]
+	public void LevelBuildingOpensPlayPanelAndStartPaysLivesOrOpensBuyPower()
+	{
+		Play.StartWithPet();
+		Assert.True(Play.Until(() => Play.Active(Floors + "floor1/level1")));
+		Play.Do("click " + Floors + "floor1/level1");
+		Assert.True(Play.Until(() => Play.Active(Popup + "PlayPanel")));
+		Assert.Equal("第1关", Play.Text(Popup + "PlayPanel/Level"));
+		Assert.Equal("目标分数：1000\n步数：20", Play.Text(Popup + "PlayPanel/Target"));
+		Pointer.Click(GameObject.Find(Popup + "PlayPanel/BtnStart"));
+		Assert.Equal("level", RequestedScene());
+		Fresh.Restart();
+		Game.Instance.loadData();
+		Assert.Equal(25, Game.Instance.life.value);
+
+		Play.StartWithPet(g => g.life.value = 3);
+		Assert.True(Play.Until(() => Play.Active(Floors + "floor1/level1")));
+		Play.Do("click " + Floors + "floor1/level1");
+		Assert.True(Play.Until(() => Play.Active(Popup + "PlayPanel")));
+		Play.Do("click " + Popup + "PlayPanel/BtnStart", "wait 0.5");
+		Assert.Equal("BuyPowerPanel", Play.Top().name);
+		Assert.Equal(3, Game.Instance.life.value);
+		Assert.Null(RequestedScene());
+	}
+
+	[Fact]
+	public void FloorSliderMovesTheMap()
+	{
+		Play.StartWithPet();
+		Assert.True(Play.Until(() => Play.Active(Floors + "floor1/level1")));
+		Play.Do("click Main/Struct", "wait 0.5");
+		Slider slider = GameObject.Find(Popup + "StructPanel/Slider").GetComponent<Slider>();
+		Assert.Equal(4f, slider.value);
+		Assert.Equal(7f, slider.maxValue);
+		Play.Do("type " + Popup + "StructPanel/Slider 7");
+		Assert.Equal(7, MainScript.buildingSliderIndex);
+		Assert.True(Play.Active(Floors + "floor7"));
+		Assert.False(Play.Active(Floors + "floor2"));
+	}
+
+	[Fact]
+	public void ShortOfGoldOpensTheStoreWhichSellsOnlyWhenPaid()
+	{
+		Play.StartWithPet(g =>
+		{
+			g.life.value = 3;
+			g.gold.value = 10;
+		});
+		Play.Do("click " + Top + "PowerPanel/BtnAdd", "wait 0.5", "click " + Popup + "BuyPowerPanel/BuyPanel/Panel2/PowerButton", "wait 0.5");
+		Assert.Equal("StorePanel", Play.Top().name);
+		Assert.Equal("600金币", Play.Text(Popup + "StorePanel/Content/xc_gold2/Num"));
+		Assert.Equal("30", Play.Text(Popup + "StorePanel/Content/xc_gold2/Cost"));
+		Play.Do("click " + Popup + "StorePanel/Content/xc_gold2", "wait 0.5");
+		Assert.Null(Play.Top());
+		Assert.Equal(10, Game.Instance.gold.value);
+
+		Play.Do("click " + Top + "CoinPanel", "wait 0.5");
+		Paid("click " + Popup + "StorePanel/Content/xc_gold2", "wait 0.5", "click " + Top + "CoinPanel", "wait 0.5", "click " + Popup + "StorePanel/Content/xc_maxlife", "wait 0.5");
+		Assert.Equal("610", Play.Text(Top + "CoinPanel/Text"));
+		Assert.Equal(35, Game.Instance.maxlife.value);
+		Fresh.Restart();
+		Game.Instance.loadData();
+		Assert.Equal(610, Game.Instance.gold.value);
+	}
+
+	[Fact]
+	public void FirstRechargePackClosesUnpaidAndGivesWhenPaid()
+	{
+		Play.StartWithPet();
+		Play.Do("click UICanvas/FuncBox/FirRecharge", "wait 1.5");
+		Assert.Equal("首充", Play.Text(Popup + "RechargePanel/Title"));
+		Assert.Equal("18", Play.Text(Popup + "RechargePanel/Btn/Text"));
+		Assert.Equal("x2000", Play.Text(Popup + "RechargePanel/treasurePanel/Present1/Num"));
+		Play.Do("click " + Popup + "RechargePanel/Btn", "wait 0.5");
+		Assert.Null(Play.Top());
+		Assert.Equal(500, Game.Instance.gold.value);
+		Assert.Equal("1", Game.Instance.firstRecharge);
+
+		Play.Do("click UICanvas/FuncBox/FirRecharge", "wait 1.5");
+		Paid("click " + Popup + "RechargePanel/Btn", "wait 0.5");
+		Assert.Null(Play.Top());
+		Assert.Equal("2500", Play.Text(Top + "CoinPanel/Text"));
+		Assert.False(Play.Active("UICanvas/FuncBox/FirRecharge"));
+		Fresh.Restart();
+		Game.Instance.loadData();
+		Assert.Equal("0", Game.Instance.firstRecharge);
+		Assert.Equal(50, Game.Instance.pops[5].value);
+		Assert.Equal(4, Game.Instance.items[3].number.value);
+		Assert.Equal(2, Game.Instance.items[4].number.value);
+	}
+
+	[Fact]
+	public void TodaysGiftPackGivesItsOwnGoodsAndLeavesTheFirstRecharge()
+	{
+		Play.StartWithPet(g => g.todaygift = "7;超值礼包;300,10,10,10,10,10,10,1,1,1,1");
+		Play.Do("click UICanvas/FuncBox/ActivityRecharge", "wait 1.5");
+		Assert.Equal("超值礼包", Play.Text(Popup + "RechargePanel/Title"));
+		Assert.Equal("12", Play.Text(Popup + "RechargePanel/Btn/Text"));
+		Paid("click " + Popup + "RechargePanel/Btn", "wait 0.5");
+		Assert.Equal(800, Game.Instance.gold.value);
+		Assert.Equal(10, Game.Instance.pops[0].value);
+		Assert.Equal(3, Game.Instance.items[0].number.value);
+		Assert.Equal("1", Game.Instance.firstRecharge);
+	}
+
+	[Fact]
+	public void SignInGivesOneRewardADayAndAdvancesTheDay()
+	{
+		Play.StartWithPet(g =>
+		{
+			g.qdIndex = 2;
+			g.qdjianli = "100,5,5,5,5,5,5,1,1,1,1";
+		});
+		Assert.True(Play.Until(() => Play.Active(Popup + "SignPanel"), 5));
+		Assert.True(MainScript.instance.isSignShow);
+		Assert.Equal("已连续签到2天", Play.Text(Popup + "SignPanel/Day"));
+		Play.Do("click " + Popup + "SignPanel/BtnSign", "wait 0.5");
+		Assert.Equal("TreasurePanel2", Play.Top().name);
+		Assert.Equal("x100", Play.Text(Popup + "TreasurePanel2/Present1/Num"));
+		Assert.Equal("第3天签到奖励", Play.Text(Popup + "TreasurePanel2/Tip"));
+		Assert.Equal("600", Play.Text(Top + "CoinPanel/Text"));
+
+		Play.Do("click " + Popup + "TreasurePanel2/BtnOK", "wait 0.5");
+		Assert.Equal("SignPanel", Play.Top().name);
+		Assert.Equal("已连续签到3天", Play.Text(Popup + "SignPanel/Day"));
+		Play.Do("click " + Popup + "SignPanel/BtnSign", "wait 0.5");
+		Assert.Equal(600, Game.Instance.gold.value);
+		Fresh.Restart();
+		Game.Instance.loadData();
+		Assert.Equal(3, Game.Instance.qdIndex);
+		Assert.Equal(string.Empty, Game.Instance.qdjianli);
+		Assert.Equal(5, Game.Instance.pops[0].value);
+		Assert.Equal(3, Game.Instance.items[0].number.value);
+	}
+
+	[Fact]
+	public void PlayerInfoPanelShowsThePlayer()
+	{
+		Play.StartWithPet();
+		Play.Do("click UICanvas/Setting/PlayerInfo", "wait 0.5");
+		Assert.Equal("10000001", Play.Text(Popup + "PlayerInfoPanel/ID/Text"));
+		Assert.Equal("玩家10000001", Play.Text(Popup + "PlayerInfoPanel/Name/Text"));
+		Play.Do("click " + Popup + "PlayerInfoPanel/BtnClose", "wait 0.5");
+		Assert.Null(Play.Top());
+	}
+}

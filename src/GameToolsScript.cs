@@ -324,21 +324,69 @@ public class SwitchTool : BaseTool {
 	}
 }
 
+/// <summary>
+/// One tool button of ToolPanel/toolpanel (id: the item and the tool above of that number). A tap starts the tool, or
+/// cancels the one running (a second tap on its own button only cancels it); with none of the item left it opens
+/// PropPanel to buy it. A tool uses up its item through afterUse, within the item's uses a level.
+/// </summary>
 public class GameToolsScript : MonoBehaviour {
 
+	public int id;
+
+	private static BaseTool running;
+
+	void Start() {
+		running = null;
+		Game.Instance.items[id].used.value = 0;
+		reset();
+	}
+
 	public void reset() {
-		throw new System.NotImplementedException();
+		transform.FindChild("num").GetComponent<Text>().text = Game.Instance.items[id].number.value.ToString();
 	}
 
 	public void showToolTip(string tip) {
-		throw new System.NotImplementedException();
+		Transform tipObj = GameObject.Find("ToolPanel").transform.FindChild("ToolTip");
+		tipObj.GetComponent<Text>().text = tip;
+		tipObj.gameObject.SetActive(true);
 	}
 
 	public void hideToolTip() {
-		throw new System.NotImplementedException();
+		GameObject.Find("ToolPanel").transform.FindChild("ToolTip").gameObject.SetActive(false);
+	}
+
+	public void useTool() {
+		if (running != null) {
+			bool again = running.control == this;
+			running.cancel();
+			running = null;
+			if (again) {
+				return;
+			}
+		}
+		Item item = Game.Instance.items[id];
+		if (item.number.value <= 0) {
+			GameObject.Find("PopupPanel").GetComponent<PopUpPanelScript>().show("PropPanel", id);
+			return;
+		}
+		if (!item.canUse()) {
+			return;
+		}
+		BaseTool[] tools = { new BombTool(), new DoubleHitTool(), new HammerTool(), new MagicWandHTool(), new MagicWandVTool(), new RevertTool(), new RichmanTool(), new SwitchTool() };
+		running = tools[id];
+		running.control = this;
+		running.id = id;
+		if (!running.init()) {
+			running = null;
+		}
 	}
 
 	public void afterUse() {
-		throw new System.NotImplementedException();
+		Game.Instance.items[id].use();
+		JMFUtils.wc.useTools[id]++;
+		Game.Instance.save();
+		hideToolTip();
+		reset();
+		running = null;
 	}
 }

@@ -1,5 +1,18 @@
 using UnityEngine;
 
+/// <summary>
+/// A jail over its piece (front panel): the piece can neither fall nor be swapped, and a match on it breaks a bar of
+/// the jail instead of the piece; the piece is free once the last bar breaks.
+/// </summary>
 public class JailPanel : PanelDefinition
 {
+	public override bool splashDamage(BoardPanel bp)
+	{
+		bp.durability -= 1;
+		return true;
+	}
+
+	public override bool allowsGravity(BoardPanel bp){ return false; }
+	public override bool isSwitchable(BoardPanel bp){ return false; }
+	public override bool isDestructible(BoardPanel bp){ return false; }
 }

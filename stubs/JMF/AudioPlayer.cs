@@ -1,16 +1,16 @@
 // Replacement of the match-3 board framework that the game's scripts plug into, not the original package.
 using UnityEngine;
 
-/// <summary>One sound effect or music source of the board.</summary>
+/// <summary>One sound effect or music source of the board: the AudioSource beside it.</summary>
 public class SoundFx : MonoBehaviour
 {
 	public void play()
 	{
-		throw new System.NotImplementedException();
+		if (GetComponentInParent<AudioPlayer>().enableSoundFX) audio.Play();
 	}
 }
 
-/// <summary>The board's music and sound effects (on "GameManagerPanel").</summary>
+/// <summary>The board's music and sound effects (on "GameManagerPanel"), on and off as the save says.</summary>
 public class AudioPlayer : MonoBehaviour
 {
 	public SoundFx bgmPlayer;
@@ -34,8 +34,17 @@ public class AudioPlayer : MonoBehaviour
 	public SoundFx rockPanelHitFx;
 	public SoundFx treasureCollectedFx;
 
+	void Start()
+	{
+		enableSoundFX = Game.Instance.soundIsOn;
+		enableMusic = Game.Instance.musicIsOn;
+		if (enableMusic) bgmPlayer.audio.Play();
+	}
+
 	public void toggleBGM()
 	{
-		throw new System.NotImplementedException();
+		enableMusic = !enableMusic;
+		if (enableMusic) bgmPlayer.audio.Play();
+		else bgmPlayer.audio.Pause();
 	}
 }

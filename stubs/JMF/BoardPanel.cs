@@ -1,7 +1,7 @@
 // Replacement of the match-3 board framework that the game's scripts plug into, not the original package.
 using UnityEngine;
 
-/// <summary>One panel layer (default, back or front) of a board cell.</summary>
+/// <summary>One panel layer (default, back or front) of a board cell. Durability 0 takes one more hit.</summary>
 public class BoardPanel
 {
 	public Board master;
@@ -18,23 +18,43 @@ public class BoardPanel
 		master = owner;
 	}
 
+	/// <summary>Makes the panel's object in its cell (the skin for its durability, named type and durability; the
+	/// plain floor has none), then lets its type set it up.</summary>
 	public void initPanel()
 	{
-		throw new System.NotImplementedException();
+		if (!(pndDef is BasicPanel))
+		{
+			GameObject look = pndDef.skin != null && pndDef.skin.Length > 0 ? pndDef.skin[Mathf.Clamp(durability, 0, pndDef.skin.Length - 1)] : null;
+			panelObj = look != null ? (GameObject)Object.Instantiate(look) : new GameObject();
+			panelObj.name = pndDef.GetType().Name + durability;
+			panelObj.transform.SetParent(master.cell.transform, false);
+			panelObj.transform.localPosition = Vector3.zero;
+		}
+		pndDef.onPanelCreate(this);
 	}
 
 	public void setType(PanelDefinition def, int strength, bool refresh)
 	{
-		throw new System.NotImplementedException();
+		pndDef = def;
+		durability = strength;
+		if (!refresh) return;
+		if (panelObj != null) Object.Destroy(panelObj);
+		panelObj = null;
+		initPanel();
 	}
 
 	public void gotHit()
 	{
-		throw new System.NotImplementedException();
+		if (!pndDef.splashDamage(this)) return;
+		if (durability < 0) destroyPanel();
+		else setType(pndDef, durability, true);
 	}
 
 	public void destroyPanel()
 	{
-		throw new System.NotImplementedException();
+		pndDef.onPanelDestroy(this);
+		if (panelObj != null) Object.Destroy(panelObj);
+		if (master.frontPanel == this) master.frontPanel = null;
+		if (master.backPanel == this) master.backPanel = null;
 	}
 }

@@ -1,25 +1,38 @@
 // Replacement of the match-3 board framework that the game's scripts plug into, not the original package.
 using UnityEngine;
+using UnityEngine.UI;
 
-/// <summary>A floating number shown over the board.</summary>
+/// <summary>A floating number shown over the board for a second.</summary>
 public class HUDPopUp : MonoBehaviour
 {
+	const float ShowTime = 1f;
+
 	public void display(int value)
 	{
-		throw new System.NotImplementedException();
+		GetComponent<Text>().text = "+" + value;
+		Destroy(gameObject, ShowTime);
 	}
 
 	public void displayGold(int value)
 	{
-		throw new System.NotImplementedException();
+		display(value);
 	}
 }
 
 /// <summary>Hands out the board's floating score texts.</summary>
 public class VisualManager : MonoBehaviour
 {
+	void Awake()
+	{
+		JMFUtils.vm = this;
+	}
+
 	public HUDPopUp getNewScoreText(Vector3 position)
 	{
-		throw new System.NotImplementedException();
+		GameObject go = new GameObject("ScoreText");
+		go.AddComponent<Text>();
+		go.transform.SetParent(transform, false);
+		go.transform.position = position;
+		return go.AddComponent<HUDPopUp>();
 	}
 }

@@ -111,7 +111,7 @@ public class GameManager : MonoBehaviour
 				}
 			}
 		}
-		List<Board> random = new List<Board>();
+		Dictionary<Board, PieceDefinition> random = new Dictionary<Board, PieceDefinition>();
 		for (int i = 0; i < boardWidth * boardHeight; i++)
 		{
 			Board b = board[i % boardWidth, boardHeight - 1 - i / boardWidth];
@@ -121,20 +121,19 @@ public class GameManager : MonoBehaviour
 			b.frontPanel = newPanel(bl.frontPanelScripts, bl.frontPanelArray[i], bl.frontPanelStrength[i], b);
 			if (!b.isFillable()) continue;
 			PieceDefinition pd = bl.pieceScripts[Mathf.Max(0, bl.pieceArray[i])];
-			if (bl.colorArray[i] < 0) random.Add(b);
-			b.reset(pd, bl.colorArray[i]);
-			b.piece.ChangeState((GamePiece.PieceState)Mathf.Max(0, bl.pieceStateArray[i]));
+			if (bl.colorArray[i] < 0) random[b] = pd;
+			else b.reset(pd, bl.colorArray[i]);
 		}
-		foreach (Board b in random)
+		foreach (KeyValuePair<Board, PieceDefinition> cell in random)
 		{
 			List<int> colors = new List<int>();
 			for (int c = 0; c < NumOfActiveType; c++) colors.Insert(UnityEngine.Random.Range(0, colors.Count + 1), c);
-			foreach (int c in colors)
-			{
-				b.piece.skin = c;
-				if (run(b, 1, 0).Count < 3 && run(b, 0, 1).Count < 3) break;
-			}
-			b.reset(b.piece.pd, b.piece.skin);
+			cell.Key.reset(cell.Value, colors.Where(c => line(cell.Key, 1, 0, c).Count < 3 && line(cell.Key, 0, 1, c).Count < 3).DefaultIfEmpty(colors[0]).First());
+		}
+		for (int i = 0; i < boardWidth * boardHeight; i++)
+		{
+			Board b = board[i % boardWidth, boardHeight - 1 - i / boardWidth];
+			if (b.piece != null) b.piece.ChangeState((GamePiece.PieceState)Mathf.Max(0, bl.pieceStateArray[i]));
 		}
 	}
 
@@ -267,17 +266,20 @@ public class GameManager : MonoBehaviour
 		return b != null && b.piece != null && b.piece.pd.colored && b.allows((d, p) => d.isMatchable(p));
 	}
 
-	/// <summary>The line of same-coloured pieces through b along (dx, dy), b included.</summary>
 	List<Board> run(Board b, int dx, int dy)
 	{
-		List<Board> line = new List<Board>();
-		if (!matchable(b)) return line;
-		line.Add(b);
+		return matchable(b) ? line(b, dx, dy, b.piece.skin) : new List<Board>();
+	}
+
+	/// <summary>b and the pieces of that colour next to it in a line along (dx, dy).</summary>
+	List<Board> line(Board b, int dx, int dy, int skin)
+	{
+		List<Board> cells = new List<Board> { b };
 		foreach (int sign in new[] { -1, 1 })
 		{
-			for (Board n = at(b.arrayRef[0] + sign * dx, b.arrayRef[1] + sign * dy); matchable(n) && n.piece.skin == b.piece.skin; n = at(n.arrayRef[0] + sign * dx, n.arrayRef[1] + sign * dy)) line.Add(n);
+			for (Board n = at(b.arrayRef[0] + sign * dx, b.arrayRef[1] + sign * dy); matchable(n) && n.piece.skin == skin; n = at(n.arrayRef[0] + sign * dx, n.arrayRef[1] + sign * dy)) cells.Add(n);
 		}
-		return line;
+		return cells;
 	}
 
 	bool matchesAt(Board b)

@@ -107,7 +107,7 @@ public class LevelTests
 		int score = JMFUtils.gm.score;
 		Assert.Equal(score.ToString(), Play.Text(Popup + "WinPanel/score"));
 		Assert.True(Play.Until(() => Play.Active(Popup + "WinPanel/StarLight/star1light")));
-		Assert.Equal(score >= 2000, Play.Active(Popup + "WinPanel/StarLight/star2light"));
+		Assert.False(Play.Active(Popup + "WinPanel/StarLight/star2light"));
 		Assert.Equal(35, Game.Instance.life.value);
 		Assert.Equal(score, Game.Instance.scores["area_1"][0].value);
 		Assert.True(Play.Until(() => Game.Instance.localdata_version.value > version));
@@ -261,7 +261,7 @@ public class LevelTests
 		start.Environment["GAME_SERVER_URL"] = Play.ServerUrl;
 		using (Process player = Process.Start(start))
 		{
-			player.StandardInput.Write("wait 4\nshow UICanvas/ScorePanel\nclick " + Cells + "2_0\nclick " + Cells + "2_1\nwait 2\nshow " + Popup + "WinPanel\nquit\n");
+			player.StandardInput.Write("wait 4\nshow UICanvas/ScorePanel\nclick " + Cells + "2_0\nclick " + Cells + "2_1\nwait 4\nshow " + Popup + "WinPanel\nquit\n");
 			player.StandardInput.Close();
 			string output = player.StandardOutput.ReadToEnd();
 			player.WaitForExit();

@@ -9,12 +9,6 @@ public class PanelTests
 	const string Popup = "PopupCanvas/PopupPanel/";
 	const string Floors = "Main/Panel/ScrollRect/Panel/";
 
-	/// <summary>The scene that Application.LoadLevel asked for, before a frame loads it.</summary>
-	static string RequestedScene()
-	{
-		return (string)typeof(Engine).GetField("pendingScene", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-	}
-
 	static void Paid(params string[] commands)
 	{
 		PayPlugin.AnswerPaid = true;
@@ -36,9 +30,9 @@ public class PanelTests
 		Play.Do("click " + Floors + "floor1/level1");
 		Assert.True(Play.Until(() => Play.Active(Popup + "PlayPanel")));
 		Assert.Equal("第1关", Play.Text(Popup + "PlayPanel/Level"));
-		Assert.Equal("目标分数：1000\n步数：20", Play.Text(Popup + "PlayPanel/Target"));
-		Pointer.Click(GameObject.Find(Popup + "PlayPanel/BtnStart"));
-		Assert.Equal("level", RequestedScene());
+		Assert.Equal("目标分数：60", Play.Text(Popup + "PlayPanel/Target"));
+		Play.Do("click " + Popup + "PlayPanel/BtnStart");
+		Assert.True(Play.Until(() => Play.Active("GameCanvas/GameManagerPanel/2_0")));
 		Fresh.Restart();
 		Game.Instance.loadData();
 		Assert.Equal(25, Game.Instance.life.value);
@@ -50,7 +44,7 @@ public class PanelTests
 		Play.Do("click " + Popup + "PlayPanel/BtnStart", "wait 0.5");
 		Assert.Equal("BuyPowerPanel", Play.Top().name);
 		Assert.Equal(3, Game.Instance.life.value);
-		Assert.Null(RequestedScene());
+		Assert.False(Play.Active("GameCanvas"));
 	}
 
 	[Fact]

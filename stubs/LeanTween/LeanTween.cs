@@ -89,7 +89,7 @@ public class LeanTween : MonoBehaviour
 		foreach (LTDescr d in tweens.ToArray())
 		{
 			if (!tweens.Contains(d)) continue;
-			if (d.target != null && d.target.Equals(null))
+			if (!ReferenceEquals(d.target, null) && d.target == null)
 			{
 				tweens.Remove(d);
 				continue;

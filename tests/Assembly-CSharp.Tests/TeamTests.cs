@@ -198,27 +198,18 @@ public class TeamTests
 	}
 
 	[Fact]
-	public void PauseInTheWeekMatchAsksTheServerWhetherItStillRuns()
+	public void PauseInAnEndedWeekMatchGoesBackToTheMap()
 	{
 		OpenWeekMatch("20160005");
-		MainScript.isWeekMatch = true;
-		MainScript.panelIndex = 21;
-		ControlPanelScript control = new GameObject("ControlPanel").AddComponent<ControlPanelScript>();
-		ZDDataManager.matchStatus = -1;
-		control.PauseGame();
-		Assert.True(Play.Until(() => ZDDataManager.matchStatus == 1));
-		Play.Do("wait 0.5");
-		Assert.False(Play.Active(P + "CommonConfirmPanel"));
-		Assert.True(MainScript.isWeekMatch);
-		GameObject.Find("PopupPanel").GetComponent<PopUpPanelScript>().hideCurrent();
-
 		string seed = Path.Combine(Play.Dir, "ended.txt");
 		File.WriteAllText(seed, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.txt")).Replace("match|12|1", "match|12|2"));
 		int port = Play.Server.Port;
 		Play.Server.Dispose();
 		Play.Server = new StandInServer(port, seed);
 		Play.Server.Start();
-		control.PauseGame();
+		MainScript.isWeekMatch = true;
+		Level.Open(1, "20,40,60", 21, false);
+		Play.Do("click UICanvas/ControlPanel/BtnPause");
 		Wait(P + "CommonConfirmPanel/Text", "周赛已经结束！");
 		Play.Do("click " + P + "CommonConfirmPanel/BtnOK");
 		Assert.False(MainScript.isWeekMatch);

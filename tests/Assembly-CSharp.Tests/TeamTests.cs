@@ -189,7 +189,7 @@ public class TeamTests
 		Assert.Equal("3100", Play.Text("UICanvas/FuncBox/ZDInfo/fenshu"));
 		Play.Do("wait 0.5", "click Main/Panel/ScrollRect/Panel/floor1/level1");
 		Assert.Equal("00001", MainScript.levelName);
-		Assert.Equal("2000,4000,6000", MainScript.levelScore);
+		Assert.Equal("60,2000,3000", MainScript.levelScore);
 		Assert.NotNull(MainScript.lwc);
 
 		Play.Do("click UICanvas/FuncBox/CommonActivity/Back");

@@ -630,6 +630,19 @@ public class LevelWinCondition
 				}
 			}
 		}
+		XmlNode xmlNode12 = wcNode.SelectSingleNode("sprite");
+		if (xmlNode12 != null)
+		{
+			// "num;chance;life;type": sprites that may enter, percent chance per entry, their life and SpriteType.
+			string[] array20 = xmlNode12.InnerText.Split(";".ToCharArray());
+			if (array20.Length == 4)
+			{
+				this.numOfSprites = int.Parse(array20[0]);
+				this.chanceToSpawnSprite = int.Parse(array20[1]);
+				this.spawnSpriteLife = int.Parse(array20[2]);
+				this.spawnSpriteType = (SpriteControl.SpriteType)int.Parse(array20[3]);
+			}
+		}
 		XmlNode xmlNode10 = wcNode.SelectSingleNode("boss");
 		if (xmlNode10 != null)
 		{

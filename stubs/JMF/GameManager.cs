@@ -79,6 +79,10 @@ public class GameManager : MonoBehaviour
 		typesCollected = new int[NumOfActiveType];
 		build();
 		panel.initLevelMapLayer();
+		foreach (Board b in board)
+		{
+			if (b.frontPanel != null && b.frontPanel.treasureType > -1) b.frontPanel.setType(b.frontPanel.pndDef, b.frontPanel.durability, true);
+		}
 		panel.onGameStart();
 		foreach (Board b in board)
 		{
@@ -340,7 +344,12 @@ public class GameManager : MonoBehaviour
 			}
 			if (n.piece != null) n.piece.pd.splashDamage(n);
 		}
-		if (JMFUtils.wc.bossControl != null) JMFUtils.wc.bossControl.hurt(matched.Count);
+		BossControl boss = JMFUtils.wc.bossControl;
+		if (boss != null)
+		{
+			boss.hurt(matched.Count);
+			boss.playAnim(boss.isDead() ? BossControl.AnimType.Die : BossControl.AnimType.Hurt);
+		}
 		HUDPopUp popup = JMFUtils.vm.getNewScoreText(matched[0].position);
 		if (popup != null) popup.display(score - before);
 		return true;
@@ -365,6 +374,7 @@ public class GameManager : MonoBehaviour
 		p.pd.onPieceDestroyed(p);
 		score += PieceScore * (chain + 1);
 		if (p.pd.colored && p.skin >= 0 && p.skin < typesCollected.Length) typesCollected[p.skin]++;
+		if (p.pd.colored) JMFUtils.vm.castScoreParticle(b.position, p.skin);
 		p.pd.performPower(b.arrayRef);
 	}
 

@@ -19,9 +19,11 @@ public class HUDPopUp : MonoBehaviour
 	}
 }
 
-/// <summary>Hands out the board's floating score texts.</summary>
+/// <summary>Hands out the board's floating score texts and sends a scored piece's particles to the score.</summary>
 public class VisualManager : MonoBehaviour
 {
+	public GameObject scoreParticle;
+
 	void Awake()
 	{
 		JMFUtils.vm = this;
@@ -34,5 +36,13 @@ public class VisualManager : MonoBehaviour
 		go.transform.SetParent(transform, false);
 		go.transform.position = position;
 		return go.AddComponent<HUDPopUp>();
+	}
+
+	internal void castScoreParticle(Vector3 from, int color)
+	{
+		GameObject go = (GameObject)Instantiate(scoreParticle);
+		go.transform.SetParent(transform, false);
+		go.transform.position = from;
+		go.GetComponent<ScoreParticleScript>().cast(JMFUtils.wc.transform.FindChild("Score").position, color);
 	}
 }

@@ -51,11 +51,12 @@ public class Board
 		return allows((d, p) => d.isFillable(p));
 	}
 
-	/// <summary>A match or blast on this cell: the front panel takes the hit, else the back panel.</summary>
+	/// <summary>A match or blast on this cell: the front panel takes the hit, else the back panel, else the default one.</summary>
 	public void panelHit()
 	{
 		if (frontPanel != null) frontPanel.gotHit();
 		else if (backPanel != null) backPanel.gotHit();
+		else defaultPanel.gotHit();
 	}
 
 	/// <summary>Destroys the piece of this cell as a match would, its power firing.</summary>

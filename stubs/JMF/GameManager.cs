@@ -336,6 +336,7 @@ public class GameManager : MonoBehaviour
 		foreach (Board n in beside)
 		{
 			if (n == null || matched.Contains(n)) continue;
+			if (n.defaultPanel.pndDef.isSolid(n.defaultPanel)) n.defaultPanel.gotHit();
 			if (n.frontPanel != null && n.frontPanel.pndDef.isSolid(n.frontPanel))
 			{
 				MonsterControl monster = n.frontPanel.panelObj == null ? null : n.frontPanel.panelObj.GetComponentInChildren<MonsterControl>();

@@ -202,4 +202,19 @@ public class ActorTests
 		sprite.onBoardStabilize(board[4, 4]);
 		Assert.Equal("SpritePiece3", Level.Piece(4, 4));
 	}
+
+	[Fact]
+	public void ChestOpensOnceGivingAToolAndIsGoneOnTheNextPlay()
+	{
+		Level.Open(18);
+		Board cell = JMFUtils.gm.board[5, 0];
+		Assert.Null(cell.piece);
+		int tools = Game.Instance.items.Sum(i => i.number.value);
+		cell.panelHit();
+		cell.panelHit();
+		Assert.Equal(tools + 1, Game.Instance.items.Sum(i => i.number.value));
+		Assert.True(Game.Instance.funcIsOpened("00018_chest"));
+		Level.Open(18, fromMap: false);
+		Assert.IsType<EmptyPanel>(JMFUtils.gm.board[5, 0].defaultPanel.pndDef);
+	}
 }

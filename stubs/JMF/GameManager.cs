@@ -79,6 +79,7 @@ public class GameManager : MonoBehaviour
 		typesCollected = new int[NumOfActiveType];
 		build();
 		panel.initLevelMapLayer();
+		// initLevelMapLayer puts the dig treasures on rocks already made: they are made again to hold their chests.
 		foreach (Board b in board)
 		{
 			if (b.frontPanel != null && b.frontPanel.treasureType > -1) b.frontPanel.setType(b.frontPanel.pndDef, b.frontPanel.durability, true);

@@ -35,6 +35,7 @@ public class WinningConditions : MonoBehaviour
 	public Image treasureSprite;
 
 	internal int treasuresCollected;
+	internal int monstersKilled;
 	bool started;
 	bool paused;
 	bool over;
@@ -79,6 +80,7 @@ public class WinningConditions : MonoBehaviour
 		}
 		if (lwc.isTreasureGame) g["Treasure"] = () => Mathf.Max(0, lwc.numOfTreasures - treasuresCollected);
 		if (lwc.isDomainGame) g["Domain"] = () => Mathf.Max(0, lwc.needDomain - gm.count(b => b.backPanel != null && b.backPanel.pndDef is DomainPanel && b.backPanel.durability == 1));
+		if (lwc.isKillMonsterGame) g["Monster"] = () => Mathf.Max(0, lwc.monsterCount - monstersKilled);
 		if (lwc.isKillBossGame) g["Boss"] = () => bossControl == null || bossControl.isDead() ? 0 : 1;
 		return g;
 	}

@@ -153,7 +153,9 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static readonly System.Random rng = new System.Random();
+		static System.Random rng = new System.Random();
+
+		public static void InitState(int seed) { rng = new System.Random(seed); }
 
 		/// <summary>Whole numbers: min included, max left out; floats: both included.</summary>
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }

@@ -18,8 +18,8 @@ public class ActorTests
 		return Game.Instance.pops.Sum(p => p.value);
 	}
 
-	/// <summary>Plays a swap of two plain pieces that makes a row of three, the one farthest from (fx, fy).</summary>
-	static void AnyMove(int fx = -9, int fy = -9)
+	/// <summary>Plays a swap of two plain pieces that makes a row of three, the one farthest from (fx, fy) (nearest if near).</summary>
+	static void AnyMove(int fx = -9, int fy = -9, bool near = false)
 	{
 		GameManager gm = JMFUtils.gm;
 		Func<int, int, string> at = (x, y) =>
@@ -38,7 +38,7 @@ public class ActorTests
 					if (at(x, y) == null || at(x2, y2) == null || at(x, y) == at(x2, y2)) continue;
 					Func<int, int, string> swapped = (i, j) => i == x && j == y ? at(x2, y2) : i == x2 && j == y2 ? at(x, y) : at(i, j);
 					Func<int, int, bool> three = (i, j) => new[] { new[] { 1, 0 }, new[] { 0, 1 } }.Any(e => Enumerable.Range(-2, 3).Any(s => Enumerable.Range(s, 3).All(k => swapped(i + k * e[0], j + k * e[1]) == swapped(i, j))));
-					if ((three(x, y) || three(x2, y2)) && (best == null || Math.Abs(x - fx) + Math.Abs(y - fy) > Math.Abs(best[0] - fx) + Math.Abs(best[1] - fy))) best = new[] { x, y, x2, y2 };
+					if ((three(x, y) || three(x2, y2)) && (best == null || (Math.Abs(x - fx) + Math.Abs(y - fy) > Math.Abs(best[0] - fx) + Math.Abs(best[1] - fy)) != near)) best = new[] { x, y, x2, y2 };
 				}
 			}
 		}
@@ -72,8 +72,10 @@ public class ActorTests
 		AnyMove(3, 0);
 		Assert.Equal(0, monster.faintCount);
 		Assert.Equal(1, Count(b => b.frontPanel != null && b.frontPanel.pndDef is BoxPanel && b.allNeighbourBoards.Contains(JMFUtils.gm.board[3, 0])));
-		AnyMove(3, 0);
+		Assert.Equal("1", Play.Text(Level.Hud + "Goals/Monster"));
+		while (!monster.isDead() && Play.Top() == null) AnyMove(3, 0, true);
 		Assert.True(Level.Shown("WinPanel"));
+		Assert.Equal("0", Play.Text(Level.Hud + "Goals/Monster"));
 	}
 
 	[Fact]

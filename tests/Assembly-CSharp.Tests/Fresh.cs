@@ -26,6 +26,7 @@ static class Fresh
 	public static void Restart()
 	{
 		Engine.Reset();
+		UnityEngine.Random.InitState(1);
 		Clear(typeof(Game), "instance");
 		Clear(typeof(MailDataManager), "instance");
 		Clear(typeof(FriendDataManager), "instance");

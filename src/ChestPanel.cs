@@ -9,10 +9,7 @@ public class ChestPanel : PanelDefinition
 {
 	public override bool splashDamage(BoardPanel bp)
 	{
-		if (bp.durability < 0)
-			return false;
-		bp.durability -= 1;
-		return true;
+		return bp.durability >= 0 && wear(bp);
 	}
 
 	public override void onPanelDestroy(BoardPanel bp)

@@ -8,7 +8,6 @@ public class DishPanel : PanelDefinition
 {
 	public override bool splashDamage(BoardPanel bp)
 	{
-		bp.durability -= 1;
-		return true;
+		return wear(bp);
 	}
 }

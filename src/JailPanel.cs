@@ -8,8 +8,7 @@ public class JailPanel : PanelDefinition
 {
 	public override bool splashDamage(BoardPanel bp)
 	{
-		bp.durability -= 1;
-		return true;
+		return wear(bp);
 	}
 
 	public override bool allowsGravity(BoardPanel bp){ return false; }

@@ -18,6 +18,12 @@ public class MonsterPanel : PanelDefinition
 		control.attackType = (BossControl.AttackType)def.attackType;
 	}
 
+	public override void onPanelDestroy(BoardPanel bp)
+	{
+		if (bp.panelObj.GetComponentInChildren<MonsterControl>().monsterID == JMFUtils.wc.lwc.monsterID)
+			JMFUtils.wc.monstersKilled++;
+	}
+
 	public override bool splashDamage(BoardPanel bp)
 	{
 		MonsterControl control = bp.panelObj.GetComponentInChildren<MonsterControl>();

@@ -53,7 +53,6 @@ public class BoardPanel
 	public void destroyPanel()
 	{
 		pndDef.onPanelDestroy(this);
-		if (pndDef is MonsterPanel && panelObj.GetComponent<MonsterControl>().monsterID == JMFUtils.wc.lwc.monsterID) JMFUtils.wc.monstersKilled++;
 		if (panelObj != null) Object.Destroy(panelObj);
 		if (master.frontPanel == this) master.frontPanel = null;
 		if (master.backPanel == this) master.backPanel = null;

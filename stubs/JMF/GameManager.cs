@@ -340,7 +340,7 @@ public class GameManager : MonoBehaviour
 			if (n.defaultPanel.pndDef.isSolid(n.defaultPanel)) n.defaultPanel.gotHit();
 			if (n.frontPanel != null && n.frontPanel.pndDef.isSolid(n.frontPanel))
 			{
-				MonsterControl monster = n.frontPanel.panelObj == null ? null : n.frontPanel.panelObj.GetComponentInChildren<MonsterControl>();
+				MonsterControl monster = monsterAt(n);
 				if (monster != null) monster.hurt(1);
 				n.frontPanel.gotHit();
 			}
@@ -501,11 +501,16 @@ public class GameManager : MonoBehaviour
 		if (JMFUtils.wc.bossControl != null) JMFUtils.wc.bossControl.cast();
 		foreach (Board b in board)
 		{
-			MonsterControl monster = b.frontPanel == null || b.frontPanel.panelObj == null ? null : b.frontPanel.panelObj.GetComponentInChildren<MonsterControl>();
+			MonsterControl monster = monsterAt(b);
 			if (monster == null) continue;
 			monster.recover();
 			if (monster.faintCount <= 0) monster.cast(b);
 		}
+	}
+
+	static MonsterControl monsterAt(Board b)
+	{
+		return b.frontPanel == null || b.frontPanel.panelObj == null ? null : b.frontPanel.panelObj.GetComponentInChildren<MonsterControl>();
 	}
 
 	void collectTreasures()

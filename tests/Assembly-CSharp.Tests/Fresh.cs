@@ -49,6 +49,14 @@ static class Fresh
 		type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 
+	/// <summary>The save as the next start would read it.</summary>
+	public static Game Saved()
+	{
+		Restart();
+		Game.Instance.loadData();
+		return Game.Instance;
+	}
+
 	/// <summary>Changes the save before the game starts, as an earlier play would have left it.</summary>
 	public static void Save(Action<Game> change)
 	{

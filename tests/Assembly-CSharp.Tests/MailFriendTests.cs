@@ -78,8 +78,7 @@ public class MailFriendTests
 		Play.Do("click " + Mails + "mail_2/btnOK");
 		Assert.True(Gone(Mails + "mail_2"));
 		Assert.Equal("21", Play.Text("UICanvas/Top/PowerPanel/Text"));
-		Fresh.Restart();
-		Game.Instance.loadData();
+		Fresh.Saved();
 		Assert.Equal(21, Game.Instance.life.value);
 	}
 

@@ -41,8 +41,7 @@ public class MapTests
 		Assert.Equal("500", Play.Text(Top + "CoinPanel/Text"));
 		Assert.Equal("pet0", GameObject.Find(Top + "PlayerInfo/Head/Img").GetComponent<Image>().sprite.name);
 		Assert.False(Play.Active(Popup + "PetPanel"));
-		Fresh.Restart();
-		Game.Instance.loadData();
+		Fresh.Saved();
 		Assert.Equal(8, Game.Instance.pets.Length);
 		Assert.Equal("0", Game.Instance.phead);
 	}
@@ -285,8 +284,7 @@ public class MapTests
 		Play.Do("type " + Popup + "InputPanel/InputField 小红", "click " + Popup + "InputPanel/BtnOK");
 		Assert.True(Play.Until(() => Game.Instance.pname == "小红"));
 		Assert.Equal("小红", Play.Text(Popup + "ClientPanel/ClientInfo/Name/Text"));
-		Fresh.Restart();
-		Game.Instance.loadData();
+		Fresh.Saved();
 		Assert.Equal("小红", Game.Instance.pname);
 	}
 

@@ -33,8 +33,7 @@ public class PanelTests
 		Assert.Equal("目标分数：60", Play.Text(Popup + "PlayPanel/Target"));
 		Play.Do("click " + Popup + "PlayPanel/BtnStart");
 		Assert.True(Play.Until(() => Play.Active("GameCanvas/GameManagerPanel/2_0")));
-		Fresh.Restart();
-		Game.Instance.loadData();
+		Fresh.Saved();
 		Assert.Equal(25, Game.Instance.life.value);
 
 		Play.StartWithPet(g => g.life.value = 3);
@@ -82,8 +81,7 @@ public class PanelTests
 		Paid("click " + Popup + "StorePanel/Content/xc_gold2", "wait 0.5", "click " + Top + "CoinPanel", "wait 0.5", "click " + Popup + "StorePanel/Content/xc_maxlife", "wait 0.5");
 		Assert.Equal("610", Play.Text(Top + "CoinPanel/Text"));
 		Assert.Equal(35, Game.Instance.maxlife.value);
-		Fresh.Restart();
-		Game.Instance.loadData();
+		Fresh.Saved();
 		Assert.Equal(610, Game.Instance.gold.value);
 	}
 
@@ -105,8 +103,7 @@ public class PanelTests
 		Assert.Null(Play.Top());
 		Assert.Equal("2500", Play.Text(Top + "CoinPanel/Text"));
 		Assert.False(Play.Active("UICanvas/FuncBox/FirRecharge"));
-		Fresh.Restart();
-		Game.Instance.loadData();
+		Fresh.Saved();
 		Assert.Equal("0", Game.Instance.firstRecharge);
 		Assert.Equal(50, Game.Instance.pops[5].value);
 		Assert.Equal(4, Game.Instance.items[3].number.value);
@@ -149,8 +146,7 @@ public class PanelTests
 		Assert.Equal("已连续签到3天", Play.Text(Popup + "SignPanel/Day"));
 		Play.Do("click " + Popup + "SignPanel/BtnSign", "wait 0.5");
 		Assert.Equal(600, Game.Instance.gold.value);
-		Fresh.Restart();
-		Game.Instance.loadData();
+		Fresh.Saved();
 		Assert.Equal(3, Game.Instance.qdIndex);
 		Assert.Equal(string.Empty, Game.Instance.qdjianli);
 		Assert.Equal(5, Game.Instance.pops[0].value);

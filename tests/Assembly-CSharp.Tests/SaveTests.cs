@@ -18,8 +18,7 @@ public class SaveTests
 		Game.Instance.gold.change(-120);
 		Game.Instance.items[3].use();
 		Game.Instance.save();
-		Fresh.Restart();
-		Game.Instance.loadData();
+		Fresh.Saved();
 		Assert.Equal(380, Game.Instance.gold.value);
 		Assert.Equal(1, Game.Instance.items[3].number.value);
 	}

@@ -31,13 +31,6 @@ public class TeamTests
 		Assert.True(Play.Until(() => Play.Text(path) == text), path + " is " + Play.Text(path));
 	}
 
-	static Game Saved()
-	{
-		Fresh.Restart();
-		Game.Instance.loadData();
-		return Game.Instance;
-	}
-
 	[Fact]
 	public void WeekMatchPanelShowsRankingsStatusTitleAndTime()
 	{
@@ -93,7 +86,7 @@ public class TeamTests
 		Play.Do("wait 0.5", "click " + WM + "BtnMyTeam", "wait 0.5");
 		Assert.Equal("萌萌哒", Play.Text(Info + "NameField/ShowPanel/Text"));
 		Assert.True(Play.Active(Info + "ButtonDisband"));
-		Assert.Equal(ZDDataManager.myTeam.teamID, Saved().zdid);
+		Assert.Equal(ZDDataManager.myTeam.teamID, Fresh.Saved().zdid);
 	}
 
 	[Fact]
@@ -105,7 +98,7 @@ public class TeamTests
 		Wait(Info + "Tips", "成功加入战队");
 		Assert.Equal("3/4", Play.Text(Info + "txtPlayer"));
 		Assert.True(Play.Active(Info + "ButtonLeave"));
-		Assert.Equal("100002", Saved().zdid);
+		Assert.Equal("100002", Fresh.Saved().zdid);
 	}
 
 	[Fact]
@@ -116,7 +109,7 @@ public class TeamTests
 		Wait(Info + "Tips", "成功退出战队");
 		Assert.True(Play.Active(Info + "Button"));
 		Assert.Null(ZDDataManager.myTeam);
-		Assert.Equal("0", Saved().zdid);
+		Assert.Equal("0", Fresh.Saved().zdid);
 	}
 
 	[Fact]
@@ -127,7 +120,7 @@ public class TeamTests
 		Assert.StartsWith("您确定要解散战队吗？", Play.Text(P + "CommonConfirmPanel/Text"));
 		Play.Do("click " + P + "CommonConfirmPanel/BtnOK");
 		Assert.True(Play.Until(() => Play.Active(WM + "BtnZD")));
-		Assert.Equal("0", Saved().zdid);
+		Assert.Equal("0", Fresh.Saved().zdid);
 	}
 
 	[Fact]
@@ -142,7 +135,7 @@ public class TeamTests
 		Play.Do("click " + Info + "ButtonUpgrade", "wait 0.5");
 		Assert.Equal("金币不足！", Play.Text(Info + "Tips"));
 		Assert.Equal("青铜", Play.Text(Info + "txtLevel"));
-		Assert.Equal(49, Saved().gold.value);
+		Assert.Equal(49, Fresh.Saved().gold.value);
 	}
 
 	[Fact]

@@ -1,8 +1,10 @@
 // The host's part of the engine stand-in: the scene list, the first scene, the frames and the commands that stand
 // for the player's taps, keys and eyes.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -38,12 +40,12 @@ public static class Host
 		switch (parts[0])
 		{
 		case "click":
-			if (!Pointer.Click(GameObject.Find(arg))) output.WriteLine("nothing to click at " + arg);
+			if (!Pointer.Click(Find(arg))) output.WriteLine("nothing to click at " + arg);
 			Engine.Frame();
 			break;
 		case "type":
 			string[] typed = arg.Split(new[] { ' ' }, 2);
-			GameObject field = GameObject.Find(typed[0]);
+			GameObject field = Find(typed[0]);
 			InputField input = field == null ? null : field.GetComponent<InputField>();
 			Slider slider = field == null ? null : field.GetComponent<Slider>();
 			if (slider != null) slider.value = float.Parse(typed[1], CultureInfo.InvariantCulture);
@@ -57,6 +59,10 @@ public static class Host
 			break;
 		case "key":
 			Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+			Engine.Frame();
+			break;
+		case "focus":
+			Engine.SetFocus(bool.Parse(arg));
 			Engine.Frame();
 			break;
 		case "wait":
@@ -81,9 +87,27 @@ public static class Host
 			foreach (GameObject root in Engine.RootObjects()) Describe(root.transform, 0, output);
 			return;
 		}
-		GameObject go = GameObject.Find(path);
+		GameObject go = Find(path);
 		if (go == null) output.WriteLine("nothing active at " + path);
 		else Describe(go.transform, 0, output);
+	}
+
+	/// <summary>GameObject.Find, where a step NAME[n] picks the n-th (from 0) of the siblings of that name.</summary>
+	static GameObject Find(string path)
+	{
+		if (path.IndexOf('[') < 0) return GameObject.Find(path);
+		IEnumerable<Transform> candidates = Engine.RootObjects().Select(root => root.transform);
+		Transform found = null;
+		foreach (string step in path.Split('/'))
+		{
+			int bracket = step.IndexOf('[');
+			string name = bracket < 0 ? step : step.Substring(0, bracket);
+			int n = bracket < 0 ? 0 : int.Parse(step.Substring(bracket + 1, step.Length - bracket - 2));
+			found = candidates.Where(t => t.name == name).Skip(n).FirstOrDefault();
+			if (found == null) return null;
+			candidates = found.Cast<Transform>();
+		}
+		return found.gameObject.activeInHierarchy ? found.gameObject : null;
 	}
 
 	static void Describe(Transform t, int depth, TextWriter output)

@@ -4,7 +4,7 @@
 //   GAME_DATA_DIR    the persistent data folder (default ./save)
 //   GAME_SCENE       the first scene (default main; leveltester for the level tester, devtools for the developer scripts)
 //   GAME_LOCATION    the device's position, "latitude,longitude" in degrees (default none)
-// Commands on standard input, one a line: click PATH, type PATH TEXT, key NAME, wait SECONDS, show [PATH], quit.
+// Commands on standard input, one a line: click PATH, type PATH TEXT, key NAME, focus BOOL, wait SECONDS, show [PATH], quit.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;

@@ -359,6 +359,8 @@ namespace GameServer
 
 		bool Rename(Player p, string name)
 		{
+			if (name.IndexOfAny(Separators.ToCharArray()) >= 0)
+				return false;
 			name = Clean(name);
 			if (name.Length == 0)
 				return false;
@@ -418,11 +420,13 @@ namespace GameServer
 			return f.TryGetValue(key, out string value) && value != null ? value : "";
 		}
 
+		const string Separators = ",;#|!";
+
 		static string Clean(string text)
 		{
 			StringBuilder sb = new StringBuilder();
 			foreach (char c in text)
-				if (",;#|!".IndexOf(c) < 0 && !char.IsControl(c))
+				if (Separators.IndexOf(c) < 0 && !char.IsControl(c))
 					sb.Append(c);
 			return sb.ToString().Trim();
 		}

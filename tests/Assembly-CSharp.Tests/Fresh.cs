@@ -105,13 +105,14 @@ static class Play
 		if (started != null) started(Game.Instance);
 	}
 
-	/// <summary>Starts with a save that already has its pets, as every start after the first pet was chosen.</summary>
+	/// <summary>Starts with a save that already has its pets and today's sign-in taken, as every start after the first day.</summary>
 	public static void StartWithPet(Action<Game> save = null, Action<Game> started = null)
 	{
 		Start("main", g =>
 		{
 			g.pets = Fresh.Pets();
 			g.pets[0].locked.value = 0;
+			g.qdjianli = string.Empty;
 			if (save != null) save(g);
 		}, true, started);
 		Until(() => Text("UICanvas/Top/CoinPanel/Text") != string.Empty && Game.Instance.isonline);
@@ -121,12 +122,30 @@ static class Play
 	{
 		StringWriter output = new StringWriter();
 		foreach (string c in commands) Host.Execute(c, output);
+		NoScriptThrew();
 		return output.ToString();
 	}
 
 	public static bool Until(Func<bool> condition, float seconds = 10f)
 	{
-		return Engine.RunUntil(condition, seconds);
+		bool met = Engine.RunUntil(condition, seconds);
+		NoScriptThrew();
+		return met;
+	}
+
+	/// <summary>A script's exception inside an engine callback is only logged, as in Unity; here it fails the test.</summary>
+	static void NoScriptThrew()
+	{
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	/// <summary>Taps level 1 on the map and its start, as a player short of lives reaches BuyPowerPanel.</summary>
+	public static void StartLevel1()
+	{
+		Until(() => Active("Main/Panel/ScrollRect/Panel/floor1/level1"));
+		Do("click Main/Panel/ScrollRect/Panel/floor1/level1");
+		Until(() => Active("PopupCanvas/PopupPanel/PlayPanel"));
+		Do("click PopupCanvas/PopupPanel/PlayPanel/BtnStart", "wait 0.5");
 	}
 
 	public static bool Active(string path)

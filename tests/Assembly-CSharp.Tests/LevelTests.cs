@@ -215,13 +215,11 @@ public class LevelTests
 	public void BackToTheMapAfterALongTimeAway()
 	{
 		Level.Open(1);
-		Engine.SetFocus(false);
-		Engine.SetFocus(true);
-		Engine.Frame(0.02f);
+		Play.Do("focus false", "focus true");
 		Assert.Equal("level", Engine.LoadedScene);
-		Engine.SetFocus(false);
+		Play.Do("focus false");
 		typeof(GamePanelScript).GetField("dataTime", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(UnityEngine.Object.FindObjectOfType<GamePanelScript>(), DateTime.Now.AddMinutes(-11));
-		Engine.SetFocus(true);
+		Play.Do("focus true");
 		Assert.True(Play.Until(() => Engine.LoadedScene == "main"));
 		Assert.Equal("00000", MainScript.levelName);
 	}

@@ -35,15 +35,15 @@ public class MapTests
 	{
 		Play.Start();
 		Assert.True(Play.Until(() => Play.Active(Popup + "PetPanel")));
-		Play.Do("click " + Popup + "PetPanel/BtnOK");
+		Play.Do("click " + Popup + "PetPanel/UserHead[1]", "click " + Popup + "PetPanel/BtnOK");
 		Assert.True(Play.Until(() => Game.Instance.localdata_version.value >= 10000));
 		Assert.Equal("30", Play.Text(Top + "PowerPanel/Text"));
 		Assert.Equal("500", Play.Text(Top + "CoinPanel/Text"));
-		Assert.Equal("pet0", GameObject.Find(Top + "PlayerInfo/Head/Img").GetComponent<Image>().sprite.name);
+		Assert.Equal("pet1", GameObject.Find(Top + "PlayerInfo/Head/Img").GetComponent<Image>().sprite.name);
 		Assert.False(Play.Active(Popup + "PetPanel"));
 		Fresh.Saved();
 		Assert.Equal(8, Game.Instance.pets.Length);
-		Assert.Equal("0", Game.Instance.phead);
+		Assert.Equal("1", Game.Instance.phead);
 	}
 
 	[Fact]
@@ -60,7 +60,7 @@ public class MapTests
 		Assert.Equal(1, Game.Instance.baseAttack.value);
 		Assert.True(Play.Active(Floors + "floor5"));
 		Assert.False(Play.Active(Floors + "floor6"));
-		Assert.Equal(7, MainScript.maxFloor);
+		Assert.Equal(8, MainScript.maxFloor);
 	}
 
 	[Fact]
@@ -108,10 +108,10 @@ public class MapTests
 		MainScript.updateLifeLeftTime = 1;
 		Assert.True(Play.Until(() => Play.Text(Top + "PowerPanel/Text") == "21", 5));
 
-		Engine.SetFocus(false);
+		Play.Do("focus false");
 		Game.Instance.lifeUpdateTime = 60;
 		Game.Instance.nextUpdateLifeTime = Game.Instance.serverTime - 130000;
-		Engine.SetFocus(true);
+		Play.Do("focus true");
 		Assert.Equal("24", Play.Text(Top + "PowerPanel/Text"));
 	}
 
@@ -138,8 +138,6 @@ public class MapTests
 		{
 			g.firstRecharge = "0";
 			g.todaygift = "0";
-			g.qdIndex = 2;
-			g.qdjianli = string.Empty;
 		});
 		Assert.True(Play.Until(() => Play.Active("UICanvas/FuncBox/Sign")));
 		Assert.False(Play.Active("UICanvas/FuncBox/FirRecharge"));
@@ -171,7 +169,7 @@ public class MapTests
 	public void BuyPowerPanelBuysOneLifeOrAllWithGold()
 	{
 		Play.StartWithPet(g => g.life.value = 3);
-		Play.Do("click " + Top + "PowerPanel/BtnAdd", "wait 0.5");
+		Play.StartLevel1();
 		Assert.Equal("15", Play.Text(Popup + "BuyPowerPanel/BuyPanel/Panel2/PowerButton/Coin/Num"));
 		Assert.Equal("3/30", Play.Text(Popup + "BuyPowerPanel/TopPanel/Power/Text"));
 		Play.Do("click " + Popup + "BuyPowerPanel/BuyPanel/Panel2/PowerButton");
@@ -187,15 +185,15 @@ public class MapTests
 	}
 
 	[Fact]
-	public void BuyPowerPanelShowsTheVipEndDate()
+	public void StaminaShopKeepsTheVipEndDate()
 	{
 		Play.StartWithPet(g => g.life.value = 3);
 		Game.Instance.setVipEndTime(1);
 		Game.Instance.life.value = 3;
-		Pointer.Click(GameObject.Find(Top + "PowerPanel/BtnAdd"));
+		Play.Do("click " + Top + "PowerPanel", "wait 0.5");
 		string expected = System.DateTime.UtcNow.AddHours(8).AddDays(1).ToString("yyyy");
-		Assert.StartsWith("无限体力截止时间：", Play.Text(Popup + "BuyPowerPanel/TopPanel/Panel/Tip"));
-		Assert.Contains(expected, Play.Text(Popup + "BuyPowerPanel/TopPanel/Panel/Tip"));
+		Assert.StartsWith("无限体力截止时间：", Play.Text(Popup + "PowerPanel/TopPanel/Panel/Tip"));
+		Assert.Contains(expected, Play.Text(Popup + "PowerPanel/TopPanel/Panel/Tip"));
 	}
 
 	[Fact]
@@ -206,7 +204,7 @@ public class MapTests
 			g.life.value = 3;
 			g.gold.value = 10;
 		});
-		Play.Do("click " + Top + "PowerPanel/BtnAdd", "wait 0.5");
+		Play.StartLevel1();
 		Play.Do("click " + Popup + "BuyPowerPanel/BuyPanel/Panel2/PowerButton", "wait 0.5");
 		Assert.Equal(3, Game.Instance.life.value);
 		Assert.Equal(10, Game.Instance.gold.value);
@@ -284,6 +282,8 @@ public class MapTests
 		Play.Do("type " + Popup + "InputPanel/InputField 小红", "click " + Popup + "InputPanel/BtnOK");
 		Assert.True(Play.Until(() => Game.Instance.pname == "小红"));
 		Assert.Equal("小红", Play.Text(Popup + "ClientPanel/ClientInfo/Name/Text"));
+		Play.Do("click " + Popup + "ClientPanel/ClientInfo/Name/BtnEdit", "wait 0.5", "type " + Popup + "InputPanel/InputField 喵!星人", "click " + Popup + "InputPanel/BtnOK", "wait 1");
+		Assert.Equal("小红", Game.Instance.pname);
 		Fresh.Saved();
 		Assert.Equal("小红", Game.Instance.pname);
 	}

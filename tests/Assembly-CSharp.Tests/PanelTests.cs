@@ -37,10 +37,7 @@ public class PanelTests
 		Assert.Equal(25, Game.Instance.life.value);
 
 		Play.StartWithPet(g => g.life.value = 3);
-		Assert.True(Play.Until(() => Play.Active(Floors + "floor1/level1")));
-		Play.Do("click " + Floors + "floor1/level1");
-		Assert.True(Play.Until(() => Play.Active(Popup + "PlayPanel")));
-		Play.Do("click " + Popup + "PlayPanel/BtnStart", "wait 0.5");
+		Play.StartLevel1();
 		Assert.Equal("BuyPowerPanel", Play.Top().name);
 		Assert.Equal(3, Game.Instance.life.value);
 		Assert.False(Play.Active("GameCanvas"));
@@ -54,10 +51,11 @@ public class PanelTests
 		Play.Do("click Main/Struct", "wait 0.5");
 		Slider slider = GameObject.Find(Popup + "StructPanel/Slider").GetComponent<Slider>();
 		Assert.Equal(4f, slider.value);
-		Assert.Equal(7f, slider.maxValue);
-		Play.Do("type " + Popup + "StructPanel/Slider 7");
-		Assert.Equal(7, MainScript.buildingSliderIndex);
-		Assert.True(Play.Active(Floors + "floor7"));
+		Assert.Equal(8f, slider.maxValue);
+		Play.Do("type " + Popup + "StructPanel/Slider 8");
+		Assert.Equal(8, MainScript.buildingSliderIndex);
+		Assert.True(Play.Active(Floors + "floor8/level16"));
+		Assert.False(Play.Active(Floors + "floor7/level16"));
 		Assert.False(Play.Active(Floors + "floor2"));
 	}
 
@@ -69,7 +67,8 @@ public class PanelTests
 			g.life.value = 3;
 			g.gold.value = 10;
 		});
-		Play.Do("click " + Top + "PowerPanel/BtnAdd", "wait 0.5", "click " + Popup + "BuyPowerPanel/BuyPanel/Panel2/PowerButton", "wait 0.5");
+		Play.StartLevel1();
+		Play.Do("click " + Popup + "BuyPowerPanel/BuyPanel/Panel2/PowerButton", "wait 0.5");
 		Assert.Equal("StorePanel", Play.Top().name);
 		Assert.Equal("600金币", Play.Text(Popup + "StorePanel/Content/xc_gold2/Num"));
 		Assert.Equal("30", Play.Text(Popup + "StorePanel/Content/xc_gold2/Cost"));
@@ -127,29 +126,28 @@ public class PanelTests
 	[Fact]
 	public void SignInGivesOneRewardADayAndAdvancesTheDay()
 	{
-		Play.StartWithPet(g =>
-		{
-			g.qdIndex = 2;
-			g.qdjianli = "100,5,5,5,5,5,5,1,1,1,1";
-		});
+		Play.Start();
+		Assert.True(Play.Until(() => Play.Active(Popup + "PetPanel")));
+		Play.Do("click " + Popup + "PetPanel/BtnOK");
 		Assert.True(Play.Until(() => Play.Active(Popup + "SignPanel"), 5));
+		Assert.True(Play.Active("UICanvas/FuncBox/Sign"));
 		Assert.True(MainScript.instance.isSignShow);
-		Assert.Equal("已连续签到2天", Play.Text(Popup + "SignPanel/Day"));
+		Assert.Equal("已连续签到0天", Play.Text(Popup + "SignPanel/Day"));
 		Play.Do("click " + Popup + "SignPanel/BtnSign", "wait 0.5");
 		Assert.Equal("TreasurePanel2", Play.Top().name);
 		Assert.Equal("x100", Play.Text(Popup + "TreasurePanel2/Present1/Num"));
-		Assert.Equal("第3天签到奖励", Play.Text(Popup + "TreasurePanel2/Tip"));
+		Assert.Equal("第1天签到奖励", Play.Text(Popup + "TreasurePanel2/Tip"));
 		Assert.Equal("600", Play.Text(Top + "CoinPanel/Text"));
 
 		Play.Do("click " + Popup + "TreasurePanel2/BtnOK", "wait 0.5");
 		Assert.Equal("SignPanel", Play.Top().name);
-		Assert.Equal("已连续签到3天", Play.Text(Popup + "SignPanel/Day"));
+		Assert.Equal("已连续签到1天", Play.Text(Popup + "SignPanel/Day"));
 		Play.Do("click " + Popup + "SignPanel/BtnSign", "wait 0.5");
 		Assert.Equal(600, Game.Instance.gold.value);
 		Fresh.Saved();
-		Assert.Equal(3, Game.Instance.qdIndex);
+		Assert.Equal(1, Game.Instance.qdIndex);
 		Assert.Equal(string.Empty, Game.Instance.qdjianli);
-		Assert.Equal(5, Game.Instance.pops[0].value);
+		Assert.Equal(1, Game.Instance.pops[0].value);
 		Assert.Equal(3, Game.Instance.items[0].number.value);
 	}
 

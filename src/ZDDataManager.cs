@@ -239,6 +239,12 @@ public class ZDDataManager
 			TeamData newteamdata = TeamData.fromString(data1);
 			updateMyTeamData(newteamdata);
 		}
+		else
+		{
+			myTeam=null;
+			Game.Instance.zdid="0";
+			Game.Instance.save();
+		}
 		//------周赛------------
 		string[] strs_zhousai=strs[1].Split(",".ToCharArray());
 		matchNum=int.Parse(strs_zhousai[0]);

@@ -20,6 +20,6 @@ public class ZDMatchListItemScript : MonoBehaviour, IPointerClickHandler {
     }
 
     public void OnPointerClick(PointerEventData eventData) {
-        GameObject.Find("PopupPanel").GetComponent<PopUpPanelScript>().showModal("TeamInfoPanel", data);
+        GameObject.Find("PopupPanel").GetComponent<PopUpPanelScript>().showModal("TeamInfoPanel", data.teamID == Game.Instance.zdid && ZDDataManager.myTeam != null ? ZDDataManager.myTeam : data);
     }
 }

@@ -11,6 +11,7 @@ namespace GameServer
 	{
 		static readonly string[] Actions = { "s201", "s202", "s203", "s204", "s206", "s300", "s301", "s302", "s303", "s304", "s305", "s306", "s307", "s401", "s402", "s403", "s404", "s405", "s406", "s407", "s408", "s409", "s410", "s910", "s911" };
 		const int GiftMail = 2, InviteMail = 3, RequestMail = 5;
+		const double NearbyKm = 10;
 
 		readonly object gate = new object();
 		readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
@@ -49,7 +50,7 @@ namespace GameServer
 
 		void LoadRecord(string[] x)
 		{
-			int[] counts = { 3, 6, 8, 4, 6 };
+			int[] counts = { 3, 7, 8, 4, 6 };
 			int kind = Array.IndexOf(new[] { "match", "player", "team", "member", "mail" }, x[0]);
 			if (kind < 0)
 				throw new FormatException("unknown record '" + x[0] + "'");
@@ -64,7 +65,7 @@ namespace GameServer
 				case 1:
 					if (!IsPid(x[1]))
 						throw new FormatException("bad pid");
-					players.Add(x[1], new Player { Pid = x[1], Name = x[2], Level = int.Parse(x[3]), Head = x[4], Nearby = x[5] == "1" });
+					players.Add(x[1], new Player { Pid = x[1], Name = x[2], Level = int.Parse(x[3]), Head = x[4], Fix = Fix(x[5], x[6]) });
 					break;
 				case 2:
 					Team team = new Team { Id = x[1], Name = x[2], Leader = players[x[3]], Level = int.Parse(x[4]), Psw = x[5], SeasonScore = int.Parse(x[6]), CreateTime = long.Parse(x[7]) };
@@ -113,8 +114,9 @@ namespace GameServer
 			switch (a)
 			{
 				case "s201":
-					if (f.ContainsKey("s"))
-						me.Save = s;
+					if (!f.ContainsKey("s"))
+						return "1";
+					me.Save = s;
 					return (++me.Version).ToString();
 				case "s202":
 					List<Mail> fresh = me.Mails.Where(m => !m.HandedOut).ToList();
@@ -173,7 +175,8 @@ namespace GameServer
 						AddMail(PlayerFor(id), GiftMail, me.Pid, me.Name, "", "1");
 					return "1";
 				case "s306":
-					return string.Join("#", players.Values.Where(o => o.Nearby && o != me).Select(o => o.FriendString()));
+					me.Fix = Fix(r, s);
+					return string.Join("#", players.Values.Where(o => o != me && Near(me.Fix, o.Fix)).Select(o => o.FriendString()));
 				case "s307":
 					return players.TryGetValue(r.Trim(), out Player found) ? found.FriendString() : "";
 				case "s401":
@@ -425,6 +428,21 @@ namespace GameServer
 				if (",;#|!".IndexOf(c) < 0 && !char.IsControl(c))
 					sb.Append(c);
 			return sb.ToString().Trim();
+		}
+
+		/// <summary>A position as the game sends it (latitude and longitude in degrees times 10000); 0,0 is no fix.</summary>
+		static int[] Fix(string latitude, string longitude)
+		{
+			int[] fix = { Int(latitude), Int(longitude) };
+			return fix[0] == 0 && fix[1] == 0 ? null : fix;
+		}
+
+		static bool Near(int[] a, int[] b)
+		{
+			if (a == null || b == null)
+				return false;
+			double north = (a[0] - b[0]) / 10000.0, east = (a[1] - b[1]) / 10000.0 * Math.Cos(a[0] / 10000.0 * Math.PI / 180);
+			return Math.Sqrt(north * north + east * east) * 111.2 <= NearbyKm;
 		}
 
 		static bool IsPid(string text)

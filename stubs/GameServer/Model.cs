@@ -13,7 +13,7 @@ namespace GameServer
 		public string Name;
 		public int Level = 1;
 		public string Head = "0";
-		public bool Nearby;
+		public int[] Fix;
 		public string Email = "";
 		public string Psw = "";
 		public string Save = "";

@@ -168,9 +168,9 @@ public class LevelTests
 		Action<string> listen = log.Add;
 		Debug.Logged += listen;
 		Play.Do("click " + Popup + "PausePanel/BtnRetry");
-		Debug.Logged -= listen;
 		Assert.Contains(log, l => l.StartsWith("lose info:0;3;0;2;"));
-		Assert.Contains(log, l => l.StartsWith("向服务器发送请求（提交通关信息）"));
+		Assert.True(Play.Until(() => log.Contains("通关信息保存成功")));
+		Debug.Logged -= listen;
 		Assert.True(Level.Shown("PlayPanel"));
 		Play.Do("click " + Popup + "PlayPanel/BtnStart");
 		Assert.True(Play.Until(() => Game.Instance.life.value == 25 && JMFUtils.wc.winTime == 0f && Play.Top() == null));

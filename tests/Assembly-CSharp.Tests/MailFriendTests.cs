@@ -15,7 +15,7 @@ public class MailFriendTests
 	const string Found = Friends + "Panel0/ScrollView/Content/";
 
 	/// <summary>A request to the server stand-in as another client would send it.</summary>
-	static string Ask(string form)
+	internal static string Ask(string form)
 	{
 		using HttpClient http = new HttpClient();
 		return http.PostAsync(Play.ServerUrl, new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
@@ -204,13 +204,15 @@ public class MailFriendTests
 		Input.SetLocation(31.23f, 121.47f);
 		Play.StartWithPet();
 		Befriend("20160002");
+		Assert.Equal("", Ask("a=s306&p=20169997&r=0&s=0"));
+		Assert.DoesNotContain("10000001", Ask("a=s306&p=20169998&r=312330&s=1214690"));
 		OpenFriends();
 		Play.Do("click " + Friends + "Btn0", "click " + Friends + "Panel0/BtnNearby");
 		Assert.True(Play.Until(() => Play.Active(Found + "add_20160001"), 8));
 		Assert.Equal(312300, Game.Instance.jingdu);
-		Assert.True(Play.Active(Found + "add_20160004"));
-		Assert.False(Play.Active(Found + "add_20160002"));
-		Assert.False(Play.Active(Found + "add_20160003"));
+		Assert.True(Play.Active(Found + "add_20160004") && Play.Active(Found + "add_20169998"));
+		Assert.False(Play.Active(Found + "add_20160002") || Play.Active(Found + "add_20160003") || Play.Active(Found + "add_20169997"));
+		Assert.Contains("10000001,", Ask("a=s306&p=20169998&r=312330&s=1214690"));
 	}
 
 	[Fact]

@@ -172,6 +172,30 @@ public class TeamTests
 	}
 
 	[Fact]
+	public void OwnTeamFromARankingRowIsTheLeadersFullTeam()
+	{
+		OpenWeekMatch("20160004");
+		Play.Do("click " + WM + "Panel1/ScrollView/Content/week_20160004", "wait 0.5", "click " + Info + "NameField/ShowPanel/BtnEdit");
+		Assert.Equal("1234", Play.Text(Info + "PswField/ShowPanel/Text"));
+		Play.Do("type " + Info + "NameField/EditPanel/InputField 静香队", "click " + Info + "NameField/EditPanel/Button");
+		Wait(Info + "Tips", "战队名称更新成功！");
+		Assert.Matches("^100002,静香队,.*,2,1234,", MailFriendTests.Ask("a=s401&p=20160004"));
+		Play.Do("click " + Info + "ButtonMembers", "wait 0.5");
+		Assert.True(Play.Active(Members + "season_20160005"));
+	}
+
+	[Fact]
+	public void AMemberRemovedByTheLeaderHasNoTeam()
+	{
+		OpenWeekMatch("20160005");
+		Assert.Equal("1", MailFriendTests.Ask("a=s407&p=20160004&r=100002&s=20160005"));
+		Play.Do("click " + WM + "BtnClose", "wait 0.5", "click UICanvas/FuncBox/WeekMatch");
+		Assert.True(Play.Until(() => Play.Active(WM + "BtnZD")));
+		Assert.Null(ZDDataManager.myTeam);
+		Assert.Equal("0", Fresh.Saved().zdid);
+	}
+
+	[Fact]
 	public void EnteringTheWeekMatchOpensArea21AndAsksForItsLevel()
 	{
 		OpenWeekMatch("20160005");
@@ -265,7 +289,8 @@ public class TeamTests
 		Assert.Equal(2, ZDDataManager.matchStatus);
 		Assert.Equal("1700000000000", ZDDataManager.version);
 		Assert.Equal(2, ZDDataManager.weekList.Count);
-		Assert.Same(team, ZDDataManager.myTeam);
+		Assert.Null(ZDDataManager.myTeam);
+		Assert.Equal("0", Game.Instance.zdid);
 	}
 
 	[Fact]

@@ -98,6 +98,10 @@ public static class Host
 			else if (c is Slider slider) sb.Append(" slider=").Append(slider.value.ToString(CultureInfo.InvariantCulture));
 			else if (c is Button button && !button.interactable) sb.Append(" button=off");
 		}
+		foreach (Board b in t.parent != null && t.parent.GetComponent<BoardCell>() != null ? JMFUtils.gm.board : new Board[0, 0])
+		{
+			if (b.piece != null && b.piece.thisPiece == t.gameObject && b.piece.state != GamePiece.PieceState.Normal) sb.Append(" state=").Append(b.piece.state);
+		}
 		output.WriteLine(sb.ToString());
 		foreach (Transform child in t) Describe(child, depth + 1, output);
 	}

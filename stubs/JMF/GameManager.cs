@@ -293,7 +293,8 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>One step: every match clears, the first piece type whose conditions a match meets is made at its
-	/// swapped or first cell, cells beside the match splash, the boss is hurt. False when nothing matched.</summary>
+	/// swapped or first cell (a special there fires first), cells beside the match splash, the boss is hurt. False
+	/// when nothing matched.</summary>
 	bool clearMatches()
 	{
 		List<Board> matched = new List<Board>();
@@ -328,6 +329,12 @@ public class GameManager : MonoBehaviour
 		{
 			beside.UnionWith(new[] { b.left, b.right, b.bottom, b.top });
 			if (!specials.ContainsKey(b)) hit(b.arrayRef[0], b.arrayRef[1]);
+			else if (b.piece != null && !(b.piece.pd is NormalPiece))
+			{
+				int skin = b.piece.skin;
+				hit(b.arrayRef[0], b.arrayRef[1]);
+				b.reset(specials[b], skin);
+			}
 			else if (b.piece != null)
 			{
 				b.panelHit();
@@ -358,14 +365,15 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>A blast or match on a cell: its panels take the hit and its piece is destroyed (unless its front panel
-	/// keeps it), firing its power.</summary>
+	/// keeps it), firing its power; a sprite takes the hit through its splashDamage, as beside a match.</summary>
 	internal void hit(int x, int y)
 	{
 		Board b = at(x, y);
 		if (b == null) return;
 		bool keep = b.frontPanel != null && !b.frontPanel.pndDef.isDestructible(b.frontPanel);
 		b.panelHit();
-		if (!keep) destroyPiece(b);
+		if (!keep && b.piece != null && b.piece.pd is SpritePiece) b.piece.pd.splashDamage(b);
+		else if (!keep) destroyPiece(b);
 	}
 
 	internal void destroyPiece(Board b)
@@ -495,7 +503,7 @@ public class GameManager : MonoBehaviour
 		return JMFRelay.chestCollecting || count(b => b.mustWait) > 0;
 	}
 
-	/// <summary>After a move: the boss casts, each monster recovers and, awake, casts.</summary>
+	/// <summary>After a move: the boss casts, each monster recovers and, if it was awake before, casts.</summary>
 	void turn()
 	{
 		if (JMFUtils.wc.bossControl != null) JMFUtils.wc.bossControl.cast();
@@ -503,8 +511,9 @@ public class GameManager : MonoBehaviour
 		{
 			MonsterControl monster = monsterAt(b);
 			if (monster == null) continue;
+			bool awake = monster.faintCount <= 0;
 			monster.recover();
-			if (monster.faintCount <= 0) monster.cast(b);
+			if (awake) monster.cast(b);
 		}
 	}
 

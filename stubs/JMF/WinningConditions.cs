@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -79,6 +80,7 @@ public class WinningConditions : MonoBehaviour
 			};
 		}
 		if (lwc.isTreasureGame) g["Treasure"] = () => Mathf.Max(0, lwc.numOfTreasures - treasuresCollected);
+		if (lwc.isDigGame) g["Dig"] = () => lwc.digTreasurePositions.Length - curDigTreasure.Sum();
 		if (lwc.isDomainGame) g["Domain"] = () => Mathf.Max(0, lwc.needDomain - gm.count(b => b.backPanel != null && b.backPanel.pndDef is DomainPanel && b.backPanel.durability == 1));
 		if (lwc.isKillMonsterGame) g["Monster"] = () => Mathf.Max(0, lwc.monsterCount - monstersKilled);
 		if (lwc.isKillBossGame) g["Boss"] = () => bossControl == null || bossControl.isDead() ? 0 : 1;

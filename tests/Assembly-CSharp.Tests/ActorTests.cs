@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The boss, monster, dig and sprite levels (15 to 18 of building1.xml), each on the first move the levels
+/// <summary>The boss, monster, dig and sprite levels (15 to 21 of building1.xml), each on the first move the levels
 /// share, then on moves found on the board as a player finds them.</summary>
 public class ActorTests
 {
@@ -69,11 +69,14 @@ public class ActorTests
 		Level.Standard();
 		Assert.Equal(1, monster.curLife.value);
 		Assert.Equal(1, monster.faintCount);
+		Func<int> boxes = () => Count(b => b.frontPanel != null && b.frontPanel.pndDef is BoxPanel && b.allNeighbourBoards.Contains(JMFUtils.gm.board[3, 0]));
 		AnyMove(3, 0);
 		Assert.Equal(0, monster.faintCount);
-		Assert.Equal(1, Count(b => b.frontPanel != null && b.frontPanel.pndDef is BoxPanel && b.allNeighbourBoards.Contains(JMFUtils.gm.board[3, 0])));
+		Assert.Equal(0, boxes());
+		AnyMove(3, 0);
+		Assert.Equal(1, boxes());
 		Assert.Equal("1", Play.Text(Level.Hud + "Goals/Monster"));
-		while (!monster.isDead() && Play.Top() == null) AnyMove(3, 0, true);
+		Play.Do("click " + Level.Tools + "2", "click " + Level.Cells + "3_0");
 		Assert.True(Level.Shown("WinPanel"));
 		Assert.Equal("0", Play.Text(Level.Hud + "Goals/Monster"));
 	}
@@ -112,34 +115,59 @@ public class ActorTests
 	}
 
 	[Fact]
-	public void BossDamageIsClampedToItsLifeAndEachCastChangesTheBoard()
+	public void ShippedLevelsPlayEachCastOfTheBossAndOfTheMonsters()
+	{
+		Func<Board, bool> frost = b => b.frontPanel != null && b.frontPanel.pndDef is FrostPanel, fire = b => b.backPanel != null && b.backPanel.pndDef is FirePanel;
+		Func<Board, bool> poisoned = b => b.piece != null && b.piece.state == GamePiece.PieceState.Poisoned;
+		Level.Open(16);
+		Level.Standard();
+		Assert.Equal(new[] { 1, 1, 1 }, new[] { Count(frost), Count(fire), Count(poisoned) });
+		Level.Open(19, fromMap: false);
+		Level.Standard();
+		Assert.True(Play.Until(() => Count(b => b.frontPanel != null && b.frontPanel.pndDef is MonsterPanel) == 1));
+		Assert.Equal(0, Count(frost));
+		AnyMove();
+		Assert.Equal(1, Count(frost));
+		foreach (var (level, cast) in new[] { (20, fire), (21, poisoned) })
+		{
+			Level.Open(level, fromMap: false);
+			Level.Standard();
+			Assert.Equal(1, Count(cast));
+		}
+	}
+
+	[Fact]
+	public void BossDamageIsClampedToItsLifeAndADeadBossCastsNothing()
 	{
 		Level.Open(15);
 		BossControl boss = JMFUtils.wc.bossControl;
-		boss.maxMonsters = 10;
-		Func<Board, bool>[] effects =
-		{
-			b => b.frontPanel != null && b.frontPanel.pndDef is BoxPanel,
-			b => b.frontPanel != null && b.frontPanel.pndDef is FrostPanel,
-			b => b.backPanel != null && b.backPanel.pndDef is FirePanel,
-			b => b.piece != null && b.piece.state == GamePiece.PieceState.Poisoned,
-		};
-		for (int i = 0; i < effects.Length; i++)
-		{
-			boss.attackType = (BossControl.AttackType)(i + 1);
-			boss.cast();
-			Assert.True(Play.Until(() => Count(effects[i]) == 1 && Count(b => b.mustWait) == 0));
-		}
-		boss.monsterRate = 100;
-		boss.cast();
-		Assert.True(Play.Until(() => Count(b => b.frontPanel != null && b.frontPanel.pndDef is MonsterPanel) == 1));
 		boss.hurt(100);
 		Assert.Equal(0, boss.curLife.value);
 		Assert.Contains(boss.GetComponentsInChildren<Text>(), t => t.text == "-9");
-		boss.attackType = BossControl.AttackType.Box;
 		boss.cast();
 		Engine.Frame(1f);
-		Assert.Equal(1, Count(effects[0]));
+		Assert.Equal(0, Count(b => b.frontPanel != null));
+	}
+
+	[Fact]
+	public void ABlastHitsASpriteWhichGivesItsGoldWhenItDies()
+	{
+		Level.Open(18);
+		int gold = Game.Instance.gold.value;
+		Play.Do("click " + Level.Tools + "0", "click " + Level.Cells + "3_1", "click " + Level.Tools + "2", "click " + Level.Cells + "3_1");
+		Level.Settled();
+		Assert.Equal(gold + 100, Game.Instance.gold.value);
+	}
+
+	[Fact]
+	public void ADigLevelIsNotWonWhileTreasuresAreLeftToDig()
+	{
+		Level.Open(17);
+		Assert.Equal("2", Play.Text(Level.Hud + "Goals/Dig"));
+		AnyMove(0, 1);
+		AnyMove(0, 1);
+		Assert.True(Level.Shown("SupplyPanel"));
+		Assert.Equal("2", Play.Text(Level.Hud + "Goals/Dig"));
 	}
 
 	[Fact]

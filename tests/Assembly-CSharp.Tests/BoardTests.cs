@@ -82,6 +82,17 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void ASpecialInANewFourAtTheSwappedCellFiresBeforeTheNewSpecialTakesItsPlace()
+	{
+		Level.Open(11);
+		Play.Do("click " + Tools + "4", "click " + Level.Cells + "2_8");
+		GamePiece[] column = Enumerable.Range(0, 7).Select(y => At(2, y)).ToArray();
+		Level.Swap(2, 7, 2, 8);
+		Assert.Empty(column.Intersect(OnBoard()));
+		Assert.Contains(OnBoard(), p => p.thisPiece.name == "HorizontalPiece4");
+	}
+
+	[Fact]
 	public void ToolsDoTheirWorkAndUseUpTheirItem()
 	{
 		Level.Open(11);

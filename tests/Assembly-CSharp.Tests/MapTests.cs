@@ -60,7 +60,7 @@ public class MapTests
 		Assert.Equal(1, Game.Instance.baseAttack.value);
 		Assert.True(Play.Active(Floors + "floor5"));
 		Assert.False(Play.Active(Floors + "floor6"));
-		Assert.Equal(7, MainScript.maxFloor);
+		Assert.Equal(9, MainScript.maxFloor);
 	}
 
 	[Fact]

@@ -54,7 +54,7 @@ public class PanelTests
 		Play.Do("click Main/Struct", "wait 0.5");
 		Slider slider = GameObject.Find(Popup + "StructPanel/Slider").GetComponent<Slider>();
 		Assert.Equal(4f, slider.value);
-		Assert.Equal(7f, slider.maxValue);
+		Assert.Equal(9f, slider.maxValue);
 		Play.Do("type " + Popup + "StructPanel/Slider 7");
 		Assert.Equal(7, MainScript.buildingSliderIndex);
 		Assert.True(Play.Active(Floors + "floor7"));

@@ -51,7 +51,7 @@ public class PanelTests
 		Play.Do("click Main/Struct", "wait 0.5");
 		Slider slider = GameObject.Find(Popup + "StructPanel/Slider").GetComponent<Slider>();
 		Assert.Equal(4f, slider.value);
-		Assert.Equal(8f, slider.maxValue);
+		Assert.Equal(9f, slider.maxValue);
 		Play.Do("type " + Popup + "StructPanel/Slider 8");
 		Assert.Equal(8, MainScript.buildingSliderIndex);
 		Assert.True(Play.Active(Floors + "floor8/level16"));

@@ -74,7 +74,7 @@ public class BuyPowerPanelScript : MonoBehaviour {
 
 
 			if( Game.Instance.isonline){
-				if(!Game.Instance.isVipStatus()) lifeTipTrans.GetComponent < Text >().text = getTimeTip();
+				if(Game.Instance.serverTime > Game.Instance.vipPowerEndTime) lifeTipTrans.GetComponent < Text >().text = getTimeTip();
 				// curIsOnline records the last state drawn, so showOnline and showOffLine run only
 				// when the online state changes, not every frame.
 				if(! curIsOnline){ //上次是离线 这次是在线 need to change 

@@ -108,7 +108,7 @@ public class PowerPanelScript : MonoBehaviour {
 			topPanelTrans.FindChild("Panel").gameObject.SetActive(true);
 			topPanelTrans.FindChild("FullText").gameObject.SetActive(false);
 			if(Game.Instance.isonline){
-				if(!Game.Instance.isVipStatus()) lifeTipTrans.GetComponent<Text>().text = getTimeTip();
+				if(Game.Instance.serverTime > Game.Instance.vipPowerEndTime) lifeTipTrans.GetComponent<Text>().text = getTimeTip();
 				if(!curIsOnline){
 					showOnline();
 				}

@@ -233,7 +233,7 @@ public class ClientPanelScript : MonoBehaviour
             yield return new WaitForSeconds(1);
         }
         Debug.Log("www 响应");
-        if (w.isDone)
+        if (w.isDone && w.error == null)
         {
             Debug.Log("修改头像成功。");
         }

@@ -117,7 +117,7 @@ public class FriendDataManager
             XmlDocument xml = new XmlDocument();
             xml.LoadXml(text);
             XmlNode node = xml.SelectSingleNode("root/data");
-            xml.SelectSingleNode("root/code").InnerText = Game.getCode(node.ToString());
+            xml.SelectSingleNode("root/code").InnerText = Game.getCode(node.OuterXml);
             xml.SelectSingleNode("root/ck").InnerText = uid;
 
             text = xml.InnerXml;
@@ -159,7 +159,7 @@ public class FriendDataManager
         XmlNode cache = d.SelectSingleNode("root/cache");
         string code = d.SelectSingleNode("root/code").InnerText;
 
-        string impl = Game.getCode(n.ToString());
+        string impl = Game.getCode(n.OuterXml);
 
         if (impl.Equals(code))
         {
@@ -295,7 +295,7 @@ public class FriendDataManager
         XmlNode n = xml.SelectSingleNode("root/data");
         string code = xml.SelectSingleNode("root/code").InnerText;
 
-        string impl = Game.getCode(n.ToString());
+        string impl = Game.getCode(n.OuterXml);
 
         if (impl.Equals(code))
         {
@@ -311,7 +311,7 @@ public class FriendDataManager
 
             n.InnerText = result.ToString();
 
-            xml.SelectSingleNode("root/code").InnerText = Game.getCode(n.ToString());
+            xml.SelectSingleNode("root/code").InnerText = Game.getCode(n.OuterXml);
 
             xmldatastr = xml.InnerXml;
             Debug.Log("xml save:" + xmldatastr);

@@ -179,7 +179,7 @@ public class Game
 			System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
 			xmlDocument.LoadXml(text2);
 			System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
-			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(xmlNode.ToString());
+			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(xmlNode.OuterXml);
 			xmlDocument.SelectSingleNode("root/ck").InnerText = uid;
 			text2 = xmlDocument.InnerXml;
 			Debug.Log("CreateXML:" + text2);
@@ -209,7 +209,7 @@ public class Game
 		}
 		System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
 		string innerText = xmlDocument.SelectSingleNode("root/code").InnerText;
-		string code = getCode(xmlNode.ToString());
+		string code = getCode(xmlNode.OuterXml);
 		if (code.Equals(innerText))
 		{
 			string innerText2 = xmlNode.SelectSingleNode("base").InnerText;
@@ -450,7 +450,7 @@ public class Game
 		xmlDocument.LoadXml(xmldatastr);
 		System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
 		string innerText = xmlDocument.SelectSingleNode("root/code").InnerText;
-		string code = getCode(xmlNode.ToString());
+		string code = getCode(xmlNode.OuterXml);
 		if (code.Equals(innerText))
 		{
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(string.Empty);
@@ -557,7 +557,7 @@ public class Game
 				stringBuilder.Append("</" + key + ">");
 			}
 			xmlNode.SelectSingleNode("scores").InnerXml = stringBuilder.ToString();
-			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(xmlNode.ToString());
+			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(xmlNode.OuterXml);
 			xmldatastr = xmlDocument.InnerXml;
 			Debug.Log("xml save:" + xmldatastr.Length);
 		}

@@ -166,7 +166,7 @@ public class MailDataManager
             doc.LoadXml(data);
             XmlNode node = doc.SelectSingleNode("root/data");
 
-            doc.SelectSingleNode("root/code").InnerText = Game.getCode(node.ToString());
+            doc.SelectSingleNode("root/code").InnerText = Game.getCode(node.OuterXml);
             doc.SelectSingleNode("root/ck").InnerText = uid;
 
             data = doc.InnerXml;
@@ -205,7 +205,7 @@ public class MailDataManager
 
         XmlNode node = document.SelectSingleNode("root/data");
         string code = document.SelectSingleNode("root/code").InnerText;
-        string mrk = Game.getCode(node.ToString());
+        string mrk = Game.getCode(node.OuterXml);
 
         if (mrk.Equals(code))
         {
@@ -273,7 +273,7 @@ public class MailDataManager
 
         XmlNode node = doc.SelectSingleNode("root/data");
         string code = doc.SelectSingleNode("root/code").InnerText;
-        string mrk = Game.getCode(node.ToString());
+        string mrk = Game.getCode(node.OuterXml);
 
         if (mrk.Equals(code))
         {
@@ -290,7 +290,7 @@ public class MailDataManager
 
 
             node.InnerText = sb.ToString();
-            doc.SelectSingleNode("root/code").InnerText = Game.getCode(node.ToString());
+            doc.SelectSingleNode("root/code").InnerText = Game.getCode(node.OuterXml);
 
             res = doc.InnerXml;
 

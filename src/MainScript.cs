@@ -538,7 +538,8 @@ public class MainScript : MonoBehaviour {
 			if(focusOuted){
 				Debug.Log("切入");
 				Game.Instance.setServerTimeToInitLife(null);
-				this.initUiData();
+				if(inited)
+					this.initUiData();
 			}
 		}
 		focusOuted = !focusStatus;

@@ -133,6 +133,8 @@ public class ResourcesManager
             if (texture == null)
             {
                 Debug.Log("[ResourcesManager]" + localDir + name + " not found..");
+                onLoaded(null);
+                return;
             }
             Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             onLoaded(sprite);
@@ -224,6 +226,10 @@ public class ResourcesManager
 						cacheObject(item.cacheName,sprite);
 						batchItemLoaded(item);
 					},item.extType);
+				break;
+			case ResourceType.Sound:
+				cacheObject(item.cacheName,Resources.Load<AudioClip>(item.localDir + "/" + item.name));
+				batchItemLoaded(item);
 				break;
 			}
 		}

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 public class ZDDataManager
 {
@@ -310,7 +311,11 @@ public class ZDDataManager
 			//新的周赛最高分
 			if(newTeamData.levelScores.Count>0)
 			{
-				EncryptValue[] weekscores = new EncryptValue[newTeamData.levelScores.Count];
+				EncryptValue[] weekscores = new EncryptValue[newTeamData.levelScores.Keys.Last()];
+				for(int i=0;i<weekscores.Length;i++)
+				{
+					weekscores[i] = new EncryptValue(0);
+				}
 				foreach(int lvidx in newTeamData.levelScores.Keys)
 				{
 					weekscores[lvidx-1] = new EncryptValue(newTeamData.levelScores[lvidx].score.value);

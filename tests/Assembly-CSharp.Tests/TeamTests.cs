@@ -349,5 +349,7 @@ public class TeamTests
 		Assert.Empty(ZDDataManager.rollInfos);
 		ZDDataManager.parseData(team + "1100!12,1");
 		Assert.Equal(new[] { "大雄刷新了第1关高分纪录" }, ZDDataManager.rollInfos.Values);
+		ZDDataManager.parseData(team + "1100#3;20160004;700!12,1");
+		Assert.Equal(new[] { 1100, 0, 700 }, Game.Instance.scores[BuildScript.getScoreTag(21)].Select(s => s.value));
 	}
 }

@@ -299,12 +299,12 @@ public class BossControl : MonoBehaviour
         int strength = Random.Range(1, MaxMonsterStrength - 1);
 
         Board effBoard = lstCanEffect[rnd];
-        // mustWait is held from selection until the projectile lands, so the board can wait for
+        // mustWait is held from selection until the monster is placed, so the board can wait for
         // this tile while the animation plays.
         effBoard.mustWait = true;
 
-        // Counted at selection time, and it also drives the monster definition index below; the
-        // other casts bump this same counter.
+        // Counted at selection time, and it also drives the monster definition index below; only
+        // summons count against maxMonsters.
         monsterCasted++;
 
         Bone boltPoint = anim.skeleton.FindBone("MagicPoint");
@@ -322,8 +322,8 @@ public class BossControl : MonoBehaviour
                     panelIdx = 0;
                 panel.SetMonsterDef(effBoard.arrayRef[0], effBoard.arrayRef[1], panelIdx);
 
-                // The panel is placed 0.5 s later, but mustWait is cleared right away, after the
-                // appear animation starts.
+                // The panel is placed 0.5 s later, after the appear animation starts; mustWait is
+                // cleared only once it is placed.
                 LeanTween.delayedCall(0.5f, () => { 
                     if (effBoard.frontPanel == null)
                     {
@@ -334,9 +334,9 @@ public class BossControl : MonoBehaviour
                     {
                         effBoard.frontPanel.setType(JMFUtils.gm.frontPanelTypes[MonsterTypeIndex], strength, true);
                     }
+                    effBoard.mustWait = false;
                 });
                 JMFUtils.gm.animScript.doAnim(animType.MONSTERAPEAR, effBoard.arrayRef);
-                effBoard.mustWait = false;
             });
         }); 
 
@@ -394,10 +394,6 @@ public class BossControl : MonoBehaviour
         int rnd = Random.Range(0, cComboRefs);
         Board effBoard = lstCanEffect[rnd];
         effBoard.mustWait = true;
-
-        // This bumps the same counter that limits summons, so ordinary casts also use up
-        // maxMonsters.
-        monsterCasted++;
 
         Bone boltPoint = anim.skeleton.FindBone("MagicPoint");
         Vector3 magicPoint = new Vector3(boltPoint.worldX, boltPoint.worldY, transform.position.z);
@@ -468,8 +464,6 @@ public class BossControl : MonoBehaviour
         Board effBoard = lstCanEffect[rnd];
         effBoard.mustWait = true;
 
-        monsterCasted++;
-
         Bone boltPoint = anim.skeleton.FindBone("MagicPoint");
         Vector3 magicPoint = new Vector3(boltPoint.worldX, boltPoint.worldY, transform.position.z);
         magicPoint = transform.TransformPoint(magicPoint);
@@ -538,8 +532,6 @@ public class BossControl : MonoBehaviour
         Board effBoard = lstCanEffect[rnd];
         effBoard.mustWait = true;
 
-        monsterCasted++;
-
         Bone boltPoint = anim.skeleton.FindBone("MagicPoint");
         Vector3 magicPoint = new Vector3(boltPoint.worldX, boltPoint.worldY, transform.position.z);
         magicPoint = transform.TransformPoint(magicPoint);
@@ -594,8 +586,6 @@ public class BossControl : MonoBehaviour
         int rnd = Random.Range(0, cComboRefs);
         Board effBoard = lstCanEffect[rnd];
         effBoard.mustWait = true;
-
-        monsterCasted++;
 
         Bone boltPoint = anim.skeleton.FindBone("MagicPoint");
         Vector3 magicPoint = new Vector3(boltPoint.worldX, boltPoint.worldY, transform.position.z);

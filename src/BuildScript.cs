@@ -355,7 +355,7 @@ public class BuildScript : MonoBehaviour
                     int bgIndex = floorIndex % floorBGs.Length;
 
                     floorTrans = createFloor(floorIndex, floorBGs[bgIndex],
-                        curPlayedLevel < levelIndex);
+                        curPlayedLevel < levelInitCount + levelIndex);
                     if (floorTrans == null)
                         continue;
                 }

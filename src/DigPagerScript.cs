@@ -60,13 +60,19 @@ public class DigPagerScript: MonoBehaviour
 		JMFRelay.dlgOnDigRoll += nextPage;
 	}
 
+	void OnDestroy() {
+		JMFRelay.dlgOnGameStart -= init;
+		JMFRelay.dlgOnDigRoll -= nextPage;
+	}
+
 	/**
 	 * 페이지. 
 	 */
 	void nextPage() {
 		
-		// curIndex starts at -1, so the first call only lights dot 0.
-		if (curIndex >= 0) {
+		// curIndex starts at -1, so the first call only lights dot 0; past the last dot there is
+		// none to clear.
+		if (curIndex >= 0 && curIndex < dots.Length) {
 			dots [curIndex].GetComponent<Image> ().sprite = dot_mark;
 		}
 

@@ -522,11 +522,12 @@ public class GamePanelScript : MonoBehaviour
 			// On the mask, border pixels are averaged with the background; elsewhere alpha becomes
 			// the inverse of the tile alpha, so tiled cells are cut out of the mask.
 			if(levelHoleArr[i].a!=0) {
+				Color bg = bgArr[i];
 				bgArr[i] = levelHoleArr[i];
-				bgArr[i].r= (bgArr[i].r+levelHoleArr[i].r)/2;
-				bgArr[i].g= (bgArr[i].g+levelHoleArr[i].g)/2;
-				bgArr[i].b= (bgArr[i].b+levelHoleArr[i].b)/2;
-				bgArr[i].a=bgArr[i].a+levelHoleArr[i].a;
+				bgArr[i].r= (bg.r+levelHoleArr[i].r)/2;
+				bgArr[i].g= (bg.g+levelHoleArr[i].g)/2;
+				bgArr[i].b= (bg.b+levelHoleArr[i].b)/2;
+				bgArr[i].a=bg.a+levelHoleArr[i].a;
 				bgArr[i].a= bgArr[i].a>1 ? 1 : bgArr[i].a;
 			}else{
 				bgArr[i].a= 1-levelPanelPixArr[i].a;
@@ -1318,7 +1319,7 @@ public class GamePanelScript : MonoBehaviour
 	/// <summary>
 	/// x, y count from the bottom left; the layout index counts from the top row. Example: width 9,
 	/// height 9, (2,0) turns into row 8 and index 74. Returns null when no monster is mapped there
-	/// or its index is past MonsterDefs.
+	/// or its index is outside MonsterDefs.
 	/// </summary>
 	public MonsterDefine GetMonsterDef(int x,int y) {
 		y = JMFUtils.gm.boardHeight - (y+1);
@@ -1326,7 +1327,7 @@ public class GamePanelScript : MonoBehaviour
 		if (MonsterPos.ContainsKey (pos) == false)
 			return null;
 		int idx = MonsterPos [pos];
-		if (idx >= MonsterDefs.Length)
+		if (MonsterDefs == null || idx < 0 || idx >= MonsterDefs.Length)
 			return null;
 		return MonsterDefs [idx];
 	}

@@ -412,9 +412,7 @@ public class LevelWinCondition
 	}
 
 	/// <summary>
-	/// All goal flags are reset first so each flag reflects only this XML. isDigGame and
-	/// isDomainGame are not reset, so they can stay true from an earlier parse on the same
-	/// instance.
+	/// All goal flags are reset first so each flag reflects only this XML.
 	/// </summary>
 	private void fromXML(XmlNode wcNode)
 	{
@@ -429,6 +427,8 @@ public class LevelWinCondition
 		this.isTreasureGame = false;
 		this.isKillBossGame = false;
 		this.isKillMonsterGame = false;
+		this.isDigGame = false;
+		this.isDomainGame = false;
 
 		XmlNode xmlNode = wcNode.SelectSingleNode("time");
 		if (xmlNode != null)

@@ -59,7 +59,7 @@ public class MonsterControl : MonoBehaviour {
         {
             faintCount--;
             Debug.Log("faintcount:" + faintCount);
-            if (faintCount == 0)
+            if (faintCount == 0 && !isDead())
             {                
                 playAnim(BossControl.AnimType.Idle);
             }
@@ -75,6 +75,7 @@ public class MonsterControl : MonoBehaviour {
         if (val <= 0)
             return;
 
+        LeanTween.cancel(txtHurt.gameObject);
         LeanTween.textAlpha(txtHurt.GetComponent<RectTransform>(), 1, 0.2f);
 
         curLife.change(-val);

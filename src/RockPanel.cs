@@ -123,6 +123,7 @@ public class RockPanel : PanelDefinition
                         minPopNum = 1;
                         maxPopNum = 3;
 
+                        minItem = 1;
                         itemMinNum = 1;
                         itemMaxNum = 1;
 
@@ -134,6 +135,7 @@ public class RockPanel : PanelDefinition
                         minPopNum = 2;
                         maxPopNum = 3;
 
+                        minItem = 1;
                         itemMinNum = 1;
                         itemMaxNum = 1;
 
@@ -145,6 +147,7 @@ public class RockPanel : PanelDefinition
                         minPopNum = 2;
                         maxPopNum = 3;
 
+                        minItem = 1;
                         itemMinNum = 1;
                         itemMaxNum = 1;
 
@@ -156,6 +159,7 @@ public class RockPanel : PanelDefinition
                         minPopNum = 3;
                         maxPopNum = 4;
 
+                        minItem = 1;
                         itemMinNum = 1;
                         itemMaxNum = 1;
 

@@ -47,7 +47,7 @@ public class ScoreParticleScript : MonoBehaviour
 			ps.SetActive (true);
 			ps.transform.localPosition = poses[i];
 			float delayVal = Random.Range(0.0f, 0.3f);
-			float distance = Vector3.Distance(poses[i], pos);
+			float distance = Vector3.Distance(ps.transform.position, pos);
 			// Travel time scales with distance at 800 units per second, so near and far particles
 			// arrive at the same speed.
 			float moveVal = distance / 800f;

@@ -137,6 +137,22 @@ public class ActorTests
 	}
 
 	[Fact]
+	public void TheBossOrdinaryCastsLeaveItsSummonsToMaxMonsters()
+	{
+		Level.Open(19);
+		BossControl boss = JMFUtils.wc.bossControl;
+		Func<int> monsters = () => Count(b => b.frontPanel != null && b.frontPanel.pndDef is MonsterPanel);
+		boss.maxMonsters = 2;
+		Level.Standard();
+		Assert.True(Play.Until(() => monsters() == 1));
+		boss.monsterRate = 0;
+		AnyMove();
+		boss.monsterRate = 100;
+		AnyMove();
+		Assert.True(Play.Until(() => monsters() == 2));
+	}
+
+	[Fact]
 	public void BossDamageIsClampedToItsLifeAndADeadBossCastsNothing()
 	{
 		Level.Open(15);
@@ -205,6 +221,7 @@ public class ActorTests
 		Assert.Equal(0.5f, alpha());
 		Game.Instance.lastAreaLevel[BuildScript.getScoreTag(1)] = new EncryptValue(30);
 		int[] before = Game.Instance.pops.Select(p => p.value).ToArray();
+		int tools = Game.Instance.items.Sum(i => i.number.value);
 		rock.durability = 0;
 		rock.gotHit();
 		Assert.Null(JMFUtils.gm.board[0, 1].frontPanel);
@@ -212,6 +229,7 @@ public class ActorTests
 		int[] gained = Game.Instance.pops.Select((p, i) => p.value - before[i]).Where(n => n != 0).ToArray();
 		Assert.NotEmpty(gained);
 		Assert.All(gained, n => Assert.Equal(1, n));
+		Assert.Equal(tools + 1, Game.Instance.items.Sum(i => i.number.value));
 		Assert.True(Game.Instance.funcIsOpened("00017_chest_0_4"));
 	}
 

@@ -12,6 +12,8 @@ public class BaseLocalizationSprite : MonoBehaviour {
     protected virtual void checkLocalizationSprite()
     {
         Sprite curSprite = (renderer as SpriteRenderer).sprite;
+        if (curSprite == null)
+            return;
         string assetName = Language.getLocalizationAssetName(curSprite.texture.name, Language.ResourceType.SPRITE);
         Sprite[] sprites = Resources.LoadAll<Sprite>(assetName);
         foreach (Sprite spr in sprites)

@@ -103,7 +103,7 @@ public class BuyPowerPanelScript : MonoBehaviour {
 		// Splits the seconds left into a mm:ss string; 125.2 gives min 2 and sec 5, shown as
 		// "02:05".
 		int min = Mathf.FloorToInt( totalLeftTime / 60);
-		int sec = Convert.ToInt32(totalLeftTime - min * 60);
+		int sec = Mathf.FloorToInt(totalLeftTime - min * 60);
 
 		string  tip = string.Empty;
 		if(min < 10){ tip = "0";}

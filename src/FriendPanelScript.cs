@@ -217,7 +217,7 @@ public class FriendPanelScript : MonoBehaviour {
 				nr.Add(fd);
 			}
 			while(nr.Count>30){
-				int r = Random.Range(0,nr.Count-1);
+				int r = Random.Range(0,nr.Count);
 				nr.RemoveAt(r);
 			}
 			createObj(friendItem,nr,0);
@@ -296,6 +296,7 @@ public class FriendPanelScript : MonoBehaviour {
 			}else{
 				ShowTip("没有任何好友信息\n快去邀请好友吧", 1, Color.red);
 				FriendDataManager.Instance.parseBaseData(string.Empty);
+				refreshData();
 			}
 			FriendDataManager.Instance.save();
 		}
@@ -328,7 +329,7 @@ public class FriendPanelScript : MonoBehaviour {
 			if(w.text.Equals("0")){
 				//对方已邀请，直接同意
 				
-				FriendDataManager.Instance.cacheInvite.Add(item.id,System.DateTime.Now.Ticks/10000000);
+				FriendDataManager.Instance.cacheInvite[item.id] = System.DateTime.Now.Ticks/10000000;
 				FriendDataManager.Instance.save();
 				item.updateTime = true;
 				ShowTip("已经是好友了", 1, Color.red);

@@ -74,9 +74,9 @@ public class HnAudioPlayer : HnAudioControler
     /// </summary>
     public void playMainMusic()
     {
-        // A source muted by Pause still counts as playing, so this returns without switching
-        // tracks.
-        if (bgMusicSource.isPlaying)
+        // Returns only while bgMusic2 is heard. A source muted by Pause still reports playing,
+        // so that alone does not count.
+        if (bgMusicSource.isPlaying && bgMusicSource.clip == bgMusic2 && bgMusicSource.volume > 0)
             return;
         setMusic(bgMusic2);
         Play(0, 0.5f);

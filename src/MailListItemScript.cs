@@ -302,6 +302,7 @@ public class MailListItemScript : MonoBehaviour, IPointerClickHandler
                 texture2d.SetPixels(0, 0, logoTexture.width, logoTexture.height, logoTexture.GetPixels());
                 texture2d.Apply();
                 byte[] tagThumb = texture2d.EncodeToPNG();
+                Destroy(texture2d);
 
                 AndroidPluginManager.Instance.wxShareUrl(true, description, tagName, link, tagThumb);
             };

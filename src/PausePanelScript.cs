@@ -56,6 +56,8 @@ public class PausePanelScript : MonoBehaviour
         }else if(on) {
           ap.bgmPlayer.audio.Play();
           ap.enableMusic = true;
+        }else{
+          ap.enableMusic = false;
         }
       }
     }

@@ -63,8 +63,10 @@ public class PopUpPanelScript : MonoBehaviour {
 		mask = transform.FindChild ("Mask").gameObject.GetComponent<Image>();
 		mask.gameObject.SetActive (true);
 		// The mask starts visible and fades out over one second at start-up. It is then
-		// deactivated so showMask takes its fade-in path the first time it runs.
-		LeanTween.alpha (mask.rectTransform, 0f, 1f).setOnComplete (() => {
+		// deactivated so showMask takes its fade-in path the first time it runs; a panel shown
+		// during the fade cancels it through ltDesc, as after hideMask.
+		ltDesc = LeanTween.alpha (mask.rectTransform, 0f, 1f).setOnComplete (() => {
+			ltDesc = null;
 			mask.gameObject.SetActive (false);
 		});
 	}
@@ -98,8 +100,8 @@ public class PopUpPanelScript : MonoBehaviour {
 				direction = panelPopDirections[curObj.name];
 			}
 
-			// Directions other than Left and Center have no case. For those, the callback never
-			// runs, the panel stays active, and the onCallback chain from showObj never fires.
+			// Left slides out and Center shrinks. The other directions open without a tween, so
+			// they close at once.
 			switch (direction) {
 				case PopDirection.Left:
 					// Off-screen to the left means half the root canvas width plus half the panel
@@ -112,6 +114,9 @@ public class PopUpPanelScript : MonoBehaviour {
 				case PopDirection.Center:
 					LeanTween.cancel (curObj);
 					LeanTween.scale(curObj.GetComponent<RectTransform>(),new Vector3(0.6f,0.6f,0.6f),0.3f).setEase(LeanTweenType.easeInQuint).setOnComplete(callback);
+					break;
+				default:
+					callback();
 					break;
 			}
 		}
@@ -582,8 +587,8 @@ public class PopUpPanelScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Holds the running mask fade-out from hideMask. It is non-null only until that fade completes
-	/// or showMask cancels it.
+	/// Holds the running mask fade-out from Start or hideMask. It is non-null only until that fade
+	/// completes or showMask cancels it.
 	/// </summary>
 	private LTDescr ltDesc;
 
@@ -591,7 +596,7 @@ public class PopUpPanelScript : MonoBehaviour {
 	/// 显示mask遮罩
 	/// </summary>
 	public void showMask(){
-		// A pending ltDesc means a hide fade is still running. It is cancelled so its completion
+		// A pending ltDesc means a fade-out is still running. It is cancelled so its completion
 		// callback cannot deactivate the mask after a new panel has opened. The null reset keeps a
 		// later show from taking this path again.
 		if (this.mask.gameObject.activeSelf == false ||  ltDesc != null) {

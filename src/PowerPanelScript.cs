@@ -122,7 +122,7 @@ public class PowerPanelScript : MonoBehaviour {
 	private string getTimeTip(){
 		float updateTime = MainScript.updateLifeLeftTime;
 		int minute = Mathf.FloorToInt(updateTime / 60);
-		int second = Convert.ToInt32(updateTime - minute * 60);
+		int second = Mathf.FloorToInt(updateTime - minute * 60);
 		string tip = string.Empty;
 		if(minute < 10){
 			tip = "0";

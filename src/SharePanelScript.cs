@@ -21,12 +21,17 @@ public class SharePanelScript : MonoBehaviour {
     /// Tracks whether the panel is slid out, so BtnShare toggles it.
     /// </summary>
     private bool showed;
+    /// <summary>
+    /// The slid-in height, read at Start; both moves are measured from it.
+    /// </summary>
+    private float originY;
 
     UnityEngine.UI.Button btnShare;
     UnityEngine.UI.Button wxFriend;
     UnityEngine.UI.Button wxPYQ;
     // Use this for initialization
     void Start() {
+        originY = transform.localPosition.y;
         Transform trans = transform.FindChild("BtnShare");
         if (trans != null)
             btnShare = trans.GetComponent<UnityEngine.UI.Button>();
@@ -57,19 +62,19 @@ public class SharePanelScript : MonoBehaviour {
         else {
             show();
         }
-        // The flag flips after the move starts. Rapid taps can stack moves, because each one is
-        // relative to the current position.
+        // The flag flips after the move starts. Each move ends at a fixed height, so rapid taps
+        // do not stack.
         showed = !showed;
     }
 
     void show() {
-        // show slides down 140 px and hide slides back up by the same amount.
-        float targetY = transform.localPosition.y - 140;
+        // show slides 140 px below the slid-in height and hide slides back to it.
+        float targetY = originY - 140;
         LeanTween.moveLocalY(gameObject, targetY, 0.3f);
     }
 
     void hide() {
-        float targetY = transform.localPosition.y + 140;
+        float targetY = originY;
         LeanTween.moveLocalY(gameObject, targetY, 0.3f);
     }
 

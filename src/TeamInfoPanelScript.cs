@@ -174,6 +174,10 @@ public class TeamInfoPanelScript : MonoBehaviour
 			ShowTip ("战队名称不能为空", 1.0f, Color.red);
 			return;
 		}
+		if (PlatformSDK.Scripts.KeywordsFilter.hasKeyword (nameEdit.Value)) {
+			ShowTip ("战队名称不能使用敏感词", 1.0f, Color.red);
+			return;
+		}
 		ZDDataManager.Instance.updateZd_s408 (nameEdit.Value, teamData.psw, (succ, info) => {
 			if (succ) {
 				teamData.name = nameEdit.Value;

@@ -22,6 +22,7 @@ public class ZDTeamShareScript : SharePanelScript {
         newTex.SetPixels(0, 0, tex.width, tex.height, tex.GetPixels());
         newTex.Apply();
         byte[] bytes = newTex.EncodeToPNG();
+        Destroy(newTex);
 
         WXMessage msg = new WXMessage();
         // The team name and password go into the title, so myTeam must be non-null.

@@ -35,6 +35,8 @@ public class MapTests
 	{
 		Play.Start();
 		Assert.True(Play.Until(() => Play.Active(Popup + "PetPanel")));
+		Play.Do("wait 1.5");
+		Assert.True(Play.Active(Popup + "Mask"));
 		Play.Do("click " + Popup + "PetPanel/UserHead[1]", "click " + Popup + "PetPanel/BtnOK");
 		Assert.True(Play.Until(() => Game.Instance.localdata_version.value >= 10000));
 		Assert.Equal("30", Play.Text(Top + "PowerPanel/Text"));
@@ -286,6 +288,20 @@ public class MapTests
 		Assert.Equal("小红", Game.Instance.pname);
 		Fresh.Saved();
 		Assert.Equal("小红", Game.Instance.pname);
+	}
+
+	[Fact]
+	public void MainMusicPlaysAfterTheLoginMusicStopped()
+	{
+		Play.StartWithPet();
+		HnAudioPlayer.instance.playLoginMusic();
+		HnAudioPlayer.instance.stopLoginMusic();
+		Play.Do("wait 1");
+		HnAudioPlayer.instance.playMainMusic();
+		Play.Do("wait 1");
+		AudioSource music = GameObject.Find("Audio").GetComponent<AudioSource>();
+		Assert.Equal("bgmusic2", music.clip.name);
+		Assert.True(music.volume > 0);
 	}
 
 	[Fact]

@@ -60,6 +60,16 @@ public class PanelTests
 	}
 
 	[Fact]
+	public void APanelOpenedFromTheRightClosesForTheNext()
+	{
+		Play.StartWithPet();
+		GameObject.Find("PopupPanel").GetComponent<PopUpPanelScript>().setPopDirection("StructPanel", PopUpPanelScript.PopDirection.Right);
+		Play.Do("click Main/Struct", "wait 0.5", "click " + Top + "CoinPanel", "wait 0.5");
+		Assert.False(Play.Active(Popup + "StructPanel"));
+		Assert.Equal("StorePanel", Play.Top()?.name);
+	}
+
+	[Fact]
 	public void ShortOfGoldOpensTheStoreWhichSellsOnlyWhenPaid()
 	{
 		Play.StartWithPet(g =>

@@ -168,27 +168,27 @@ public class Game
 
 	private void createFile()
 	{
-		string text = "initData/users/sysdata_pub";
-		TextAsset textAsset = Resources.Load<TextAsset>(text);
-		Debug.Log("dataPath:" + text);
+		string dataPath = "initData/users/sysdata_pub";
+		TextAsset textAsset = Resources.Load<TextAsset>(dataPath);
+		Debug.Log("dataPath:" + dataPath);
 		if (textAsset != null)
 		{
 			Debug.Log("www.text:" + textAsset.text);
-			string text2 = FileReader.Decrypt(textAsset.text);
-			Debug.Log("data:" + text2);
+			string data = FileReader.Decrypt(textAsset.text);
+			Debug.Log("data:" + data);
 			System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
-			xmlDocument.LoadXml(text2);
-			System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
-			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(xmlNode.OuterXml);
+			xmlDocument.LoadXml(data);
+			System.Xml.XmlNode dataNode = xmlDocument.SelectSingleNode("root/data");
+			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(dataNode.OuterXml);
 			xmlDocument.SelectSingleNode("root/ck").InnerText = uid;
-			text2 = xmlDocument.InnerXml;
-			Debug.Log("CreateXML:" + text2);
-			FileReader.CreateXML(savepath, text2);
+			data = xmlDocument.InnerXml;
+			Debug.Log("CreateXML:" + data);
+			FileReader.CreateXML(savepath, data);
 			Debug.Log("global config saved to:" + savepath);
 		}
 		else
 		{
-			Debug.Log("not found resource:" + text);
+			Debug.Log("not found resource:" + dataPath);
 		}
 	}
 
@@ -207,35 +207,26 @@ public class Game
 		{
 			Debug.Log("loadData:" + xmlDocument.InnerXml.Length);
 		}
-		System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
-		string innerText = xmlDocument.SelectSingleNode("root/code").InnerText;
-		string code = getCode(xmlNode.OuterXml);
-		if (code.Equals(innerText))
+		System.Xml.XmlNode dataNode = xmlDocument.SelectSingleNode("root/data");
+		string savedCode = xmlDocument.SelectSingleNode("root/code").InnerText;
+		string code = getCode(dataNode.OuterXml);
+		if (code.Equals(savedCode))
 		{
-			string innerText2 = xmlNode.SelectSingleNode("base").InnerText;
-			parseBaseData(innerText2);
-			string innerText3 = xmlNode.SelectSingleNode("config").InnerText;
-			parseConfig(innerText3);
-			string innerText4 = xmlNode.SelectSingleNode("func").InnerText;
-			parseFunc(innerText4);
-			string innerText5 = xmlNode.SelectSingleNode("item").InnerText;
-			parseItem(innerText5);
-			string innerText6 = xmlNode.SelectSingleNode("pop").InnerText;
-			parsePop(innerText6);
-			string innerText7 = xmlNode.SelectSingleNode("bottle").InnerText;
-			parseBottle(innerText7);
-			string innerText8 = xmlNode.SelectSingleNode("sign").InnerText;
-			parseSign(innerText8);
-			string innerText9 = xmlNode.SelectSingleNode("giftbag").InnerText;
-			parseGiftbag(innerText9);
-			System.Xml.XmlNode xmlNode2 = xmlNode.SelectSingleNode("pets");
-			parsePets(xmlNode2);
-			System.Xml.XmlNode xmlNode3 = xmlNode.SelectSingleNode("scores");
-			if (xmlNode3 != null)
+			parseBaseData(dataNode.SelectSingleNode("base").InnerText);
+			parseConfig(dataNode.SelectSingleNode("config").InnerText);
+			parseFunc(dataNode.SelectSingleNode("func").InnerText);
+			parseItem(dataNode.SelectSingleNode("item").InnerText);
+			parsePop(dataNode.SelectSingleNode("pop").InnerText);
+			parseBottle(dataNode.SelectSingleNode("bottle").InnerText);
+			parseSign(dataNode.SelectSingleNode("sign").InnerText);
+			parseGiftbag(dataNode.SelectSingleNode("giftbag").InnerText);
+			parsePets(dataNode.SelectSingleNode("pets"));
+			System.Xml.XmlNode scoresNode = dataNode.SelectSingleNode("scores");
+			if (scoresNode != null)
 			{
-				Debug.Log("!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!\n" + xmlNode3.InnerXml);
+				Debug.Log("!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!\n" + scoresNode.InnerXml);
 			}
-			parseScores(xmlNode3);
+			parseScores(scoresNode);
 		}
 	}
 

@@ -232,35 +232,35 @@ public class Game
 
 	private void parseBaseData(string data)
 	{
-		string[] array = data.Split("!".ToCharArray());
-		pid = array[0];
-		account = array[1];
-		pname = array[2];
-		phead = array[3];
-		playerid2 = array[4];
-		localdata_version = new EncryptValue(int.Parse(array[5]));
-		diamond = new EncryptValue(int.Parse(array[6]));
-		gold = new EncryptValue(int.Parse(array[7]));
-		life = new EncryptValue(int.Parse(array[8]));
-		maxlife = new EncryptValue(int.Parse(array[9]));
-		nextUpdateLifeTime = System.Convert.ToInt64(array[10]);
-		vipPowerEndTime = System.Convert.ToInt64(array[11]);
-		curLevel = new EncryptValue(int.Parse(array[12]));
-		curpet_index = int.Parse(array[13]);
-		pstar = new EncryptValue(int.Parse(array[14]));
-		firstRecharge = array[15];
-		for (int i = 16; i < array.Length; i++)
+		string[] fields = data.Split("!".ToCharArray());
+		pid = fields[0];
+		account = fields[1];
+		pname = fields[2];
+		phead = fields[3];
+		playerid2 = fields[4];
+		localdata_version = new EncryptValue(int.Parse(fields[5]));
+		diamond = new EncryptValue(int.Parse(fields[6]));
+		gold = new EncryptValue(int.Parse(fields[7]));
+		life = new EncryptValue(int.Parse(fields[8]));
+		maxlife = new EncryptValue(int.Parse(fields[9]));
+		nextUpdateLifeTime = System.Convert.ToInt64(fields[10]);
+		vipPowerEndTime = System.Convert.ToInt64(fields[11]);
+		curLevel = new EncryptValue(int.Parse(fields[12]));
+		curpet_index = int.Parse(fields[13]);
+		pstar = new EncryptValue(int.Parse(fields[14]));
+		firstRecharge = fields[15];
+		for (int i = 16; i < fields.Length; i++)
 		{
 			switch (i)
 			{
 			case 16:
-				zdid = array[i];
+				zdid = fields[i];
 				break;
 			case 17:
-				psw = array[i];
+				psw = fields[i];
 				break;
 			case 18:
-				telphone = array[i];
+				telphone = fields[i];
 				break;
 			}
 		}
@@ -268,53 +268,53 @@ public class Game
 
 	private void parseConfig(string data)
 	{
-		string[] array = data.Split("!".ToCharArray());
-		musicIsOn = ((array[0] == "1") ? true : false);
-		soundIsOn = ((array[1] == "1") ? true : false);
-		if (array[2] != string.Empty)
+		string[] fields = data.Split("!".ToCharArray());
+		musicIsOn = fields[0] == "1";
+		soundIsOn = fields[1] == "1";
+		if (fields[2] != string.Empty)
 		{
-			language = array[2];
+			language = fields[2];
 		}
 	}
 
 	private void parseFunc(string data)
 	{
-		string[] array = data.Split(",".ToCharArray());
+		string[] funcIds = data.Split(",".ToCharArray());
 		funcs = new List<string>();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < funcIds.Length; i++)
 		{
-			funcs.Add(array[i]);
+			funcs.Add(funcIds[i]);
 		}
 	}
 
 	private void parseItem(string data)
 	{
-		string[] array = data.Split(";".ToCharArray());
-		for (int i = 0; i < array.Length; i++)
+		string[] entries = data.Split(";".ToCharArray());
+		for (int i = 0; i < entries.Length; i++)
 		{
-			string[] array2 = array[i].Split(",".ToCharArray());
-			Item item = items[int.Parse(array2[0])];
-			item.number.value = int.Parse(array2[1]);
+			string[] fields = entries[i].Split(",".ToCharArray());
+			Item item = items[int.Parse(fields[0])];
+			item.number.value = int.Parse(fields[1]);
 		}
 	}
 
 	private void parsePop(string data)
 	{
-		string[] array = data.Split(",".ToCharArray());
+		string[] counts = data.Split(",".ToCharArray());
 		for (int i = 0; i < 6; i++)
 		{
-			pops[i] = new EncryptValue(System.Convert.ToInt16(array[i]));
+			pops[i] = new EncryptValue(System.Convert.ToInt16(counts[i]));
 		}
 	}
 
 	private void parseBottle(string data)
 	{
-		string[] array = data.Split(";".ToCharArray());
-		lifeBottle = new EncryptValue[array.Length];
-		for (int i = 0; i < array.Length; i++)
+		string[] entries = data.Split(";".ToCharArray());
+		lifeBottle = new EncryptValue[entries.Length];
+		for (int i = 0; i < entries.Length; i++)
 		{
-			string[] array2 = array[i].Split(",".ToCharArray());
-			lifeBottle[i] = new EncryptValue(System.Convert.ToInt16(array2[1]));
+			string[] fields = entries[i].Split(",".ToCharArray());
+			lifeBottle[i] = new EncryptValue(System.Convert.ToInt16(fields[1]));
 		}
 	}
 
@@ -322,11 +322,11 @@ public class Game
 	{
 		if (data.Length > 0)
 		{
-			int num = data.IndexOf(",");
-			if (num > -1)
+			int commaIndex = data.IndexOf(",");
+			if (commaIndex > -1)
 			{
-				qdIndex = int.Parse(data.Substring(0, num));
-				qdjianli = data.Substring(num + 1, data.Length - num - 1);
+				qdIndex = int.Parse(data.Substring(0, commaIndex));
+				qdjianli = data.Substring(commaIndex + 1, data.Length - commaIndex - 1);
 			}
 		}
 	}
@@ -341,25 +341,18 @@ public class Game
 
 	private void parsePets(System.Xml.XmlNode node)
 	{
-		System.Xml.XmlNodeList xmlNodeList = node.SelectNodes("pet");
-		pets = new Pet[xmlNodeList.Count];
-		for (int num = xmlNodeList.Count - 1; num >= 0; num--)
+		System.Xml.XmlNodeList petNodes = node.SelectNodes("pet");
+		pets = new Pet[petNodes.Count];
+		for (int i = petNodes.Count - 1; i >= 0; i--)
 		{
-			System.Xml.XmlNode xmlNode = xmlNodeList[num];
-			string[] array = xmlNode.InnerText.Split(",".ToCharArray());
-			int type_id_ = int.Parse(array[0]);
-			bool a_lock_ = int.Parse(array[1]) == 1;
-			int num2 = int.Parse(array[2]);
-			int num3 = int.Parse(array[3]);
-			int base_level_ = int.Parse(array[4]);
-			int num4 = int.Parse(array[5]);
-			int num5 = int.Parse(array[6]);
-			int num6 = int.Parse(array[7]);
-			int num7 = int.Parse(array[8]);
-			int num8 = int.Parse(array[9]);
-			int num9 = int.Parse(array[10]);
-			Pet pet = new Pet(type_id_, a_lock_, num2, base_level_, num3, new int[6] { num4, num5, num6, num7, num8, num9 });
-			pets[num] = pet;
+			string[] fields = petNodes[i].InnerText.Split(",".ToCharArray());
+			int id = int.Parse(fields[0]);
+			bool locked = int.Parse(fields[1]) == 1;
+			int type = int.Parse(fields[2]);
+			int exp = int.Parse(fields[3]);
+			int level = int.Parse(fields[4]);
+			int[] adds = new int[6] { int.Parse(fields[5]), int.Parse(fields[6]), int.Parse(fields[7]), int.Parse(fields[8]), int.Parse(fields[9]), int.Parse(fields[10]) };
+			pets[i] = new Pet(id, locked, type, level, exp, adds);
 		}
 	}
 
@@ -368,16 +361,16 @@ public class Game
 		System.Xml.XmlNodeList childNodes = node.ChildNodes;
 		scores = new Dictionary<string, EncryptValue[]>();
 		lastAreaLevel = new Dictionary<string, EncryptValue>();
-		for (int num = childNodes.Count - 1; num >= 0; num--)
+		for (int i = childNodes.Count - 1; i >= 0; i--)
 		{
-			System.Xml.XmlNode xmlNode = childNodes[num];
-			string name = xmlNode.Name;
-			string[] array = xmlNode.InnerText.Split(",".ToCharArray());
-			lastAreaLevel.Add(name, new EncryptValue(array.Length));
-			scores.Add(name, new EncryptValue[array.Length]);
-			for (int num2 = array.Length - 1; num2 >= 0; num2--)
+			System.Xml.XmlNode areaNode = childNodes[i];
+			string name = areaNode.Name;
+			string[] levelScores = areaNode.InnerText.Split(",".ToCharArray());
+			lastAreaLevel.Add(name, new EncryptValue(levelScores.Length));
+			scores.Add(name, new EncryptValue[levelScores.Length]);
+			for (int j = levelScores.Length - 1; j >= 0; j--)
 			{
-				scores[name][num2] = new EncryptValue(int.Parse(array[num2]));
+				scores[name][j] = new EncryptValue(int.Parse(levelScores[j]));
 			}
 		}
 	}

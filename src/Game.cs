@@ -377,20 +377,20 @@ public class Game
 
 	public void loadDefines()
 	{
-		string text = "initData/users/defines_pub";
-		TextAsset textAsset = Resources.Load<TextAsset>(text);
+		string dataPath = "initData/users/defines_pub";
+		TextAsset textAsset = Resources.Load<TextAsset>(dataPath);
 		if (textAsset == null)
 		{
-			Debug.Log("not found defines data:" + text);
+			Debug.Log("not found defines data:" + dataPath);
 			return;
 		}
-		string value = FileReader.Decrypt(textAsset.text);
-		Debug.Log("defines data:" + value);
+		string data = FileReader.Decrypt(textAsset.text);
+		Debug.Log("defines data:" + data);
 		System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
-		xmlDocument.LoadXml(value);
-		System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
-		parsePetDefines(xmlNode.SelectNodes("pets/pet"));
-		parseItemDefines(xmlNode.SelectNodes("items/item"));
+		xmlDocument.LoadXml(data);
+		System.Xml.XmlNode dataNode = xmlDocument.SelectSingleNode("root/data");
+		parsePetDefines(dataNode.SelectNodes("pets/pet"));
+		parseItemDefines(dataNode.SelectNodes("items/item"));
 	}
 
 	private void parsePetDefines(System.Xml.XmlNodeList pets)
@@ -404,21 +404,19 @@ public class Game
 	private void parseItemDefines(System.Xml.XmlNodeList itemNodes)
 	{
 		items = new Item[itemNodes.Count];
-		for (int num = itemNodes.Count - 1; num >= 0; num--)
+		for (int i = itemNodes.Count - 1; i >= 0; i--)
 		{
-			System.Xml.XmlNode xmlNode = itemNodes[num];
-			string[] array = xmlNode.InnerText.Split(",".ToCharArray());
-			Item item = new Item(array[0], array[1], int.Parse(array[2]), 0);
-			items[num] = item;
+			string[] fields = itemNodes[i].InnerText.Split(",".ToCharArray());
+			items[i] = new Item(fields[0], fields[1], int.Parse(fields[2]), 0);
 		}
 	}
 
 	public void save()
 	{
-		string text = ToString(false);
-		if (text != string.Empty)
+		string xmldatastr = ToString(false);
+		if (xmldatastr != string.Empty)
 		{
-			FileReader.CreateXML(savepath, text);
+			FileReader.CreateXML(savepath, xmldatastr);
 		}
 	}
 
@@ -432,10 +430,10 @@ public class Game
 		string xmldatastr = FileReader.LoadXML(savepath);
 		System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
 		xmlDocument.LoadXml(xmldatastr);
-		System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
-		string innerText = xmlDocument.SelectSingleNode("root/code").InnerText;
-		string code = getCode(xmlNode.OuterXml);
-		if (code.Equals(innerText))
+		System.Xml.XmlNode dataNode = xmlDocument.SelectSingleNode("root/data");
+		string savedCode = xmlDocument.SelectSingleNode("root/code").InnerText;
+		string code = getCode(dataNode.OuterXml);
+		if (code.Equals(savedCode))
 		{
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(string.Empty);
 			stringBuilder.Append(pid);
@@ -475,14 +473,14 @@ public class Game
 			stringBuilder.Append(psw);
 			stringBuilder.Append("!");
 			stringBuilder.Append(telphone);
-			xmlNode.SelectSingleNode("base").InnerText = stringBuilder.ToString();
+			dataNode.SelectSingleNode("base").InnerText = stringBuilder.ToString();
 			stringBuilder = new System.Text.StringBuilder(string.Empty);
 			stringBuilder.Append((musicIsOn ? "1" : "0"));
 			stringBuilder.Append("!");
 			stringBuilder.Append((soundIsOn ? "1" : "0"));
 			stringBuilder.Append("!");
 			stringBuilder.Append(language);
-			xmlNode.SelectSingleNode("config").InnerText = stringBuilder.ToString();
+			dataNode.SelectSingleNode("config").InnerText = stringBuilder.ToString();
 			stringBuilder = new System.Text.StringBuilder();
 			for (int i = 0; i < funcs.Count; i++)
 			{
@@ -492,7 +490,7 @@ public class Game
 				}
 				stringBuilder.Append(funcs[i]);
 			}
-			xmlNode.SelectSingleNode("func").InnerText = stringBuilder.ToString();
+			dataNode.SelectSingleNode("func").InnerText = stringBuilder.ToString();
 			stringBuilder = new System.Text.StringBuilder();
 			for (int i = 0; i < items.Length; i++)
 			{
@@ -502,7 +500,7 @@ public class Game
 				}
 				stringBuilder.Append(items[i].ToString());
 			}
-			xmlNode.SelectSingleNode("item").InnerText = stringBuilder.ToString();
+			dataNode.SelectSingleNode("item").InnerText = stringBuilder.ToString();
 			stringBuilder = new System.Text.StringBuilder();
 			for (int i = 0; i < pops.Length; i++)
 			{
@@ -512,7 +510,7 @@ public class Game
 				}
 				stringBuilder.Append(pops[i].value);
 			}
-			xmlNode.SelectSingleNode("pop").InnerText = stringBuilder.ToString();
+			dataNode.SelectSingleNode("pop").InnerText = stringBuilder.ToString();
 			stringBuilder = new System.Text.StringBuilder();
 			for (int i = 0; i < lifeBottle.Length; i++)
 			{
@@ -522,9 +520,9 @@ public class Game
 				}
 				stringBuilder.Append(i + "," + lifeBottle[i].value);
 			}
-			xmlNode.SelectSingleNode("bottle").InnerText = stringBuilder.ToString();
-			xmlNode.SelectSingleNode("sign").InnerText = qdIndex + "," + qdjianli;
-			xmlNode.SelectSingleNode("giftbag").InnerText = todaygift;
+			dataNode.SelectSingleNode("bottle").InnerText = stringBuilder.ToString();
+			dataNode.SelectSingleNode("sign").InnerText = qdIndex + "," + qdjianli;
+			dataNode.SelectSingleNode("giftbag").InnerText = todaygift;
 			stringBuilder = new System.Text.StringBuilder();
 			for (int i = 0; i < pets.Length; i++)
 			{
@@ -532,7 +530,7 @@ public class Game
 				stringBuilder.Append(pets[i].ToString());
 				stringBuilder.Append("</pet>");
 			}
-			xmlNode.SelectSingleNode("pets").InnerXml = stringBuilder.ToString();
+			dataNode.SelectSingleNode("pets").InnerXml = stringBuilder.ToString();
 			stringBuilder = new System.Text.StringBuilder();
 			foreach (string key in scores.Keys)
 			{
@@ -540,8 +538,8 @@ public class Game
 				stringBuilder.Append(GetAreaScores(key));
 				stringBuilder.Append("</" + key + ">");
 			}
-			xmlNode.SelectSingleNode("scores").InnerXml = stringBuilder.ToString();
-			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(xmlNode.OuterXml);
+			dataNode.SelectSingleNode("scores").InnerXml = stringBuilder.ToString();
+			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(dataNode.OuterXml);
 			xmldatastr = xmlDocument.InnerXml;
 			Debug.Log("xml save:" + xmldatastr.Length);
 		}
@@ -559,10 +557,10 @@ public class Game
 			return string.Empty;
 		}
 		System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(string.Empty);
-		EncryptValue[] array = scores[key];
-		for (int i = 0; i < array.Length; i++)
+		EncryptValue[] areaScores = scores[key];
+		for (int i = 0; i < areaScores.Length; i++)
 		{
-			stringBuilder.Append(array[i].value);
+			stringBuilder.Append(areaScores[i].value);
 			stringBuilder.Append(",");
 		}
 		stringBuilder.Remove(stringBuilder.Length - 1, 1);

@@ -575,60 +575,60 @@ public class Game
 
 	private long getServerTime()
 	{
-		long num = System.Convert.ToInt64((System.DateTime.Now.Ticks - localTimeWhenGetServer) / 10000);
-		if (num < 0)
+		long millis = (System.DateTime.Now.Ticks - localTimeWhenGetServer) / 10000;
+		if (millis < 0)
 		{
-			num = 0L;
+			millis = 0L;
 		}
-		num += serverTime;
-		return num;
+		millis += serverTime;
+		return millis;
 	}
 
 	public int getUpdteLifeTimeLeft()
 	{
-		long num = getServerTime();
-		long num2 = System.Convert.ToInt64((nextUpdateLifeTime - num) / 1000);
-		if (num2 < 0 || num2 > lifeUpdateTime)
+		long now = getServerTime();
+		long secondsLeft = (nextUpdateLifeTime - now) / 1000;
+		if (secondsLeft < 0 || secondsLeft > lifeUpdateTime)
 		{
-			nextUpdateLifeTime = num + lifeUpdateTime * 1000L;
-			num2 = lifeUpdateTime;
+			nextUpdateLifeTime = now + lifeUpdateTime * 1000L;
+			secondsLeft = lifeUpdateTime;
 		}
-		return (int)num2;
+		return (int)secondsLeft;
 	}
 
 	public void setServerTimeToInitLife(string servernowtime)
 	{
-		long num = 0L;
+		long now = 0L;
 		if (servernowtime == null)
 		{
-			num = getServerTime();
+			now = getServerTime();
 		}
 		else
 		{
 			setServerTime(servernowtime);
-			num = System.Convert.ToInt64(servernowtime);
+			now = System.Convert.ToInt64(servernowtime);
 		}
 		if (nextUpdateLifeTime <= 0)
 		{
-			nextUpdateLifeTime = num + lifeUpdateTime * 1000L;
+			nextUpdateLifeTime = now + lifeUpdateTime * 1000L;
 		}
-		else if (num >= nextUpdateLifeTime)
+		else if (now >= nextUpdateLifeTime)
 		{
-			int num2 = Mathf.FloorToInt((float)((num - nextUpdateLifeTime) / (lifeUpdateTime * 1000L)));
-			num2++;
-			int num3 = life.value + num2;
-			if (num3 > maxlife.value)
+			int lifeGain = Mathf.FloorToInt((now - nextUpdateLifeTime) / (lifeUpdateTime * 1000L));
+			lifeGain++;
+			int newLife = life.value + lifeGain;
+			if (newLife > maxlife.value)
 			{
-				num3 = maxlife.value;
-				nextUpdateLifeTime = num + lifeUpdateTime * 1000L;
+				newLife = maxlife.value;
+				nextUpdateLifeTime = now + lifeUpdateTime * 1000L;
 			}
 			else
 			{
-				nextUpdateLifeTime = nextUpdateLifeTime + lifeUpdateTime * 1000L * num2;
+				nextUpdateLifeTime = nextUpdateLifeTime + lifeUpdateTime * 1000L * lifeGain;
 			}
-			life.value = num3;
+			life.value = newLife;
 		}
-		if (num > vipPowerEndTime)
+		if (now > vipPowerEndTime)
 		{
 			vipPowerEndTime = 0L;
 		}
@@ -640,13 +640,12 @@ public class Game
 		{
 			return -1;
 		}
-		long num = getServerTime();
-		int num2 = life.value + 1;
-		if (num2 <= maxlife.value)
+		long now = getServerTime();
+		if (life.value + 1 <= maxlife.value)
 		{
 			Instance.life.change(1);
 		}
-		nextUpdateLifeTime = num + lifeUpdateTime * 1000L;
+		nextUpdateLifeTime = now + lifeUpdateTime * 1000L;
 		return lifeUpdateTime;
 	}
 
@@ -654,13 +653,13 @@ public class Game
 	{
 		for (int i = 0; i < 6; i++)
 		{
-			EncryptValue encryptValue = Instance.pops[i];
-			int num = encryptValue.value + addvalue;
-			if (num > 99)
+			EncryptValue pop = Instance.pops[i];
+			int newValue = pop.value + addvalue;
+			if (newValue > 99)
 			{
-				num = 99;
+				newValue = 99;
 			}
-			encryptValue.value = num;
+			pop.value = newValue;
 		}
 	}
 
@@ -668,13 +667,13 @@ public class Game
 	{
 		for (int i = 0; i < 4; i++)
 		{
-			EncryptValue encryptValue = Instance.items[i].number;
-			int num = encryptValue.value + addvalue;
-			if (num > 99)
+			EncryptValue number = Instance.items[i].number;
+			int newValue = number.value + addvalue;
+			if (newValue > 99)
 			{
-				num = 99;
+				newValue = 99;
 			}
-			encryptValue.value = num;
+			number.value = newValue;
 		}
 	}
 
@@ -682,15 +681,15 @@ public class Game
 	{
 		if (!isonline || serverTime > vipPowerEndTime)
 		{
-			int value = life.value - lifePerLevel;
-			if (value >= 0)
+			int lifeLeft = life.value - lifePerLevel;
+			if (lifeLeft >= 0)
 			{
 				if (life.value == maxlife.value)
 				{
 					nextUpdateLifeTime = getServerTime() + lifeUpdateTime * 1000L;
 					MainScript.updateLifeLeftTime = lifeUpdateTime;
 				}
-				Instance.life.value = value;
+				Instance.life.value = lifeLeft;
 				save();
 			}
 		}
@@ -718,8 +717,8 @@ public class Game
 
 	public void changeLevelStar(int level, int newStar)
 	{
-		int value = levelStars[level].value;
-		pstar.change(newStar - value);
+		int oldStar = levelStars[level].value;
+		pstar.change(newStar - oldStar);
 		levelStars[level].value = newStar;
 		recountPetAttByStar();
 	}
@@ -740,8 +739,7 @@ public class Game
 
 	public static string getCode(string data)
 	{
-		string result = CommonUtils.md5Digest(secstr + data);
-		return result;
+		return CommonUtils.md5Digest(secstr + data);
 	}
 
 	public bool isDefaultLanguage()

@@ -66,9 +66,9 @@ public class FileReader {
 	}
 	
 	public static String LoadXML(String fileName) {
-		StreamReader writer = File.OpenText(fileName);
-		String fileContent = writer.ReadToEnd();
-		writer.Close();
+		StreamReader reader = File.OpenText(fileName);
+		String fileContent = reader.ReadToEnd();
+		reader.Close();
 
 		return Decrypt(fileContent);
 	}

@@ -31,11 +31,11 @@ public class Item
 	/// </summary>
 	public EncryptValue used;
 
-	public Item (string i, string url, int usePerLevel, int n)
+	public Item (string id, string url, int usePerLevel, int number)
 	{
-		this.id = i;
+		this.id = id;
 		this.imgUrl = url;
-		this.number = new EncryptValue (n);
+		this.number = new EncryptValue (number);
 		this.usePerLevel = new EncryptValue (usePerLevel);
 		this.used = new EncryptValue (0);
 	}

@@ -105,25 +105,25 @@ public class FriendDataManager
     {
         string dataPath = "initData/users/commondata_pub";
 
-		TextAsset www =Resources.Load<TextAsset>(dataPath);
+		TextAsset asset =Resources.Load<TextAsset>(dataPath);
 
         Debug.Log("dataPath:" + dataPath);
-        if (www != null){
-            Debug.Log("www.text:" + www.text);
-            string text = FileReader.Decrypt(www.text);
+        if (asset != null){
+            Debug.Log("www.text:" + asset.text);
+            string data = FileReader.Decrypt(asset.text);
 
-            Debug.Log("data:" + text);
+            Debug.Log("data:" + data);
 
             XmlDocument xml = new XmlDocument();
-            xml.LoadXml(text);
+            xml.LoadXml(data);
             XmlNode node = xml.SelectSingleNode("root/data");
             xml.SelectSingleNode("root/code").InnerText = Game.getCode(node.OuterXml);
             xml.SelectSingleNode("root/ck").InnerText = uid;
 
-            text = xml.InnerXml;
+            data = xml.InnerXml;
 
-            Debug.Log("CreateXML:"+text);
-            FileReader.CreateXML(this.savepath,text);
+            Debug.Log("CreateXML:"+data);
+            FileReader.CreateXML(this.savepath,data);
             Debug.Log("m saved to:"+savepath);
         }else{
             Debug.Log("not found resource:" + dataPath);

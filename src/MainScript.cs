@@ -49,7 +49,7 @@ public class MainScript : MonoBehaviour {
 	private GameObject uiCanvas;
 	private int lastViewFloor;
 
-	float UPDATE_EMAIL = 0;
+	float mailUpdateCountdown = 0;
 	bool focusOuted = false;
 
 	void Start(){
@@ -177,11 +177,11 @@ public class MainScript : MonoBehaviour {
 	void Update () {
 		ResmgrNative.Instance.Update ();
 
-		if (UPDATE_EMAIL > 0) {
-			UPDATE_EMAIL-=Time.deltaTime;
+		if (mailUpdateCountdown > 0) {
+			mailUpdateCountdown-=Time.deltaTime;
 		} else {
 			updateEmail();
-			UPDATE_EMAIL = Game.Instance.mailUpdateTime;
+			mailUpdateCountdown = Game.Instance.mailUpdateTime;
 		}
 
 		if(Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Menu)){
@@ -483,20 +483,20 @@ public class MainScript : MonoBehaviour {
 	 * */
 	private void UpdateEmailBox(string data) {
 		Debug.Log("最新电子邮件信息:" + data);
-		string[] temp = data.Split("#".ToCharArray());
+		string[] fields = data.Split("#".ToCharArray());
 
-		Game.Instance.setServerTimeToInitLife (temp[0]);
+		Game.Instance.setServerTimeToInitLife (fields[0]);
 
-		int c = 0;
+		int newMailCount = 0;
 		//从数组第三位开始匹配
-		for(int i = 2; i < temp.Length; i++) {
-			MailDataManager.MailData mail = MailDataManager.MailData.fromString(temp[i]);
+		for(int i = 2; i < fields.Length; i++) {
+			MailDataManager.MailData mail = MailDataManager.MailData.fromString(fields[i]);
 			Debug.Log("校验码" + mail.md5);
-			c++;
+			newMailCount++;
 			MailDataManager.Instance.mails.Add(mail);
 		}
 
-		if (c > 0) {
+		if (newMailCount > 0) {
 			MailDataManager.Instance.save();
 			GameObject.FindObjectOfType<FuncBoxControlScript>().GetNewEmail();
 		}

@@ -24,16 +24,12 @@ public class CommonUtils
 
 	public static string fixFilePath(string path)
 	{
-		string newPath = Application.dataPath + path;
-		return newPath;
+		return Application.dataPath + path;
 	}
 
     public static string getRawFilePath(string filename)
     {
-        string filePath = filename;
-        filePath = Application.streamingAssetsPath + "/" + filename;
-
-        return filePath;
+        return Application.streamingAssetsPath + "/" + filename;
     }
 
 	public static Vector3 toScreenPosition(Vector3 pos, Camera camera)

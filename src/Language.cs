@@ -140,7 +140,6 @@ public class Language
 		if (typeStr != string.Empty) {
 			typeStr = typeStr + "/";
 		}
-		string toString = "i18n/" + Game.Instance.language + "/" + typeStr + originName;
-		return toString;
+		return "i18n/" + Game.Instance.language + "/" + typeStr + originName;
 	}
 }

@@ -112,8 +112,7 @@ public class ResourcesManager
             }
         }
         Debug.Log("[ResourcesManager]loading texture from resources:" + localDir + "/" + name);
-        Texture2D texture1 = Resources.Load<Texture2D>(localDir + "/" + name);
-        onLoaded(texture1);
+        onLoaded(Resources.Load<Texture2D>(localDir + "/" + name));
     }
     /// <summary>
     /// 从本地读取资源

@@ -234,10 +234,10 @@ public class ZDDataManager
 	{
 		string[] strs = data.Split("!".ToCharArray());
 		//------战队------------
-		string data1 = strs[0];
-		if(!data1.Equals("0"))
+		string teamInfo = strs[0];
+		if(!teamInfo.Equals("0"))
 		{
-			TeamData newteamdata = TeamData.fromString(data1);
+			TeamData newteamdata = TeamData.fromString(teamInfo);
 			updateMyTeamData(newteamdata);
 		}
 		else
@@ -342,8 +342,8 @@ public class ZDDataManager
 				{
 					rollInfos.Remove(tag);
 				}
-				string sstag = scorenew.member.name+"为战队首通第"+scorenew.levelindex+"关";
-				rollInfos.Add(tag,sstag);
+				string info = scorenew.member.name+"为战队首通第"+scorenew.levelindex+"关";
+				rollInfos.Add(tag,info);
 			}
 			foreach(int lvidx in teamLevelScoresChange.Keys)
 			{
@@ -353,8 +353,8 @@ public class ZDDataManager
 				{
 					rollInfos.Remove(tag);
 				}
-				string sstag = scorenew.member.name+"刷新了第"+scorenew.levelindex+"关高分纪录";
-				rollInfos.Add(tag,sstag);
+				string info = scorenew.member.name+"刷新了第"+scorenew.levelindex+"关高分纪录";
+				rollInfos.Add(tag,info);
 			}
 		}
 		else

@@ -168,27 +168,27 @@ public class Game
 
 	private void createFile()
 	{
-		string text = "initData/users/sysdata_pub";
-		TextAsset textAsset = Resources.Load<TextAsset>(text);
-		Debug.Log("dataPath:" + text);
+		string dataPath = "initData/users/sysdata_pub";
+		TextAsset textAsset = Resources.Load<TextAsset>(dataPath);
+		Debug.Log("dataPath:" + dataPath);
 		if (textAsset != null)
 		{
 			Debug.Log("www.text:" + textAsset.text);
-			string text2 = FileReader.Decrypt(textAsset.text);
-			Debug.Log("data:" + text2);
+			string data = FileReader.Decrypt(textAsset.text);
+			Debug.Log("data:" + data);
 			System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
-			xmlDocument.LoadXml(text2);
-			System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
-			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(xmlNode.OuterXml);
+			xmlDocument.LoadXml(data);
+			System.Xml.XmlNode dataNode = xmlDocument.SelectSingleNode("root/data");
+			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(dataNode.OuterXml);
 			xmlDocument.SelectSingleNode("root/ck").InnerText = uid;
-			text2 = xmlDocument.InnerXml;
-			Debug.Log("CreateXML:" + text2);
-			FileReader.CreateXML(savepath, text2);
+			data = xmlDocument.InnerXml;
+			Debug.Log("CreateXML:" + data);
+			FileReader.CreateXML(savepath, data);
 			Debug.Log("global config saved to:" + savepath);
 		}
 		else
 		{
-			Debug.Log("not found resource:" + text);
+			Debug.Log("not found resource:" + dataPath);
 		}
 	}
 
@@ -207,69 +207,60 @@ public class Game
 		{
 			Debug.Log("loadData:" + xmlDocument.InnerXml.Length);
 		}
-		System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
-		string innerText = xmlDocument.SelectSingleNode("root/code").InnerText;
-		string code = getCode(xmlNode.OuterXml);
-		if (code.Equals(innerText))
+		System.Xml.XmlNode dataNode = xmlDocument.SelectSingleNode("root/data");
+		string savedCode = xmlDocument.SelectSingleNode("root/code").InnerText;
+		string code = getCode(dataNode.OuterXml);
+		if (code.Equals(savedCode))
 		{
-			string innerText2 = xmlNode.SelectSingleNode("base").InnerText;
-			parseBaseData(innerText2);
-			string innerText3 = xmlNode.SelectSingleNode("config").InnerText;
-			parseConfig(innerText3);
-			string innerText4 = xmlNode.SelectSingleNode("func").InnerText;
-			parseFunc(innerText4);
-			string innerText5 = xmlNode.SelectSingleNode("item").InnerText;
-			parseItem(innerText5);
-			string innerText6 = xmlNode.SelectSingleNode("pop").InnerText;
-			parsePop(innerText6);
-			string innerText7 = xmlNode.SelectSingleNode("bottle").InnerText;
-			parseBottle(innerText7);
-			string innerText8 = xmlNode.SelectSingleNode("sign").InnerText;
-			parseSign(innerText8);
-			string innerText9 = xmlNode.SelectSingleNode("giftbag").InnerText;
-			parseGiftbag(innerText9);
-			System.Xml.XmlNode xmlNode2 = xmlNode.SelectSingleNode("pets");
-			parsePets(xmlNode2);
-			System.Xml.XmlNode xmlNode3 = xmlNode.SelectSingleNode("scores");
-			if (xmlNode3 != null)
+			parseBaseData(dataNode.SelectSingleNode("base").InnerText);
+			parseConfig(dataNode.SelectSingleNode("config").InnerText);
+			parseFunc(dataNode.SelectSingleNode("func").InnerText);
+			parseItem(dataNode.SelectSingleNode("item").InnerText);
+			parsePop(dataNode.SelectSingleNode("pop").InnerText);
+			parseBottle(dataNode.SelectSingleNode("bottle").InnerText);
+			parseSign(dataNode.SelectSingleNode("sign").InnerText);
+			parseGiftbag(dataNode.SelectSingleNode("giftbag").InnerText);
+			parsePets(dataNode.SelectSingleNode("pets"));
+			System.Xml.XmlNode scoresNode = dataNode.SelectSingleNode("scores");
+			if (scoresNode != null)
 			{
-				Debug.Log("!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!\n" + xmlNode3.InnerXml);
+				Debug.Log("!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!\n" + scoresNode.InnerXml);
 			}
-			parseScores(xmlNode3);
+			parseScores(scoresNode);
 		}
 	}
 
 	private void parseBaseData(string data)
 	{
-		string[] array = data.Split("!".ToCharArray());
-		pid = array[0];
-		account = array[1];
-		pname = array[2];
-		phead = array[3];
-		playerid2 = array[4];
-		localdata_version = new EncryptValue(int.Parse(array[5]));
-		diamond = new EncryptValue(int.Parse(array[6]));
-		gold = new EncryptValue(int.Parse(array[7]));
-		life = new EncryptValue(int.Parse(array[8]));
-		maxlife = new EncryptValue(int.Parse(array[9]));
-		nextUpdateLifeTime = System.Convert.ToInt64(array[10]);
-		vipPowerEndTime = System.Convert.ToInt64(array[11]);
-		curLevel = new EncryptValue(int.Parse(array[12]));
-		curpet_index = int.Parse(array[13]);
-		pstar = new EncryptValue(int.Parse(array[14]));
-		firstRecharge = array[15];
-		for (int i = 16; i < array.Length; i++)
+		string[] fields = data.Split("!".ToCharArray());
+		pid = fields[0];
+		account = fields[1];
+		pname = fields[2];
+		phead = fields[3];
+		playerid2 = fields[4];
+		localdata_version = new EncryptValue(int.Parse(fields[5]));
+		diamond = new EncryptValue(int.Parse(fields[6]));
+		gold = new EncryptValue(int.Parse(fields[7]));
+		life = new EncryptValue(int.Parse(fields[8]));
+		maxlife = new EncryptValue(int.Parse(fields[9]));
+		nextUpdateLifeTime = System.Convert.ToInt64(fields[10]);
+		vipPowerEndTime = System.Convert.ToInt64(fields[11]);
+		curLevel = new EncryptValue(int.Parse(fields[12]));
+		curpet_index = int.Parse(fields[13]);
+		pstar = new EncryptValue(int.Parse(fields[14]));
+		firstRecharge = fields[15];
+		for (int i = 16; i < fields.Length; i++)
 		{
 			switch (i)
 			{
 			case 16:
-				zdid = array[i];
+				zdid = fields[i];
 				break;
 			case 17:
-				psw = array[i];
+				psw = fields[i];
 				break;
 			case 18:
-				telphone = array[i];
+				telphone = fields[i];
 				break;
 			}
 		}
@@ -277,53 +268,53 @@ public class Game
 
 	private void parseConfig(string data)
 	{
-		string[] array = data.Split("!".ToCharArray());
-		musicIsOn = ((array[0] == "1") ? true : false);
-		soundIsOn = ((array[1] == "1") ? true : false);
-		if (array[2] != string.Empty)
+		string[] fields = data.Split("!".ToCharArray());
+		musicIsOn = fields[0] == "1";
+		soundIsOn = fields[1] == "1";
+		if (fields[2] != string.Empty)
 		{
-			language = array[2];
+			language = fields[2];
 		}
 	}
 
 	private void parseFunc(string data)
 	{
-		string[] array = data.Split(",".ToCharArray());
+		string[] funcIds = data.Split(",".ToCharArray());
 		funcs = new List<string>();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < funcIds.Length; i++)
 		{
-			funcs.Add(array[i]);
+			funcs.Add(funcIds[i]);
 		}
 	}
 
 	private void parseItem(string data)
 	{
-		string[] array = data.Split(";".ToCharArray());
-		for (int i = 0; i < array.Length; i++)
+		string[] entries = data.Split(";".ToCharArray());
+		for (int i = 0; i < entries.Length; i++)
 		{
-			string[] array2 = array[i].Split(",".ToCharArray());
-			Item item = items[int.Parse(array2[0])];
-			item.number.value = int.Parse(array2[1]);
+			string[] fields = entries[i].Split(",".ToCharArray());
+			Item item = items[int.Parse(fields[0])];
+			item.number.value = int.Parse(fields[1]);
 		}
 	}
 
 	private void parsePop(string data)
 	{
-		string[] array = data.Split(",".ToCharArray());
+		string[] counts = data.Split(",".ToCharArray());
 		for (int i = 0; i < 6; i++)
 		{
-			pops[i] = new EncryptValue(System.Convert.ToInt16(array[i]));
+			pops[i] = new EncryptValue(System.Convert.ToInt16(counts[i]));
 		}
 	}
 
 	private void parseBottle(string data)
 	{
-		string[] array = data.Split(";".ToCharArray());
-		lifeBottle = new EncryptValue[array.Length];
-		for (int i = 0; i < array.Length; i++)
+		string[] entries = data.Split(";".ToCharArray());
+		lifeBottle = new EncryptValue[entries.Length];
+		for (int i = 0; i < entries.Length; i++)
 		{
-			string[] array2 = array[i].Split(",".ToCharArray());
-			lifeBottle[i] = new EncryptValue(System.Convert.ToInt16(array2[1]));
+			string[] fields = entries[i].Split(",".ToCharArray());
+			lifeBottle[i] = new EncryptValue(System.Convert.ToInt16(fields[1]));
 		}
 	}
 
@@ -331,11 +322,11 @@ public class Game
 	{
 		if (data.Length > 0)
 		{
-			int num = data.IndexOf(",");
-			if (num > -1)
+			int commaIndex = data.IndexOf(",");
+			if (commaIndex > -1)
 			{
-				qdIndex = int.Parse(data.Substring(0, num));
-				qdjianli = data.Substring(num + 1, data.Length - num - 1);
+				qdIndex = int.Parse(data.Substring(0, commaIndex));
+				qdjianli = data.Substring(commaIndex + 1, data.Length - commaIndex - 1);
 			}
 		}
 	}
@@ -350,25 +341,18 @@ public class Game
 
 	private void parsePets(System.Xml.XmlNode node)
 	{
-		System.Xml.XmlNodeList xmlNodeList = node.SelectNodes("pet");
-		pets = new Pet[xmlNodeList.Count];
-		for (int num = xmlNodeList.Count - 1; num >= 0; num--)
+		System.Xml.XmlNodeList petNodes = node.SelectNodes("pet");
+		pets = new Pet[petNodes.Count];
+		for (int i = petNodes.Count - 1; i >= 0; i--)
 		{
-			System.Xml.XmlNode xmlNode = xmlNodeList[num];
-			string[] array = xmlNode.InnerText.Split(",".ToCharArray());
-			int type_id_ = int.Parse(array[0]);
-			bool a_lock_ = int.Parse(array[1]) == 1;
-			int num2 = int.Parse(array[2]);
-			int num3 = int.Parse(array[3]);
-			int base_level_ = int.Parse(array[4]);
-			int num4 = int.Parse(array[5]);
-			int num5 = int.Parse(array[6]);
-			int num6 = int.Parse(array[7]);
-			int num7 = int.Parse(array[8]);
-			int num8 = int.Parse(array[9]);
-			int num9 = int.Parse(array[10]);
-			Pet pet = new Pet(type_id_, a_lock_, num2, base_level_, num3, new int[6] { num4, num5, num6, num7, num8, num9 });
-			pets[num] = pet;
+			string[] fields = petNodes[i].InnerText.Split(",".ToCharArray());
+			int id = int.Parse(fields[0]);
+			bool locked = int.Parse(fields[1]) == 1;
+			int type = int.Parse(fields[2]);
+			int exp = int.Parse(fields[3]);
+			int level = int.Parse(fields[4]);
+			int[] adds = new int[6] { int.Parse(fields[5]), int.Parse(fields[6]), int.Parse(fields[7]), int.Parse(fields[8]), int.Parse(fields[9]), int.Parse(fields[10]) };
+			pets[i] = new Pet(id, locked, type, level, exp, adds);
 		}
 	}
 
@@ -377,36 +361,36 @@ public class Game
 		System.Xml.XmlNodeList childNodes = node.ChildNodes;
 		scores = new Dictionary<string, EncryptValue[]>();
 		lastAreaLevel = new Dictionary<string, EncryptValue>();
-		for (int num = childNodes.Count - 1; num >= 0; num--)
+		for (int i = childNodes.Count - 1; i >= 0; i--)
 		{
-			System.Xml.XmlNode xmlNode = childNodes[num];
-			string name = xmlNode.Name;
-			string[] array = xmlNode.InnerText.Split(",".ToCharArray());
-			lastAreaLevel.Add(name, new EncryptValue(array.Length));
-			scores.Add(name, new EncryptValue[array.Length]);
-			for (int num2 = array.Length - 1; num2 >= 0; num2--)
+			System.Xml.XmlNode areaNode = childNodes[i];
+			string name = areaNode.Name;
+			string[] levelScores = areaNode.InnerText.Split(",".ToCharArray());
+			lastAreaLevel.Add(name, new EncryptValue(levelScores.Length));
+			scores.Add(name, new EncryptValue[levelScores.Length]);
+			for (int j = levelScores.Length - 1; j >= 0; j--)
 			{
-				scores[name][num2] = new EncryptValue(int.Parse(array[num2]));
+				scores[name][j] = new EncryptValue(int.Parse(levelScores[j]));
 			}
 		}
 	}
 
 	public void loadDefines()
 	{
-		string text = "initData/users/defines_pub";
-		TextAsset textAsset = Resources.Load<TextAsset>(text);
+		string dataPath = "initData/users/defines_pub";
+		TextAsset textAsset = Resources.Load<TextAsset>(dataPath);
 		if (textAsset == null)
 		{
-			Debug.Log("not found defines data:" + text);
+			Debug.Log("not found defines data:" + dataPath);
 			return;
 		}
-		string value = FileReader.Decrypt(textAsset.text);
-		Debug.Log("defines data:" + value);
+		string data = FileReader.Decrypt(textAsset.text);
+		Debug.Log("defines data:" + data);
 		System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
-		xmlDocument.LoadXml(value);
-		System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
-		parsePetDefines(xmlNode.SelectNodes("pets/pet"));
-		parseItemDefines(xmlNode.SelectNodes("items/item"));
+		xmlDocument.LoadXml(data);
+		System.Xml.XmlNode dataNode = xmlDocument.SelectSingleNode("root/data");
+		parsePetDefines(dataNode.SelectNodes("pets/pet"));
+		parseItemDefines(dataNode.SelectNodes("items/item"));
 	}
 
 	private void parsePetDefines(System.Xml.XmlNodeList pets)
@@ -420,21 +404,19 @@ public class Game
 	private void parseItemDefines(System.Xml.XmlNodeList itemNodes)
 	{
 		items = new Item[itemNodes.Count];
-		for (int num = itemNodes.Count - 1; num >= 0; num--)
+		for (int i = itemNodes.Count - 1; i >= 0; i--)
 		{
-			System.Xml.XmlNode xmlNode = itemNodes[num];
-			string[] array = xmlNode.InnerText.Split(",".ToCharArray());
-			Item item = new Item(array[0], array[1], int.Parse(array[2]), 0);
-			items[num] = item;
+			string[] fields = itemNodes[i].InnerText.Split(",".ToCharArray());
+			items[i] = new Item(fields[0], fields[1], int.Parse(fields[2]), 0);
 		}
 	}
 
 	public void save()
 	{
-		string text = ToString(false);
-		if (text != string.Empty)
+		string xmldatastr = ToString(false);
+		if (xmldatastr != string.Empty)
 		{
-			FileReader.CreateXML(savepath, text);
+			FileReader.CreateXML(savepath, xmldatastr);
 		}
 	}
 
@@ -448,10 +430,10 @@ public class Game
 		string xmldatastr = FileReader.LoadXML(savepath);
 		System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
 		xmlDocument.LoadXml(xmldatastr);
-		System.Xml.XmlNode xmlNode = xmlDocument.SelectSingleNode("root/data");
-		string innerText = xmlDocument.SelectSingleNode("root/code").InnerText;
-		string code = getCode(xmlNode.OuterXml);
-		if (code.Equals(innerText))
+		System.Xml.XmlNode dataNode = xmlDocument.SelectSingleNode("root/data");
+		string savedCode = xmlDocument.SelectSingleNode("root/code").InnerText;
+		string code = getCode(dataNode.OuterXml);
+		if (code.Equals(savedCode))
 		{
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(string.Empty);
 			stringBuilder.Append(pid);
@@ -491,14 +473,14 @@ public class Game
 			stringBuilder.Append(psw);
 			stringBuilder.Append("!");
 			stringBuilder.Append(telphone);
-			xmlNode.SelectSingleNode("base").InnerText = stringBuilder.ToString();
+			dataNode.SelectSingleNode("base").InnerText = stringBuilder.ToString();
 			stringBuilder = new System.Text.StringBuilder(string.Empty);
 			stringBuilder.Append((musicIsOn ? "1" : "0"));
 			stringBuilder.Append("!");
 			stringBuilder.Append((soundIsOn ? "1" : "0"));
 			stringBuilder.Append("!");
 			stringBuilder.Append(language);
-			xmlNode.SelectSingleNode("config").InnerText = stringBuilder.ToString();
+			dataNode.SelectSingleNode("config").InnerText = stringBuilder.ToString();
 			stringBuilder = new System.Text.StringBuilder();
 			for (int i = 0; i < funcs.Count; i++)
 			{
@@ -508,7 +490,7 @@ public class Game
 				}
 				stringBuilder.Append(funcs[i]);
 			}
-			xmlNode.SelectSingleNode("func").InnerText = stringBuilder.ToString();
+			dataNode.SelectSingleNode("func").InnerText = stringBuilder.ToString();
 			stringBuilder = new System.Text.StringBuilder();
 			for (int i = 0; i < items.Length; i++)
 			{
@@ -518,7 +500,7 @@ public class Game
 				}
 				stringBuilder.Append(items[i].ToString());
 			}
-			xmlNode.SelectSingleNode("item").InnerText = stringBuilder.ToString();
+			dataNode.SelectSingleNode("item").InnerText = stringBuilder.ToString();
 			stringBuilder = new System.Text.StringBuilder();
 			for (int i = 0; i < pops.Length; i++)
 			{
@@ -528,7 +510,7 @@ public class Game
 				}
 				stringBuilder.Append(pops[i].value);
 			}
-			xmlNode.SelectSingleNode("pop").InnerText = stringBuilder.ToString();
+			dataNode.SelectSingleNode("pop").InnerText = stringBuilder.ToString();
 			stringBuilder = new System.Text.StringBuilder();
 			for (int i = 0; i < lifeBottle.Length; i++)
 			{
@@ -538,9 +520,9 @@ public class Game
 				}
 				stringBuilder.Append(i + "," + lifeBottle[i].value);
 			}
-			xmlNode.SelectSingleNode("bottle").InnerText = stringBuilder.ToString();
-			xmlNode.SelectSingleNode("sign").InnerText = qdIndex + "," + qdjianli;
-			xmlNode.SelectSingleNode("giftbag").InnerText = todaygift;
+			dataNode.SelectSingleNode("bottle").InnerText = stringBuilder.ToString();
+			dataNode.SelectSingleNode("sign").InnerText = qdIndex + "," + qdjianli;
+			dataNode.SelectSingleNode("giftbag").InnerText = todaygift;
 			stringBuilder = new System.Text.StringBuilder();
 			for (int i = 0; i < pets.Length; i++)
 			{
@@ -548,7 +530,7 @@ public class Game
 				stringBuilder.Append(pets[i].ToString());
 				stringBuilder.Append("</pet>");
 			}
-			xmlNode.SelectSingleNode("pets").InnerXml = stringBuilder.ToString();
+			dataNode.SelectSingleNode("pets").InnerXml = stringBuilder.ToString();
 			stringBuilder = new System.Text.StringBuilder();
 			foreach (string key in scores.Keys)
 			{
@@ -556,8 +538,8 @@ public class Game
 				stringBuilder.Append(GetAreaScores(key));
 				stringBuilder.Append("</" + key + ">");
 			}
-			xmlNode.SelectSingleNode("scores").InnerXml = stringBuilder.ToString();
-			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(xmlNode.OuterXml);
+			dataNode.SelectSingleNode("scores").InnerXml = stringBuilder.ToString();
+			xmlDocument.SelectSingleNode("root/code").InnerText = getCode(dataNode.OuterXml);
 			xmldatastr = xmlDocument.InnerXml;
 			Debug.Log("xml save:" + xmldatastr.Length);
 		}
@@ -575,10 +557,10 @@ public class Game
 			return string.Empty;
 		}
 		System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(string.Empty);
-		EncryptValue[] array = scores[key];
-		for (int i = 0; i < array.Length; i++)
+		EncryptValue[] areaScores = scores[key];
+		for (int i = 0; i < areaScores.Length; i++)
 		{
-			stringBuilder.Append(array[i].value);
+			stringBuilder.Append(areaScores[i].value);
 			stringBuilder.Append(",");
 		}
 		stringBuilder.Remove(stringBuilder.Length - 1, 1);
@@ -593,60 +575,60 @@ public class Game
 
 	private long getServerTime()
 	{
-		long num = System.Convert.ToInt64((System.DateTime.Now.Ticks - localTimeWhenGetServer) / 10000);
-		if (num < 0)
+		long millis = (System.DateTime.Now.Ticks - localTimeWhenGetServer) / 10000;
+		if (millis < 0)
 		{
-			num = 0L;
+			millis = 0L;
 		}
-		num += serverTime;
-		return num;
+		millis += serverTime;
+		return millis;
 	}
 
 	public int getUpdteLifeTimeLeft()
 	{
-		long num = getServerTime();
-		long num2 = System.Convert.ToInt64((nextUpdateLifeTime - num) / 1000);
-		if (num2 < 0 || num2 > lifeUpdateTime)
+		long now = getServerTime();
+		long secondsLeft = (nextUpdateLifeTime - now) / 1000;
+		if (secondsLeft < 0 || secondsLeft > lifeUpdateTime)
 		{
-			nextUpdateLifeTime = num + lifeUpdateTime * 1000L;
-			num2 = lifeUpdateTime;
+			nextUpdateLifeTime = now + lifeUpdateTime * 1000L;
+			secondsLeft = lifeUpdateTime;
 		}
-		return (int)num2;
+		return (int)secondsLeft;
 	}
 
 	public void setServerTimeToInitLife(string servernowtime)
 	{
-		long num = 0L;
+		long now = 0L;
 		if (servernowtime == null)
 		{
-			num = getServerTime();
+			now = getServerTime();
 		}
 		else
 		{
 			setServerTime(servernowtime);
-			num = System.Convert.ToInt64(servernowtime);
+			now = System.Convert.ToInt64(servernowtime);
 		}
 		if (nextUpdateLifeTime <= 0)
 		{
-			nextUpdateLifeTime = num + lifeUpdateTime * 1000L;
+			nextUpdateLifeTime = now + lifeUpdateTime * 1000L;
 		}
-		else if (num >= nextUpdateLifeTime)
+		else if (now >= nextUpdateLifeTime)
 		{
-			int num2 = Mathf.FloorToInt((float)((num - nextUpdateLifeTime) / (lifeUpdateTime * 1000L)));
-			num2++;
-			int num3 = life.value + num2;
-			if (num3 > maxlife.value)
+			int lifeGain = Mathf.FloorToInt((now - nextUpdateLifeTime) / (lifeUpdateTime * 1000L));
+			lifeGain++;
+			int newLife = life.value + lifeGain;
+			if (newLife > maxlife.value)
 			{
-				num3 = maxlife.value;
-				nextUpdateLifeTime = num + lifeUpdateTime * 1000L;
+				newLife = maxlife.value;
+				nextUpdateLifeTime = now + lifeUpdateTime * 1000L;
 			}
 			else
 			{
-				nextUpdateLifeTime = nextUpdateLifeTime + lifeUpdateTime * 1000L * num2;
+				nextUpdateLifeTime = nextUpdateLifeTime + lifeUpdateTime * 1000L * lifeGain;
 			}
-			life.value = num3;
+			life.value = newLife;
 		}
-		if (num > vipPowerEndTime)
+		if (now > vipPowerEndTime)
 		{
 			vipPowerEndTime = 0L;
 		}
@@ -658,13 +640,12 @@ public class Game
 		{
 			return -1;
 		}
-		long num = getServerTime();
-		int num2 = life.value + 1;
-		if (num2 <= maxlife.value)
+		long now = getServerTime();
+		if (life.value + 1 <= maxlife.value)
 		{
 			Instance.life.change(1);
 		}
-		nextUpdateLifeTime = num + lifeUpdateTime * 1000L;
+		nextUpdateLifeTime = now + lifeUpdateTime * 1000L;
 		return lifeUpdateTime;
 	}
 
@@ -672,13 +653,13 @@ public class Game
 	{
 		for (int i = 0; i < 6; i++)
 		{
-			EncryptValue encryptValue = Instance.pops[i];
-			int num = encryptValue.value + addvalue;
-			if (num > 99)
+			EncryptValue pop = Instance.pops[i];
+			int newValue = pop.value + addvalue;
+			if (newValue > 99)
 			{
-				num = 99;
+				newValue = 99;
 			}
-			encryptValue.value = num;
+			pop.value = newValue;
 		}
 	}
 
@@ -686,13 +667,13 @@ public class Game
 	{
 		for (int i = 0; i < 4; i++)
 		{
-			EncryptValue encryptValue = Instance.items[i].number;
-			int num = encryptValue.value + addvalue;
-			if (num > 99)
+			EncryptValue number = Instance.items[i].number;
+			int newValue = number.value + addvalue;
+			if (newValue > 99)
 			{
-				num = 99;
+				newValue = 99;
 			}
-			encryptValue.value = num;
+			number.value = newValue;
 		}
 	}
 
@@ -700,15 +681,15 @@ public class Game
 	{
 		if (!isonline || serverTime > vipPowerEndTime)
 		{
-			int value = life.value - lifePerLevel;
-			if (value >= 0)
+			int lifeLeft = life.value - lifePerLevel;
+			if (lifeLeft >= 0)
 			{
 				if (life.value == maxlife.value)
 				{
 					nextUpdateLifeTime = getServerTime() + lifeUpdateTime * 1000L;
 					MainScript.updateLifeLeftTime = lifeUpdateTime;
 				}
-				Instance.life.value = value;
+				Instance.life.value = lifeLeft;
 				save();
 			}
 		}
@@ -736,8 +717,8 @@ public class Game
 
 	public void changeLevelStar(int level, int newStar)
 	{
-		int value = levelStars[level].value;
-		pstar.change(newStar - value);
+		int oldStar = levelStars[level].value;
+		pstar.change(newStar - oldStar);
 		levelStars[level].value = newStar;
 		recountPetAttByStar();
 	}
@@ -758,8 +739,7 @@ public class Game
 
 	public static string getCode(string data)
 	{
-		string result = CommonUtils.md5Digest(secstr + data);
-		return result;
+		return CommonUtils.md5Digest(secstr + data);
 	}
 
 	public bool isDefaultLanguage()

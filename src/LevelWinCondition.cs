@@ -186,9 +186,9 @@ public class LevelWinCondition
 	private void load(string levelName)
 	{
 
-        // Both branches yield "levels"; only levelName changes, gaining a panelIndex folder prefix
+        // Every area reads "levels"; only levelName changes, gaining a panelIndex folder prefix
         // above 20 (e.g. 25 gives "25/name").
-        string modeType = MainScript.panelIndex > 20 ? "levels" : "levels";
+        string modeType = "levels";
 
 		if (MainScript.panelIndex > 20)	{
 			levelName = MainScript.panelIndex + "/" +levelName;

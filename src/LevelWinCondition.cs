@@ -208,34 +208,34 @@ public class LevelWinCondition
 		XmlDocument xmlDocument = new XmlDocument();
 		xmlDocument.LoadXml(content);
 
-		XmlNode xmlNode = xmlDocument.SelectSingleNode("root/bg");
-		this.bgName = xmlNode.InnerText;
+		XmlNode bgNode = xmlDocument.SelectSingleNode("root/bg");
+		this.bgName = bgNode.InnerText;
 
-		XmlNode xmlNode2 = xmlDocument.SelectSingleNode("root/panel");
+		XmlNode panelNode = xmlDocument.SelectSingleNode("root/panel");
 		// Panel fields are positional:
 		// width;height;panelName;offsetX;offsetY;gmOffsetY;gmSize;panelScale. A shorter list
 		// throws IndexOutOfRangeException.
-		string[] array = xmlNode2.InnerText.Split(";".ToCharArray());
-		this.boardW = int.Parse(array[0]);
-		this.boardH = int.Parse(array[1]);
-		this.panelName = array[2];
-		this.panelOffsetX = int.Parse(array[3]);
-		this.panelOffsetY = int.Parse(array[4]);
-		this.gmPanelOffsetY = float.Parse(array[5]);
-		this.gmPanelSize = float.Parse(array[6]);
-		this.panelScale = float.Parse(array[7]);
+		string[] panelFields = panelNode.InnerText.Split(";".ToCharArray());
+		this.boardW = int.Parse(panelFields[0]);
+		this.boardH = int.Parse(panelFields[1]);
+		this.panelName = panelFields[2];
+		this.panelOffsetX = int.Parse(panelFields[3]);
+		this.panelOffsetY = int.Parse(panelFields[4]);
+		this.gmPanelOffsetY = float.Parse(panelFields[5]);
+		this.gmPanelSize = float.Parse(panelFields[6]);
+		this.panelScale = float.Parse(panelFields[7]);
 
-        XmlNode xmlNode3 = xmlDocument.SelectSingleNode("root/pieces");
-		string[] array2 = xmlNode3.InnerText.Split(";".ToCharArray());
+        XmlNode piecesNode = xmlDocument.SelectSingleNode("root/pieces");
+		string[] pieceFields = piecesNode.InnerText.Split(";".ToCharArray());
 		// Only a three-part pieces entry is used; its first part is ignored, and a type count of
 		// zero or less keeps the default of 5.
-		if (array2.Length == 3)
+		if (pieceFields.Length == 3)
 		{
-			int num = int.Parse(array2[1]);
-			this.pieceScale = float.Parse(array2[2]);
-			if (num > 0)
+			int typeCount = int.Parse(pieceFields[1]);
+			this.pieceScale = float.Parse(pieceFields[2]);
+			if (typeCount > 0)
 			{
-				this.NumOfActiveType = num;
+				this.NumOfActiveType = typeCount;
 			}
 		}
 

@@ -288,17 +288,17 @@ public class LevelWinCondition
 		{
 			for (int k = 1; k <= 3; k++)
 			{
-				Sprite sprite2 = ResourcesManager.Instance.loadFromCache("level_panel12_" + k) as Sprite;
-				if (sprite2 != null)
+				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_panel12_" + k) as Sprite;
+				if (sprite != null)
 				{
-					GameObject gameObject2 = new GameObject();
-					SpriteRenderer spriteRenderer2 = gameObject2.AddComponent<SpriteRenderer>();
-					gameObject2.name = "dish" + k;
-					gameObject2.transform.position = new Vector3(100f, 100f, 100f);
-					spriteRenderer2.sprite = sprite2;
-					spriteRenderer2.sortingLayerName = "Background";
-					UnityEngine.Object.DontDestroyOnLoad(gameObject2);
-					this.dishDefines[k - 1] = gameObject2;
+					GameObject gameObject = new GameObject();
+					SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+					gameObject.name = "dish" + k;
+					gameObject.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer.sprite = sprite;
+					spriteRenderer.sortingLayerName = "Background";
+					UnityEngine.Object.DontDestroyOnLoad(gameObject);
+					this.dishDefines[k - 1] = gameObject;
 				}
 				else
 				{
@@ -310,16 +310,16 @@ public class LevelWinCondition
 		{
 			for (int l = 1; l <= 5; l++)
 			{
-				Sprite sprite3 = ResourcesManager.Instance.loadFromCache("level_panel6_" + l) as Sprite;
-				if (sprite3 != null)
+				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_panel6_" + l) as Sprite;
+				if (sprite != null)
 				{
-					GameObject gameObject3 = new GameObject();
-					SpriteRenderer spriteRenderer3 = gameObject3.AddComponent<SpriteRenderer>();
-					gameObject3.name = "rock" + l;
-					gameObject3.transform.position = new Vector3(100f, 100f, 100f);
-					spriteRenderer3.sprite = sprite3;
-					UnityEngine.Object.DontDestroyOnLoad(gameObject3);
-					this.rockDefines[l - 1] = gameObject3;
+					GameObject gameObject = new GameObject();
+					SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+					gameObject.name = "rock" + l;
+					gameObject.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer.sprite = sprite;
+					UnityEngine.Object.DontDestroyOnLoad(gameObject);
+					this.rockDefines[l - 1] = gameObject;
 				}
 				else
 				{
@@ -330,16 +330,16 @@ public class LevelWinCondition
 		if (this.isJailGame)
 		{
 			for (int i = 1; i <= 3; i++) {
-				Sprite sprite33 = ResourcesManager.Instance.loadFromCache("level_JailPanel"+i) as Sprite;
-				if (sprite33 != null)
+				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_JailPanel"+i) as Sprite;
+				if (sprite != null)
 				{
-					GameObject gameObject33 = new GameObject();
-					SpriteRenderer spriteRenderer33 = gameObject33.AddComponent<SpriteRenderer>();
-					gameObject33.name = "jail" + i;
-					gameObject33.transform.position = new Vector3(100f, 100f, 100f);
-					spriteRenderer33.sprite = sprite33;
-					UnityEngine.Object.DontDestroyOnLoad(gameObject33);
-					this.jailDefines[i - 1] = gameObject33;
+					GameObject gameObject = new GameObject();
+					SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+					gameObject.name = "jail" + i;
+					gameObject.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer.sprite = sprite;
+					UnityEngine.Object.DontDestroyOnLoad(gameObject);
+					this.jailDefines[i - 1] = gameObject;
 				}
 				else
 				{
@@ -353,21 +353,21 @@ public class LevelWinCondition
 			// treasureDefines[m - 1].
 			for (int m = 1; m <= this.treasureImg.Length - 1; m++)
 			{
-				string text = this.treasureImg[m];
-				Sprite sprite4 = ResourcesManager.Instance.loadFromCache("level_treasures" + m) as Sprite;
-				if (sprite4 != null)
+				string imgName = this.treasureImg[m];
+				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_treasures" + m) as Sprite;
+				if (sprite != null)
 				{
-					GameObject gameObject4 = new GameObject();
-					SpriteRenderer spriteRenderer4 = gameObject4.AddComponent<SpriteRenderer>();
-					gameObject4.name = "treasure" + m;
-					gameObject4.transform.position = new Vector3(100f, 100f, 100f);
-					spriteRenderer4.sprite = sprite4;
-					UnityEngine.Object.DontDestroyOnLoad(gameObject4);
-					this.treasureDefines[m - 1] = gameObject4;
+					GameObject gameObject = new GameObject();
+					SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+					gameObject.name = "treasure" + m;
+					gameObject.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer.sprite = sprite;
+					UnityEngine.Object.DontDestroyOnLoad(gameObject);
+					this.treasureDefines[m - 1] = gameObject;
 				}
 				else
 				{
-					Debug.LogError("can not find the treasure sprite:" + text);
+					Debug.LogError("can not find the treasure sprite:" + imgName);
 				}
 			}
 		}
@@ -377,14 +377,14 @@ public class LevelWinCondition
             // sprite. Keys come from fromXML, so each type appears once.
             foreach(int itemType in digTreasure.Keys)
             {
-                Sprite sprite4 = ResourcesManager.Instance.loadFromCache("level_dig" + itemType) as Sprite;
-                GameObject gameObject4 = new GameObject();
-                SpriteRenderer spriteRenderer4 = gameObject4.AddComponent<SpriteRenderer>();
-                gameObject4.name = "dig" + itemType;
-                gameObject4.transform.position = new Vector3(100f, 100f, 100f);
-                spriteRenderer4.sprite = sprite4;
-                UnityEngine.Object.DontDestroyOnLoad(gameObject4);
-                this.digTreasureDefines.Add(itemType, gameObject4);
+                Sprite sprite = ResourcesManager.Instance.loadFromCache("level_dig" + itemType) as Sprite;
+                GameObject gameObject = new GameObject();
+                SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+                gameObject.name = "dig" + itemType;
+                gameObject.transform.position = new Vector3(100f, 100f, 100f);
+                spriteRenderer.sprite = sprite;
+                UnityEngine.Object.DontDestroyOnLoad(gameObject);
+                this.digTreasureDefines.Add(itemType, gameObject);
             }
         }
 

@@ -430,49 +430,49 @@ public class LevelWinCondition
 		this.isDigGame = false;
 		this.isDomainGame = false;
 
-		XmlNode xmlNode = wcNode.SelectSingleNode("time");
-		if (xmlNode != null)
+		XmlNode timeNode = wcNode.SelectSingleNode("time");
+		if (timeNode != null)
 		{
-			float num = float.Parse(xmlNode.InnerText);
+			float seconds = float.Parse(timeNode.InnerText);
 			// A time, score or move value of zero or less leaves that goal off and keeps its
 			// default value.
-			if (num > 0f)
+			if (seconds > 0f)
 			{
 				this.isTimerGame = true;
-				this.TimeGiven = num;
+				this.TimeGiven = seconds;
 			}
 		}
-		XmlNode xmlNode2 = wcNode.SelectSingleNode("score");
-		if (xmlNode2 != null)
+		XmlNode scoreNode = wcNode.SelectSingleNode("score");
+		if (scoreNode != null)
 		{
-			int num2 = int.Parse(xmlNode2.InnerText);
-			if (num2 > 0)
+			int score = int.Parse(scoreNode.InnerText);
+			if (score > 0)
 			{
 				this.isScoreGame = true;
-				this.scoreToReach = num2;
+				this.scoreToReach = score;
 			}
 		}
-		XmlNode xmlNode3 = wcNode.SelectSingleNode("move");
-		if (xmlNode3 != null)
+		XmlNode moveNode = wcNode.SelectSingleNode("move");
+		if (moveNode != null)
 		{
-			int num3 = int.Parse(xmlNode3.InnerText);
-			if (num3 > 0)
+			int moves = int.Parse(moveNode.InnerText);
+			if (moves > 0)
 			{
 				this.isMaxMovesGame = true;
-				this.allowedMoves = num3;
+				this.allowedMoves = moves;
 			}
 		}
-		XmlNode xmlNode4 = wcNode.SelectSingleNode("clear");
-		if (xmlNode4 != null)
+		XmlNode clearNode = wcNode.SelectSingleNode("clear");
+		if (clearNode != null)
 		{
-			string[] array = xmlNode4.InnerText.Split(";".ToCharArray());
+			string[] fields = clearNode.InnerText.Split(";".ToCharArray());
 			// The clear, water, rock, jail and kill entries need exactly two parts; any other
 			// count turns the goal off without an error.
-			if (array.Length == 2)
+			if (fields.Length == 2)
 			{
 				this.isClearShadedGame = true;
-				this.shadeCount = int.Parse(array[0]);
-				this.maxShade = int.Parse(array[1]);
+				this.shadeCount = int.Parse(fields[0]);
+				this.maxShade = int.Parse(fields[1]);
 				this.shadeDefines = new GameObject[3];
 				for (int i = 1; i <= 3; i++)
 				{
@@ -480,15 +480,15 @@ public class LevelWinCondition
 				}
 			}
 		}
-		XmlNode xmlNode5 = wcNode.SelectSingleNode("water");
-		if (xmlNode5 != null)
+		XmlNode waterNode = wcNode.SelectSingleNode("water");
+		if (waterNode != null)
 		{
-			string[] array2 = xmlNode5.InnerText.Split(";".ToCharArray());
-			if (array2.Length == 2)
+			string[] fields = waterNode.InnerText.Split(";".ToCharArray());
+			if (fields.Length == 2)
 			{
 				this.isFindDishGame = true;
-				this.dishCount = int.Parse(array2[0]);
-				this.maxDish = int.Parse(array2[1]);
+				this.dishCount = int.Parse(fields[0]);
+				this.maxDish = int.Parse(fields[1]);
 				this.dishDefines = new GameObject[3];
 				for (int j = 1; j <= 3; j++)
 				{
@@ -496,15 +496,15 @@ public class LevelWinCondition
 				}
 			}
 		}
-		XmlNode xmlNode6 = wcNode.SelectSingleNode("rock");
-		if (xmlNode6 != null)
+		XmlNode rockNode = wcNode.SelectSingleNode("rock");
+		if (rockNode != null)
 		{
-			string[] array3 = xmlNode6.InnerText.Split(";".ToCharArray());
-			if (array3.Length == 2)
+			string[] fields = rockNode.InnerText.Split(";".ToCharArray());
+			if (fields.Length == 2)
 			{
 				this.isClearRockGame = true;
-				this.rockCount = int.Parse(array3[0]);
-				this.maxStrength = int.Parse(array3[1]);
+				this.rockCount = int.Parse(fields[0]);
+				this.maxStrength = int.Parse(fields[1]);
 				this.rockDefines = new GameObject[5];
 				for (int k = 1; k <= 5; k++)
 				{
@@ -512,15 +512,15 @@ public class LevelWinCondition
 				}
 			}
 		}
-		XmlNode xmlNode37 = wcNode.SelectSingleNode("jail");
-		if (xmlNode37 != null)
+		XmlNode jailNode = wcNode.SelectSingleNode("jail");
+		if (jailNode != null)
 		{
-			string[] array37 = xmlNode37.InnerText.Split(";".ToCharArray());
-			if (array37.Length == 2)
+			string[] fields = jailNode.InnerText.Split(";".ToCharArray());
+			if (fields.Length == 2)
 			{
 				this.isJailGame = true;
-				this.JailCount = int.Parse(array37[0]);
-				this.maxJailStrength = int.Parse(array37[1]);
+				this.JailCount = int.Parse(fields[0]);
+				this.maxJailStrength = int.Parse(fields[1]);
 				this.jailDefines = new GameObject[3];
 				for (int k = 1; k <= 3; k++)
 				{
@@ -528,100 +528,95 @@ public class LevelWinCondition
 				}
 			}
 		}
-		XmlNode xmlNode7 = wcNode.SelectSingleNode("kill");
-		if (xmlNode7 != null)
+		XmlNode killNode = wcNode.SelectSingleNode("kill");
+		if (killNode != null)
 		{
-			string[] array6 = xmlNode7.InnerText.Split(";".ToCharArray());
-			if (array6.Length == 2)
+			string[] fields = killNode.InnerText.Split(";".ToCharArray());
+			if (fields.Length == 2)
 			{
 				this.isKillMonsterGame = true;
-				this.monsterCount = int.Parse(array6[0]);
-				this.monsterID = array6[1];
+				this.monsterCount = int.Parse(fields[0]);
+				this.monsterID = fields[1];
 			}
 		}
-		XmlNode xmlNode8 = wcNode.SelectSingleNode("get");
-		if (xmlNode8 != null)
+		XmlNode getNode = wcNode.SelectSingleNode("get");
+		if (getNode != null)
 		{
-			string[] array7 = xmlNode8.InnerText.Split(";".ToCharArray());
+			string[] fields = getNode.InnerText.Split(";".ToCharArray());
 			// A single value is not enough to turn this goal on. Each part is a count per type, by
 			// index, e.g. "0;5;3" needs five of type 1 and three of type 2.
-			if (array7.Length > 1)
+			if (fields.Length > 1)
 			{
 				this.isGetTypesGame = true;
-				this.numToGet = new int[array7.Length];
-				for (int l = array7.Length - 1; l >= 0; l--)
+				this.numToGet = new int[fields.Length];
+				for (int l = fields.Length - 1; l >= 0; l--)
 				{
-					int num4 = int.Parse(array7[l]);
-					this.numToGet[l] = num4;
+					this.numToGet[l] = int.Parse(fields[l]);
 				}
 			}
 		}
 
-		XmlNode xmlNode9 = wcNode.SelectSingleNode("treasure");
-		if (xmlNode9 != null)
+		XmlNode treasureNode = wcNode.SelectSingleNode("treasure");
+		if (treasureNode != null)
 		{
-			string[] array10 = xmlNode9.InnerText.Split(";".ToCharArray());
+			string[] fields = treasureNode.InnerText.Split(";".ToCharArray());
 			// Five or more parts are needed. Parts 4 and 5 are "x,y|x,y" lists; pairs without
 			// exactly two numbers are skipped. treasureEntry and treasureGoal are only ever added
 			// to, so a second parse adds to the old points.
-			if (array10.Length > 4)
+			if (fields.Length > 4)
 			{
 				this.isTreasureGame = true;
-				for (int l = 0; l < array10.Length; l++)
+				for (int l = 0; l < fields.Length; l++)
 				{
 					switch (l)
 					{
 					case 0:
-						this.numOfTreasures = int.Parse(array10[l]);
+						this.numOfTreasures = int.Parse(fields[l]);
 						break;
 					case 1:
-						this.maxOnScreen = int.Parse(array10[l]);
+						this.maxOnScreen = int.Parse(fields[l]);
 						break;
 					case 2:
-						this.chanceToSpawn = int.Parse(array10[l]);
+						this.chanceToSpawn = int.Parse(fields[l]);
 						break;
 					case 3:
 						// Format "folder,img1,img2,...": the first entry names the folder and the
 						// rest are images, keyed level_treasures1, level_treasures2, and so on.
-						this.treasureImg = array10[l].Split(",".ToCharArray());
+						this.treasureImg = fields[l].Split(",".ToCharArray());
 						string treasureType = treasureImg[0];
-						int num5 = this.treasureImg.Length - 1;
-						if (num5 > 0)
+						int imageCount = this.treasureImg.Length - 1;
+						if (imageCount > 0)
 						{
-							this.treasureDefines = new GameObject[num5];
-							for (int m = 1; m <= num5; m++)
+							this.treasureDefines = new GameObject[imageCount];
+							for (int m = 1; m <= imageCount; m++)
 							{
-								string text = this.treasureImg[m];
-								ResourcesManager.Instance.batchLoadAdd("level_treasures" + m, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/treasures/" + treasureType + "/" + text, ".png");
+								string imgName = this.treasureImg[m];
+								ResourcesManager.Instance.batchLoadAdd("level_treasures" + m, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/treasures/" + treasureType + "/" + imgName, ".png");
 							}
 						}
 						break;
 					case 4:
 					{
-						string[] array11 = array10[l].Split("|".ToCharArray());
-						string[] array12 = array11;
-						for (int n = 0; n < array12.Length; n++)
+						string[] points = fields[l].Split("|".ToCharArray());
+						for (int n = 0; n < points.Length; n++)
 						{
-							string text2 = array12[n];
-							string[] array13 = text2.Split(",".ToCharArray());
-							if (array13.Length == 2)
+							string[] xy = points[n].Split(",".ToCharArray());
+							if (xy.Length == 2)
 							{
-								this.treasureEntry.Add(new Vector2((float)int.Parse(array13[0]), (float)int.Parse(array13[1])));
+								this.treasureEntry.Add(new Vector2(int.Parse(xy[0]), int.Parse(xy[1])));
 							}
 						}
 						break;
 					}
 					case 5:
 					{
-						string[] array14 = array10[l].Split("|".ToCharArray());
-						string[] array15 = array14;
-						for (int num6 = 0; num6 < array15.Length; num6++)
+						string[] points = fields[l].Split("|".ToCharArray());
+						for (int n = 0; n < points.Length; n++)
 						{
-							string text3 = array15[num6];
-							string[] array16 = text3.Split(",".ToCharArray());
-							if (array16.Length == 2)
+							string[] xy = points[n].Split(",".ToCharArray());
+							if (xy.Length == 2)
 							{
-								this.treasureGoal.Add(new Vector2((float)int.Parse(array16[0]), (float)int.Parse(array16[1])));
+								this.treasureGoal.Add(new Vector2(int.Parse(xy[0]), int.Parse(xy[1])));
 							}
 						}
 						break;
@@ -630,29 +625,29 @@ public class LevelWinCondition
 				}
 			}
 		}
-		XmlNode xmlNode12 = wcNode.SelectSingleNode("sprite");
-		if (xmlNode12 != null)
+		XmlNode spriteNode = wcNode.SelectSingleNode("sprite");
+		if (spriteNode != null)
 		{
 			// "num;chance;life;type": sprites that may enter, percent chance per entry, their life and SpriteType.
-			string[] array20 = xmlNode12.InnerText.Split(";".ToCharArray());
-			if (array20.Length == 4)
+			string[] fields = spriteNode.InnerText.Split(";".ToCharArray());
+			if (fields.Length == 4)
 			{
-				this.numOfSprites = int.Parse(array20[0]);
-				this.chanceToSpawnSprite = int.Parse(array20[1]);
-				this.spawnSpriteLife = int.Parse(array20[2]);
-				this.spawnSpriteType = (SpriteControl.SpriteType)int.Parse(array20[3]);
+				this.numOfSprites = int.Parse(fields[0]);
+				this.chanceToSpawnSprite = int.Parse(fields[1]);
+				this.spawnSpriteLife = int.Parse(fields[2]);
+				this.spawnSpriteType = (SpriteControl.SpriteType)int.Parse(fields[3]);
 			}
 		}
-		XmlNode xmlNode10 = wcNode.SelectSingleNode("boss");
-		if (xmlNode10 != null)
+		XmlNode bossNode = wcNode.SelectSingleNode("boss");
+		if (bossNode != null)
 		{
-			string[] array18 = xmlNode10.InnerText.Split(";".ToCharArray());
+			string[] fields = bossNode.InnerText.Split(";".ToCharArray());
 			// Exactly eight parts are needed; all are kept in bossVals, with the first used as
 			// bossID.
-			if (array18.Length == 8)
+			if (fields.Length == 8)
 			{
 				this.isKillBossGame = true;
-				this.bossVals = array18;
+				this.bossVals = fields;
 				this.bossID = this.bossVals[0];
 			}
 		}
@@ -664,17 +659,17 @@ public class LevelWinCondition
             isDigGame = true;
             // Each entry is "x,y,type" with at least three numbers; an entry with fewer throws.
             // Empty entries from trailing bars are dropped.
-            string[] array23 = digNode.InnerText.Split("|".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            string[] entries = digNode.InnerText.Split("|".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             digTreasure = new System.Collections.Generic.Dictionary<int, int>();
-            digTreasurePositions = new UnityEngine.Vector2[array23.Length];
-            digTreasureType = new int[array23.Length];
-            for (int num27 = 0; num27 < array23.Length; num27++)
+            digTreasurePositions = new UnityEngine.Vector2[entries.Length];
+            digTreasureType = new int[entries.Length];
+            for (int i = 0; i < entries.Length; i++)
             {
-                string[] array27Step1 = array23[num27].Split(",".ToCharArray());
-                this.digTreasurePositions[num27] = new UnityEngine.Vector2((float)int.Parse(array27Step1[0]), (float)int.Parse(array27Step1[1]));
-                int digType = int.Parse(array27Step1[2]);
+                string[] parts = entries[i].Split(",".ToCharArray());
+                this.digTreasurePositions[i] = new UnityEngine.Vector2(int.Parse(parts[0]), int.Parse(parts[1]));
+                int digType = int.Parse(parts[2]);
                 
-                digTreasureType[num27] = digType;
+                digTreasureType[i] = digType;
                 
                 // Counts cells per type and queues each type's sprite only once; type t uses the
                 // panel19_(t+1) folder, e.g. type 0 uses panel19_1.
@@ -696,22 +691,22 @@ public class LevelWinCondition
 
         #endregion
 
-		XmlNode xmlNode11 = wcNode.SelectSingleNode("domain");
-		if (xmlNode11 != null)
+		XmlNode domainNode = wcNode.SelectSingleNode("domain");
+		if (domainNode != null)
 		{
-			string[] array19 = xmlNode11.InnerText.Split(";".ToCharArray());
+			string[] fields = domainNode.InnerText.Split(";".ToCharArray());
 			// Format "count;normal;a;b" with three sprite paths. A count of zero or less leaves
 			// the domain goal off.
-			if (array19.Length == 4)
+			if (fields.Length == 4)
 			{
-				int num8 = int.Parse(array19[0]);
-				if (num8 > 0)
+				int domainCount = int.Parse(fields[0]);
+				if (domainCount > 0)
 				{
 					this.isDomainGame = true;
-					this.needDomain = num8;
-					ResourcesManager.Instance.batchLoadAdd("level_domain_normal", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + array19[1], ".png");
-					ResourcesManager.Instance.batchLoadAdd("level_domain_a", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + array19[2], ".png");
-					ResourcesManager.Instance.batchLoadAdd("level_domain_b", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + array19[3], ".png");
+					this.needDomain = domainCount;
+					ResourcesManager.Instance.batchLoadAdd("level_domain_normal", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + fields[1], ".png");
+					ResourcesManager.Instance.batchLoadAdd("level_domain_a", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + fields[2], ".png");
+					ResourcesManager.Instance.batchLoadAdd("level_domain_b", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + fields[3], ".png");
 					
 					// Setting this swaps the shared AI as soon as the XML is parsed.
 					JMFRelay.curAI = new BaseAI();

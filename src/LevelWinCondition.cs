@@ -265,7 +265,7 @@ public class LevelWinCondition
 	{
 		if (this.isClearShadedGame)
 		{
-			for (int j = 1; j <= 3; j++)
+			for (int j = 1; j <= maxShadedLevel; j++)
 			{
 				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_panel7_" + j) as Sprite;
 				if (sprite != null)
@@ -286,7 +286,7 @@ public class LevelWinCondition
 		}
 		if (this.isFindDishGame)
 		{
-			for (int k = 1; k <= 3; k++)
+			for (int k = 1; k <= maxDishLevel; k++)
 			{
 				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_panel12_" + k) as Sprite;
 				if (sprite != null)
@@ -308,7 +308,7 @@ public class LevelWinCondition
 		}
 		if (this.isClearRockGame)
 		{
-			for (int l = 1; l <= 5; l++)
+			for (int l = 1; l <= maxRockLevel; l++)
 			{
 				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_panel6_" + l) as Sprite;
 				if (sprite != null)
@@ -329,7 +329,7 @@ public class LevelWinCondition
 		}
 		if (this.isJailGame)
 		{
-			for (int i = 1; i <= 3; i++) {
+			for (int i = 1; i <= maxJailLevel; i++) {
 				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_JailPanel"+i) as Sprite;
 				if (sprite != null)
 				{
@@ -473,8 +473,8 @@ public class LevelWinCondition
 				this.isClearShadedGame = true;
 				this.shadeCount = int.Parse(fields[0]);
 				this.maxShade = int.Parse(fields[1]);
-				this.shadeDefines = new GameObject[3];
-				for (int i = 1; i <= 3; i++)
+				this.shadeDefines = new GameObject[maxShadedLevel];
+				for (int i = 1; i <= maxShadedLevel; i++)
 				{
 					ResourcesManager.Instance.batchLoadAdd("level_panel7_" + i, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/panel7_" + i, ".png");
 				}
@@ -489,8 +489,8 @@ public class LevelWinCondition
 				this.isFindDishGame = true;
 				this.dishCount = int.Parse(fields[0]);
 				this.maxDish = int.Parse(fields[1]);
-				this.dishDefines = new GameObject[3];
-				for (int j = 1; j <= 3; j++)
+				this.dishDefines = new GameObject[maxDishLevel];
+				for (int j = 1; j <= maxDishLevel; j++)
 				{
 					ResourcesManager.Instance.batchLoadAdd("level_panel12_" + j, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/panel12_" + j + "/1", ".png");
 				}
@@ -505,8 +505,8 @@ public class LevelWinCondition
 				this.isClearRockGame = true;
 				this.rockCount = int.Parse(fields[0]);
 				this.maxStrength = int.Parse(fields[1]);
-				this.rockDefines = new GameObject[5];
-				for (int k = 1; k <= 5; k++)
+				this.rockDefines = new GameObject[maxRockLevel];
+				for (int k = 1; k <= maxRockLevel; k++)
 				{
 					ResourcesManager.Instance.batchLoadAdd("level_panel6_" + k, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/panel6_" + k + "/1", ".png");
 				}
@@ -521,8 +521,8 @@ public class LevelWinCondition
 				this.isJailGame = true;
 				this.JailCount = int.Parse(fields[0]);
 				this.maxJailStrength = int.Parse(fields[1]);
-				this.jailDefines = new GameObject[3];
-				for (int k = 1; k <= 3; k++)
+				this.jailDefines = new GameObject[maxJailLevel];
+				for (int k = 1; k <= maxJailLevel; k++)
 				{
 					ResourcesManager.Instance.batchLoadAdd("level_JailPanel"+k, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/JailPanel"+k, ".png");
 				}

@@ -760,37 +760,29 @@ public class LevelWinCondition
 
 		if (this.shadeDefines != null)
 		{
-			GameObject[] array2 = this.shadeDefines;
-			for (int i = 0; i < array2.Length; i++)
+			foreach (GameObject item in this.shadeDefines)
 			{
-				GameObject item2 = array2[i];
-				MonoBehaviour.Destroy(item2);
+				MonoBehaviour.Destroy(item);
 			}
 		}
 		if (this.dishDefines != null)
 		{
-			GameObject[] array3 = this.dishDefines;
-			for (int j = 0; j < array3.Length; j++)
+			foreach (GameObject item in this.dishDefines)
 			{
-				GameObject item3 = array3[j];
-				MonoBehaviour.Destroy(item3);
+				MonoBehaviour.Destroy(item);
 			}
 		}
 		if (this.rockDefines != null)
 		{
-			GameObject[] array4 = this.rockDefines;
-			for (int k = 0; k < array4.Length; k++)
+			foreach (GameObject item in this.rockDefines)
 			{
-				GameObject item4 = array4[k];
-				MonoBehaviour.Destroy(item4);
+				MonoBehaviour.Destroy(item);
 			}
 		}
 		if (this.jailDefines != null) {
-			GameObject[] array5 = this.jailDefines;
-			for (int l = 0; l < array5.Length; l++)
+			foreach (GameObject item in this.jailDefines)
 			{
-				GameObject item5 = array5[l];
-				MonoBehaviour.Destroy(item5);
+				MonoBehaviour.Destroy(item);
 			}
 		}
 	}

@@ -304,7 +304,7 @@ public class GamePanelScript : MonoBehaviour
 		}
 		
 		// These type codes match the switch cases above: 1 is shade, 2 is dish, 3 is rock.
-		int shadeCount = 1;
+		int shadeType = 1;
 
 		// Strength
 		while (aggShadeCount > 0) {
@@ -319,7 +319,7 @@ public class GamePanelScript : MonoBehaviour
 				&& tmpBack == 0	// And nothing else's on it
 			    ) {
 				
-				bl.backPanelArray [rndPos] = shadeCount;
+				bl.backPanelArray [rndPos] = shadeType;
 				// Random.Range on ints excludes its upper bound, so strength lands in 1 to
 				// maxShade-1; with maxShade 3 it is 1 or 2.
 				bl.backPanelStrength[rndPos] = UnityEngine.Random.Range(1, JMFUtils.wc.lwc.maxShade);
@@ -327,7 +327,7 @@ public class GamePanelScript : MonoBehaviour
 				aggShadeCount--;
 			}
 		}
-		int dishCount = 2;
+		int dishType = 2;
 		
 		// Strength
 		while (aggDishCount > 0) {
@@ -339,7 +339,7 @@ public class GamePanelScript : MonoBehaviour
 			    && tmpBack == 0	// And nothing else's on it
 			    ) {
 				
-				bl.backPanelArray [rndPos] = dishCount;
+				bl.backPanelArray [rndPos] = dishType;
 				// Strength lands in 1 to maxDish-1.
 				bl.backPanelStrength[rndPos] = UnityEngine.Random.Range(1, JMFUtils.wc.lwc.maxDish);
 				
@@ -348,7 +348,7 @@ public class GamePanelScript : MonoBehaviour
 		}
 
 		// ROCK PANELS
-		int rockCount = 3;
+		int rockType = 3;
 		
 		// Strength
 		while (aggRockCount > 0) {
@@ -361,7 +361,7 @@ public class GamePanelScript : MonoBehaviour
 			    && tmpFront == 0	// And nothing else's on it
 			    ) {
 				
-				bl.frontPanelArray [rndPos] = rockCount;
+				bl.frontPanelArray [rndPos] = rockType;
 				// Strength lands in 1 to maxStrength-1.
 				bl.frontPanelStrength[rndPos] = UnityEngine.Random.Range(1, JMFUtils.wc.lwc.maxStrength);
 				
@@ -395,10 +395,10 @@ public class GamePanelScript : MonoBehaviour
 		if (JMFUtils.wc.lwc.isDigGame) {
 			// Treasure prefabs are copied in the dictionary's value order; the rock panel uses
 			// these as its treasure objects.
-			int treasureType = JMFUtils.wc.lwc.digTreasureDefines != null ? JMFUtils.wc.lwc.digTreasureDefines.Values.Count : 0;
-			if(JMFUtils.wc.lwc.digTreasureDefines!=null&&treasureType>0)
+			int treasureTypeCount = JMFUtils.wc.lwc.digTreasureDefines != null ? JMFUtils.wc.lwc.digTreasureDefines.Values.Count : 0;
+			if(JMFUtils.wc.lwc.digTreasureDefines!=null&&treasureTypeCount>0)
 			{
-				JMFUtils.gm.frontPanelManager.GetComponent<RockPanel>().treasureObj = new GameObject[treasureType];
+				JMFUtils.gm.frontPanelManager.GetComponent<RockPanel>().treasureObj = new GameObject[treasureTypeCount];
 				JMFUtils.wc.lwc.digTreasureDefines.Values.CopyTo(JMFUtils.gm.frontPanelManager.GetComponent<RockPanel>().treasureObj,0);
 			}
 
@@ -622,7 +622,7 @@ public class GamePanelScript : MonoBehaviour
 		// Texture rows count up from the bottom, so drawing starts at the top row and moves down
 		// one tile per board row.
 		int firstBorderPreY = levelPanel.height - borderHeight - tileLen;
-		int tempFlagIdx = 0;
+		int cellIndex = 0;
 		// Taken from a texture not yet written to; used below to tell untouched pixels apart from
 		// drawn ones.
 		Color transparent = levelPanel.GetPixel(0, 0);
@@ -678,24 +678,24 @@ public class GamePanelScript : MonoBehaviour
 				// alternates. Example, width 8: index 8 is row 1, 8%2=0 differs from 1%2, so it is
 				// light.
 				if (boardWidth % 2 == 0) {
-					isLight = !((y % 2) == (tempFlagIdx % 2));
+					isLight = !((y % 2) == (cellIndex % 2));
 				} else {
-					isLight = ((tempFlagIdx % 2) == 1);
+					isLight = ((cellIndex % 2) == 1);
 				}
 				
 				// A neighbour counts as valid when it is inside the board and not default type 1
 				// (no cell). The x and y checks come first so the array is never indexed outside
 				// the board.
-				bool validLeft = x!=0&&bl.defaultPanelArray[tempFlagIdx - 1]!=1;
-				bool validRight = x!=boardWidth-1&&bl.defaultPanelArray[tempFlagIdx + 1]!=1;
+				bool validLeft = x!=0&&bl.defaultPanelArray[cellIndex - 1]!=1;
+				bool validRight = x!=boardWidth-1&&bl.defaultPanelArray[cellIndex + 1]!=1;
 				
-				bool validUp = y!=0&&bl.defaultPanelArray[tempFlagIdx - boardWidth]!=1;
-				bool validDown = y!=boardHeight-1&&bl.defaultPanelArray[tempFlagIdx + boardWidth]!=1;
+				bool validUp = y!=0&&bl.defaultPanelArray[cellIndex - boardWidth]!=1;
+				bool validDown = y!=boardHeight-1&&bl.defaultPanelArray[cellIndex + boardWidth]!=1;
 				
-				bool validLU = x!=0&&y!=0&&bl.defaultPanelArray[tempFlagIdx - boardWidth - 1]!=1;
-				bool validRU = x!=boardWidth-1&&y!=0&&bl.defaultPanelArray[tempFlagIdx - boardWidth + 1]!=1;
-				bool validRD = x!=boardWidth-1&&y!=boardHeight-1&&bl.defaultPanelArray [tempFlagIdx + boardWidth + 1] != 1;
-				bool validLD = x!=0&&y!=boardHeight-1&&bl.defaultPanelArray [tempFlagIdx + boardWidth - 1] != 1;
+				bool validLU = x!=0&&y!=0&&bl.defaultPanelArray[cellIndex - boardWidth - 1]!=1;
+				bool validRU = x!=boardWidth-1&&y!=0&&bl.defaultPanelArray[cellIndex - boardWidth + 1]!=1;
+				bool validRD = x!=boardWidth-1&&y!=boardHeight-1&&bl.defaultPanelArray [cellIndex + boardWidth + 1] != 1;
+				bool validLD = x!=0&&y!=boardHeight-1&&bl.defaultPanelArray [cellIndex + boardWidth - 1] != 1;
 				
 				Color[] needSetPixArr = null;
 				int tempStartX = firstBorderPreX;
@@ -704,7 +704,7 @@ public class GamePanelScript : MonoBehaviour
 				int tempPH =0; 
 				
 				
-				int dType = bl.defaultPanelArray [tempFlagIdx];
+				int dType = bl.defaultPanelArray [cellIndex];
 				
 				switch (dType) {
 				default:
@@ -1189,7 +1189,7 @@ public class GamePanelScript : MonoBehaviour
 				// Moves to the next column; the row loop below resets x and steps down one tile.
 				firstBorderPreX += tileLen;
 				
-				tempFlagIdx++;
+				cellIndex++;
 			}
 			firstBorderPreX = borderWidth;
 			firstBorderPreY -= tileLen;
@@ -1211,23 +1211,23 @@ public class GamePanelScript : MonoBehaviour
 			// more than one character.
 			string[] boardLayout = new string[gm.boardHeight * gm.boardWidth];
 
-			int tempScale = 0;
+			int cellIndex = 0;
 			for (int y=gm.boardHeight-1;y>=0;y--) {
 				for (int x=gm.boardWidth-1;x>=0;x--) {
-					int dpnt = bl.defaultPanelArray[tempScale];
-					int dps = bl.defaultPanelStrength[tempScale];
-					int bpnt = bl.backPanelArray[tempScale];
-					int bps = bl.backPanelStrength[tempScale];
-					int fpnt = bl.frontPanelArray[tempScale];
-					int fps = bl.frontPanelStrength[tempScale];
-					int pnt = bl.pieceArray[tempScale];
-					int cpnt = bl.colorArray[tempScale];
-					int state = bl.pieceStateArray[tempScale];
-					boardLayout[tempScale] = dpnt + string.Empty + dps + string.Empty + bpnt
+					int dpnt = bl.defaultPanelArray[cellIndex];
+					int dps = bl.defaultPanelStrength[cellIndex];
+					int bpnt = bl.backPanelArray[cellIndex];
+					int bps = bl.backPanelStrength[cellIndex];
+					int fpnt = bl.frontPanelArray[cellIndex];
+					int fps = bl.frontPanelStrength[cellIndex];
+					int pnt = bl.pieceArray[cellIndex];
+					int cpnt = bl.colorArray[cellIndex];
+					int state = bl.pieceStateArray[cellIndex];
+					boardLayout[cellIndex] = dpnt + string.Empty + dps + string.Empty + bpnt
 						+ string.Empty + bps + string.Empty + fpnt
 						+ string.Empty + fps + string.Empty + pnt 
 						+ string.Empty + cpnt + string.Empty + state;
-					tempScale++;
+					cellIndex++;
 				}
 			}
 

@@ -417,7 +417,7 @@ public class GamePanelScript : MonoBehaviour
 	/// </summary>
 	public static int getNumFromBoardChar (char c)
 	{
-		int ret = (int)c;
+		int ret = c;
 		if (ret >= 'a' && ret <= 'z') {
 			// Subtracting ('a' - 10) is the same as adding 10 to the letter's offset from 'a'.
 			ret -= 'a' - 10;	// +10

@@ -98,9 +98,9 @@ public class GamePanelScript : MonoBehaviour
 		// The level config is copied onto the controller first, because every later step reads it
 		// through JMFUtils.wc.lwc.
 		JMFUtils.wc.lwc = MainScript.lwc;
-		GameObject BoardCanvas = GameObject.Find ("UICanvas");
-		Debug.Log(BoardCanvas);
-	    BoardCanvas.transform.FindChild ("ScorePanel/LevelP/Text")
+		GameObject uiCanvas = GameObject.Find ("UICanvas");
+		Debug.Log(uiCanvas);
+	    uiCanvas.transform.FindChild ("ScorePanel/LevelP/Text")
 			.GetComponent<Text> ().text = "第" + MainScript.curLevelIndex.value + "关";
 		
 		BoardLayout bl = JMFUtils.gm.GetComponent<BoardLayout> ();
@@ -111,9 +111,9 @@ public class GamePanelScript : MonoBehaviour
 		//gem entry
 		XmlNode gemEntryNode = xml.SelectSingleNode ("root/entry");
 		if(gemEntryNode!=null) {
-			string[] entryNode = gemEntryNode.InnerText.Split (";".ToCharArray (), StringSplitOptions.RemoveEmptyEntries);
-			for (int i = 0; i < entryNode.Length; i++) {			
-				string[] tempEntry = entryNode [i].Split (",".ToCharArray ());
+			string[] entries = gemEntryNode.InnerText.Split (";".ToCharArray (), StringSplitOptions.RemoveEmptyEntries);
+			for (int i = 0; i < entries.Length; i++) {			
+				string[] tempEntry = entries [i].Split (",".ToCharArray ());
 				JMFUtils.gm.gemEntry.Add (new Vector2 (int.Parse (tempEntry [0]), int.Parse (tempEntry [1])));
 			}
 		}

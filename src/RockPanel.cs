@@ -53,9 +53,9 @@ public class RockPanel : PanelDefinition
                 // scale is set again and it is drawn on the Effect layer so it shows above the
                 // tiles.
                 chest.transform.SetParent(bp.panelObj.transform.parent);
-                Vector3 treaN = chest.transform.localPosition;
-                treaN.z = 0;
-                chest.transform.localPosition = treaN;
+                Vector3 chestPos = chest.transform.localPosition;
+                chestPos.z = 0;
+                chest.transform.localPosition = chestPos;
                 chest.transform.localScale = new Vector3(JMFUtils.wc.lwc.panelScale, JMFUtils.wc.lwc.panelScale, 1);
                 Color c = (chest.renderer as SpriteRenderer).color;
                 c.a = 1;
@@ -96,7 +96,7 @@ public class RockPanel : PanelDefinition
                     // Works out the end of the current block of ten levels: index 23 gives
                     // (2+1)*10 = 30. If the highest area level is past it, every crystal reward
                     // below is cut to 1.
-                    bool isFull = (Mathf.FloorToInt((float)MainScript.curLevelIndex.value / 10.0f) + 1) * 10 < hightestAeraLevel;
+                    bool isFull = (Mathf.FloorToInt(MainScript.curLevelIndex.value / 10.0f) + 1) * 10 < hightestAeraLevel;
                     if(!isFull)Debug.Log("尚未通过boss关，高奖励");
 
                     Debug.Log("chest reward counting....");
@@ -259,10 +259,10 @@ public class RockPanel : PanelDefinition
                                     if(score != null)
                                     score.display(p);
 
-                                    var num = popObj.parent.FindChild("num/"+tmpIdx).GetComponentInChildren<UnityEngine.UI.Text>();
+                                    var countText = popObj.parent.FindChild("num/"+tmpIdx).GetComponentInChildren<UnityEngine.UI.Text>();
                                     // A counter that shows no text is left blank.
-                                    if(num.text != string.Empty)
-                                        num.text = Game.Instance.pops[tmpIdx].value.ToString();
+                                    if(countText.text != string.Empty)
+                                        countText.text = Game.Instance.pops[tmpIdx].value.ToString();
                                 });
                             });
                             // Each flight starts 0.15 s after the one before, after a common 1 s

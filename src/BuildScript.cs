@@ -562,21 +562,21 @@ public class BuildScript : MonoBehaviour
     private int getStar(string levelScore, int userScore)
     {
         int tempStar = 0;
-        string[] starCount = levelScore.Split(new char[] { ',' });
-        if (starCount.Length >= 2)
+        string[] thresholds = levelScore.Split(new char[] { ',' });
+        if (thresholds.Length >= 2)
         {
-            int starCount1 = int.Parse(starCount[0]);
-            int starCount2 = int.Parse(starCount[1]);
-            int starCount3 = int.Parse(starCount[2]);
-            if (userScore >= starCount1 && userScore < starCount2)
+            int star1Score = int.Parse(thresholds[0]);
+            int star2Score = int.Parse(thresholds[1]);
+            int star3Score = int.Parse(thresholds[2]);
+            if (userScore >= star1Score && userScore < star2Score)
             {
                 tempStar = 1;
             }
-            else if (userScore >= starCount2 && userScore < starCount3)
+            else if (userScore >= star2Score && userScore < star3Score)
             {
                 tempStar = 2;
             }
-            else if (userScore >= starCount3)
+            else if (userScore >= star3Score)
             {
                 tempStar = 3;
             }

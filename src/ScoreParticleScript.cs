@@ -19,12 +19,12 @@ public class ScoreParticleScript : MonoBehaviour
 
 	void Awake(){
 
-		int num = Random.Range (minNum, maxNum + 1);
-		particles = new GameObject[num];
-		poses = new Vector3[num];
+		int count = Random.Range (minNum, maxNum + 1);
+		particles = new GameObject[count];
+		poses = new Vector3[count];
 
 
-		for (int i = 0; i < num; i++) {
+		for (int i = 0; i < count; i++) {
 			GameObject ps = Instantiate (particle) as GameObject;
 			particles[i] = ps;
 			ps.transform.SetParent (transform, false);

@@ -49,11 +49,11 @@ public class DigPagerScript: MonoBehaviour
 
 			RectTransform img_rt = go.GetComponent<RectTransform> ();
 
-			img_rt.offsetMax = img_rt.offsetMin = new Vector2 (width * (float)(i + 1) - rt.sizeDelta.x / 2, 0); // 가운데를 기준으로 좌우로 위치를 정함.
+			img_rt.offsetMax = img_rt.offsetMin = new Vector2 (width * (i + 1) - rt.sizeDelta.x / 2, 0); // 가운데를 기준으로 좌우로 위치를 정함.
 
 			img_rt.sizeDelta = new Vector2 (
-				(float)dot_mark.texture.width, 
-				(float)dot_mark.texture.height); // 그리고 크기들은 균일하게.
+				dot_mark.texture.width, 
+				dot_mark.texture.height); // 그리고 크기들은 균일하게.
 		}
 
 		nextPage ();

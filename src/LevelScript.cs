@@ -90,8 +90,8 @@ public class LevelScript : MonoBehaviour
 		} else {
 			iconImg.material = null;
 
-			string levelName = panelIndex + "_levelicon_star" + star;
-			Sprite tempSprite = ResourcesManager.Instance.loadFromCache (levelName) as Sprite;
+			string starName = panelIndex + "_levelicon_star" + star;
+			Sprite tempSprite = ResourcesManager.Instance.loadFromCache (starName) as Sprite;
 			if (tempSprite) {
 				starObj.GetComponent<Image>().sprite = tempSprite;
 			}

@@ -208,19 +208,19 @@ public class MonsterControl : MonoBehaviour {
 
         // Only neighbours of the given board are candidates, unlike the boss, which scans the
         // whole board.
-        foreach (Board leftboard in board.allNeighbourBoards)
+        foreach (Board neighbour in board.allNeighbourBoards)
         {
-            if (!leftboard.isFilled)//1.未生成完成
+            if (!neighbour.isFilled)//1.未生成完成
                 continue;
 
-            if (leftboard.frontPanel != null && leftboard.frontPanel.pndDef is BoxPanel && leftboard.frontPanel.durability < 2)
+            if (neighbour.frontPanel != null && neighbour.frontPanel.pndDef is BoxPanel && neighbour.frontPanel.durability < 2)
             {
-                intensity = Mathf.Max(1, leftboard.frontPanel.durability + 1);
+                intensity = Mathf.Max(1, neighbour.frontPanel.durability + 1);
             }
 
-            if (leftboard.frontPanel == null || intensity > 0)
+            if (neighbour.frontPanel == null || intensity > 0)
             {
-                lstCanEffect.Add(leftboard);
+                lstCanEffect.Add(neighbour);
                 lstStrength.Add(intensity);
             }
             intensity = 0;
@@ -264,19 +264,19 @@ public class MonsterControl : MonoBehaviour {
 
         int intensity = 0;
 
-        foreach (Board leftboard in board.allNeighbourBoards)
+        foreach (Board neighbour in board.allNeighbourBoards)
         {
-            if (!leftboard.isFilled)//1.未生成完成
+            if (!neighbour.isFilled)//1.未生成完成
                 continue;
 
-            if (leftboard.frontPanel != null && leftboard.frontPanel.pndDef is FrostPanel && leftboard.frontPanel.durability < 2)
+            if (neighbour.frontPanel != null && neighbour.frontPanel.pndDef is FrostPanel && neighbour.frontPanel.durability < 2)
             {
-                intensity = Mathf.Max(1, leftboard.frontPanel.durability + 1);
+                intensity = Mathf.Max(1, neighbour.frontPanel.durability + 1);
             }
 
-            if (leftboard.frontPanel == null || intensity > 0)
+            if (neighbour.frontPanel == null || intensity > 0)
             {
-                lstCanEffect.Add(leftboard);
+                lstCanEffect.Add(neighbour);
                 lstStrength.Add(intensity);
             }
             intensity = 0;
@@ -320,16 +320,16 @@ public class MonsterControl : MonoBehaviour {
 
         int intensity = 0;
 
-        foreach (Board leftboard in board.allNeighbourBoards)
+        foreach (Board neighbour in board.allNeighbourBoards)
         {
-            if (leftboard.backPanel != null && leftboard.backPanel.pndDef is FirePanel && leftboard.backPanel.durability < 2)
+            if (neighbour.backPanel != null && neighbour.backPanel.pndDef is FirePanel && neighbour.backPanel.durability < 2)
             {
-                intensity = Mathf.Max(1, leftboard.backPanel.durability + 1);
+                intensity = Mathf.Max(1, neighbour.backPanel.durability + 1);
             }
 
-            if (leftboard.backPanel == null || intensity > 0)
+            if (neighbour.backPanel == null || intensity > 0)
             {
-                lstCanEffect.Add(leftboard);
+                lstCanEffect.Add(neighbour);
                 lstStrength.Add(intensity);
             }
             intensity = 0;
@@ -357,11 +357,11 @@ public class MonsterControl : MonoBehaviour {
     {
         List<Board> lstCanEffect = new List<Board>();
 
-        foreach (Board leftboard in board.allNeighbourBoards)
+        foreach (Board neighbour in board.allNeighbourBoards)
         {
-            if (leftboard.isFilled && leftboard.piece.state != GamePiece.PieceState.Poisoned)
+            if (neighbour.isFilled && neighbour.piece.state != GamePiece.PieceState.Poisoned)
             {
-                lstCanEffect.Add(leftboard);
+                lstCanEffect.Add(neighbour);
             }
         }
 

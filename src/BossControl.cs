@@ -269,7 +269,7 @@ public class BossControl : MonoBehaviour
 
         List<Board> lstCanEffect = new List<Board>();
 
-        Board dropGuard;
+        Board board;
         Board[,] boards = JMFUtils.gm.board;
         int x, x_max=boards.GetLength(0);
         int y, y_max=boards.GetLength(1);
@@ -277,12 +277,12 @@ public class BossControl : MonoBehaviour
         {
             for (y = 0; y < y_max; y++)
             {
-                dropGuard = boards[x, y];
+                board = boards[x, y];
                 // Only filled tiles with a basic base panel and no front panel can host a summoned
                 // monster.
-                if (dropGuard.isFilled && dropGuard.defaultPanel.pndDef is BasicPanel && dropGuard.frontPanel == null)
+                if (board.isFilled && board.defaultPanel.pndDef is BasicPanel && board.frontPanel == null)
                 {                    
-                    lstCanEffect.Add(dropGuard);
+                    lstCanEffect.Add(board);
                 }
             }
         }
@@ -352,7 +352,7 @@ public class BossControl : MonoBehaviour
 
         int intensity = 0;
 
-        Board dropGuard;
+        Board board;
         Board[,] boards = JMFUtils.gm.board;
         int x, x_max = boards.GetLength(0);
         int y, y_max = boards.GetLength(1);
@@ -360,22 +360,22 @@ public class BossControl : MonoBehaviour
         {
             for (y = 0; y < y_max; y++)
             {
-                dropGuard = boards[x, y];
-                if (dropGuard.defaultPanel.pndDef is EmptyPanel || !dropGuard.isFilled)
+                board = boards[x, y];
+                if (board.defaultPanel.pndDef is EmptyPanel || !board.isFilled)
                     continue;
 
                 // A tile already boxed with durability under 2 can be hit again; its strength goes
                 // up by one, with a minimum of 1. Example: durability 0 becomes strength 1, and
                 // durability 1 becomes 2.
-                if (dropGuard.frontPanel != null && dropGuard.frontPanel.pndDef is BoxPanel && dropGuard.frontPanel.durability < 2)
+                if (board.frontPanel != null && board.frontPanel.pndDef is BoxPanel && board.frontPanel.durability < 2)
                 {
-                    intensity = Mathf.Max(1, dropGuard.frontPanel.durability + 1);
+                    intensity = Mathf.Max(1, board.frontPanel.durability + 1);
                 }
 
                 // Empty front slots are taken at strength 0; any other front panel is skipped.
-                if (dropGuard.frontPanel == null || intensity > 0)
+                if (board.frontPanel == null || intensity > 0)
                 {
-                    lstCanEffect.Add(dropGuard);
+                    lstCanEffect.Add(board);
                     lstStrength.Add(intensity);
                 }
                 // intensity is reset for each tile, so a strength from a boxed tile never carries
@@ -426,7 +426,7 @@ public class BossControl : MonoBehaviour
         int intensity = 0;
 
 
-        Board dropGuard;
+        Board board;
         Board[,] boards = JMFUtils.gm.board;
         int x, x_max = boards.GetLength(0);
         int y, y_max = boards.GetLength(1);
@@ -434,19 +434,19 @@ public class BossControl : MonoBehaviour
         {
             for (y = 0; y < y_max; y++)
             {
-                dropGuard = boards[x, y];
-                if (dropGuard.defaultPanel.pndDef is EmptyPanel
-                    || !dropGuard.isFilled)
+                board = boards[x, y];
+                if (board.defaultPanel.pndDef is EmptyPanel
+                    || !board.isFilled)
                     continue;//1.无底板或2.未生成完成
 
-                if (dropGuard.frontPanel != null && dropGuard.frontPanel.pndDef is FrostPanel && dropGuard.frontPanel.durability < 2)
+                if (board.frontPanel != null && board.frontPanel.pndDef is FrostPanel && board.frontPanel.durability < 2)
                 {
-                    intensity = Mathf.Max(1, dropGuard.frontPanel.durability + 1);
+                    intensity = Mathf.Max(1, board.frontPanel.durability + 1);
                 }
 
-                if (dropGuard.frontPanel == null || intensity > 0)
+                if (board.frontPanel == null || intensity > 0)
                 {
-                    lstCanEffect.Add(dropGuard);
+                    lstCanEffect.Add(board);
                     lstStrength.Add(intensity);
                 }
                 intensity = 0;
@@ -493,7 +493,7 @@ public class BossControl : MonoBehaviour
         int intensity = 0;
 
 
-        Board leftboard;
+        Board board;
         Board[,] boards = JMFUtils.gm.board;
         int x, x_max = boards.GetLength(0);
         int y, y_max = boards.GetLength(1);
@@ -501,20 +501,20 @@ public class BossControl : MonoBehaviour
         {
             for (y = 0; y < y_max; y++)
             {
-                leftboard = boards[x, y];
+                board = boards[x, y];
                 // Fire targets the back panel layer and does not require the tile to be filled,
                 // unlike frost and box.
-                if (leftboard.defaultPanel.pndDef is EmptyPanel)
+                if (board.defaultPanel.pndDef is EmptyPanel)
                     continue;//1.无底板
 
-                if (leftboard.backPanel != null && leftboard.backPanel.pndDef is FirePanel && leftboard.backPanel.durability < 2)
+                if (board.backPanel != null && board.backPanel.pndDef is FirePanel && board.backPanel.durability < 2)
                 {
-                    intensity = Mathf.Max(1, leftboard.backPanel.durability + 1);
+                    intensity = Mathf.Max(1, board.backPanel.durability + 1);
                 }
 
-                if (leftboard.backPanel == null || intensity > 0)
+                if (board.backPanel == null || intensity > 0)
                 {
-                    lstCanEffect.Add(leftboard);
+                    lstCanEffect.Add(board);
                     lstStrength.Add(intensity);
                 }
                 intensity = 0;

@@ -287,14 +287,14 @@ public class BossControl : MonoBehaviour
             }
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
         {
             Debug.Log("没找到可作用的目标");
             return false;//1.没找到可作用的目标
         }
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
         // The upper bound of the int Random.Range is exclusive, so strength is 1, 2 or 3 here.
         int strength = Random.Range(1, MaxMonsterStrength - 1);
 
@@ -384,14 +384,14 @@ public class BossControl : MonoBehaviour
             }
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
         {
             Debug.Log("没找到可作用的目标");
             return false;//1.没找到可作用的目标
         }
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
         Board effBoard = lstCanEffect[rnd];
         effBoard.mustWait = true;
 
@@ -453,14 +453,14 @@ public class BossControl : MonoBehaviour
             }
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
         {
             Debug.Log("没找到可作用的目标");
             return false;//1.没找到可作用的目标
         }
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
         Board effBoard = lstCanEffect[rnd];
         effBoard.mustWait = true;
 
@@ -521,14 +521,14 @@ public class BossControl : MonoBehaviour
             }
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
         {
             Debug.Log("没找到可作用的目标");
             return false;//1.没找到可作用的目标
         }
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
         Board effBoard = lstCanEffect[rnd];
         effBoard.mustWait = true;
 
@@ -576,14 +576,14 @@ public class BossControl : MonoBehaviour
             }
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
         {
             Debug.Log("没找到可作用的目标");
             return false;//1.没找到可作用的目标
         }
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
         Board effBoard = lstCanEffect[rnd];
         effBoard.mustWait = true;
 

@@ -226,11 +226,11 @@ public class MonsterControl : MonoBehaviour {
             intensity = 0;
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
             return false;//1.没找到可作用的目标
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
 
         Board effBoard = lstCanEffect[rnd];
         effBoard.mustWait = true;
@@ -282,11 +282,11 @@ public class MonsterControl : MonoBehaviour {
             intensity = 0;
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
             return false;//1.没找到可作用的目标
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
 
         Board effBoard = lstCanEffect[rnd];
         effBoard.mustWait = true;
@@ -335,11 +335,11 @@ public class MonsterControl : MonoBehaviour {
             intensity = 0;
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
             return false;//1.没找到可作用的目标
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
 
         // Fire and poison from a monster apply at once, with no projectile and no mustWait, unlike
         // box and frost.
@@ -365,11 +365,11 @@ public class MonsterControl : MonoBehaviour {
             }
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
             return false;//1.没找到可作用的目标
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
 
 
         JMFUtils.gm.animScript.doAnim(animType.CONVERTSPEC, lstCanEffect[rnd].arrayRef);

@@ -583,7 +583,7 @@ public class LevelWinCondition
 						// Format "folder,img1,img2,...": the first entry names the folder and the
 						// rest are images, keyed level_treasures1, level_treasures2, and so on.
 						this.treasureImg = fields[l].Split(",".ToCharArray());
-						string treasureType = treasureImg[0];
+						string folder = treasureImg[0];
 						int imageCount = this.treasureImg.Length - 1;
 						if (imageCount > 0)
 						{
@@ -591,7 +591,7 @@ public class LevelWinCondition
 							for (int m = 1; m <= imageCount; m++)
 							{
 								string imgName = this.treasureImg[m];
-								ResourcesManager.Instance.batchLoadAdd("level_treasures" + m, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/treasures/" + treasureType + "/" + imgName, ".png");
+								ResourcesManager.Instance.batchLoadAdd("level_treasures" + m, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/treasures/" + folder + "/" + imgName, ".png");
 							}
 						}
 						break;
@@ -680,8 +680,8 @@ public class LevelWinCondition
                 else
                 {
                     digTreasure.Add(digType, 1);
-                    string colorIndex = "panel19_" + (digType + 1);
-                    ResourcesManager.Instance.batchLoadAdd("level_dig" + digType, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + colorIndex + "/1", ".png");
+                    string folder = "panel19_" + (digType + 1);
+                    ResourcesManager.Instance.batchLoadAdd("level_dig" + digType, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + folder + "/1", ".png");
                 }
             }
             // Created empty here and filled in preCreateGameObject, one template per distinct dig

@@ -186,9 +186,9 @@ public class LevelWinCondition
 	private void load(string levelName)
 	{
 
-        // Both branches yield "levels"; only levelName changes, gaining a panelIndex folder prefix
+        // Every area reads "levels"; only levelName changes, gaining a panelIndex folder prefix
         // above 20 (e.g. 25 gives "25/name").
-        string modeType = MainScript.panelIndex > 20 ? "levels" : "levels";
+        string modeType = "levels";
 
 		if (MainScript.panelIndex > 20)	{
 			levelName = MainScript.panelIndex + "/" +levelName;
@@ -208,34 +208,34 @@ public class LevelWinCondition
 		XmlDocument xmlDocument = new XmlDocument();
 		xmlDocument.LoadXml(content);
 
-		XmlNode xmlNode = xmlDocument.SelectSingleNode("root/bg");
-		this.bgName = xmlNode.InnerText;
+		XmlNode bgNode = xmlDocument.SelectSingleNode("root/bg");
+		this.bgName = bgNode.InnerText;
 
-		XmlNode xmlNode2 = xmlDocument.SelectSingleNode("root/panel");
+		XmlNode panelNode = xmlDocument.SelectSingleNode("root/panel");
 		// Panel fields are positional:
 		// width;height;panelName;offsetX;offsetY;gmOffsetY;gmSize;panelScale. A shorter list
 		// throws IndexOutOfRangeException.
-		string[] array = xmlNode2.InnerText.Split(";".ToCharArray());
-		this.boardW = int.Parse(array[0]);
-		this.boardH = int.Parse(array[1]);
-		this.panelName = array[2];
-		this.panelOffsetX = int.Parse(array[3]);
-		this.panelOffsetY = int.Parse(array[4]);
-		this.gmPanelOffsetY = float.Parse(array[5]);
-		this.gmPanelSize = float.Parse(array[6]);
-		this.panelScale = float.Parse(array[7]);
+		string[] panelFields = panelNode.InnerText.Split(";".ToCharArray());
+		this.boardW = int.Parse(panelFields[0]);
+		this.boardH = int.Parse(panelFields[1]);
+		this.panelName = panelFields[2];
+		this.panelOffsetX = int.Parse(panelFields[3]);
+		this.panelOffsetY = int.Parse(panelFields[4]);
+		this.gmPanelOffsetY = float.Parse(panelFields[5]);
+		this.gmPanelSize = float.Parse(panelFields[6]);
+		this.panelScale = float.Parse(panelFields[7]);
 
-        XmlNode xmlNode3 = xmlDocument.SelectSingleNode("root/pieces");
-		string[] array2 = xmlNode3.InnerText.Split(";".ToCharArray());
+        XmlNode piecesNode = xmlDocument.SelectSingleNode("root/pieces");
+		string[] pieceFields = piecesNode.InnerText.Split(";".ToCharArray());
 		// Only a three-part pieces entry is used; its first part is ignored, and a type count of
 		// zero or less keeps the default of 5.
-		if (array2.Length == 3)
+		if (pieceFields.Length == 3)
 		{
-			int num = int.Parse(array2[1]);
-			this.pieceScale = float.Parse(array2[2]);
-			if (num > 0)
+			int typeCount = int.Parse(pieceFields[1]);
+			this.pieceScale = float.Parse(pieceFields[2]);
+			if (typeCount > 0)
 			{
-				this.NumOfActiveType = num;
+				this.NumOfActiveType = typeCount;
 			}
 		}
 
@@ -265,7 +265,7 @@ public class LevelWinCondition
 	{
 		if (this.isClearShadedGame)
 		{
-			for (int j = 1; j <= 3; j++)
+			for (int j = 1; j <= maxShadedLevel; j++)
 			{
 				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_panel7_" + j) as Sprite;
 				if (sprite != null)
@@ -286,19 +286,19 @@ public class LevelWinCondition
 		}
 		if (this.isFindDishGame)
 		{
-			for (int k = 1; k <= 3; k++)
+			for (int k = 1; k <= maxDishLevel; k++)
 			{
-				Sprite sprite2 = ResourcesManager.Instance.loadFromCache("level_panel12_" + k) as Sprite;
-				if (sprite2 != null)
+				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_panel12_" + k) as Sprite;
+				if (sprite != null)
 				{
-					GameObject gameObject2 = new GameObject();
-					SpriteRenderer spriteRenderer2 = gameObject2.AddComponent<SpriteRenderer>();
-					gameObject2.name = "dish" + k;
-					gameObject2.transform.position = new Vector3(100f, 100f, 100f);
-					spriteRenderer2.sprite = sprite2;
-					spriteRenderer2.sortingLayerName = "Background";
-					UnityEngine.Object.DontDestroyOnLoad(gameObject2);
-					this.dishDefines[k - 1] = gameObject2;
+					GameObject gameObject = new GameObject();
+					SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+					gameObject.name = "dish" + k;
+					gameObject.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer.sprite = sprite;
+					spriteRenderer.sortingLayerName = "Background";
+					UnityEngine.Object.DontDestroyOnLoad(gameObject);
+					this.dishDefines[k - 1] = gameObject;
 				}
 				else
 				{
@@ -308,18 +308,18 @@ public class LevelWinCondition
 		}
 		if (this.isClearRockGame)
 		{
-			for (int l = 1; l <= 5; l++)
+			for (int l = 1; l <= maxRockLevel; l++)
 			{
-				Sprite sprite3 = ResourcesManager.Instance.loadFromCache("level_panel6_" + l) as Sprite;
-				if (sprite3 != null)
+				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_panel6_" + l) as Sprite;
+				if (sprite != null)
 				{
-					GameObject gameObject3 = new GameObject();
-					SpriteRenderer spriteRenderer3 = gameObject3.AddComponent<SpriteRenderer>();
-					gameObject3.name = "rock" + l;
-					gameObject3.transform.position = new Vector3(100f, 100f, 100f);
-					spriteRenderer3.sprite = sprite3;
-					UnityEngine.Object.DontDestroyOnLoad(gameObject3);
-					this.rockDefines[l - 1] = gameObject3;
+					GameObject gameObject = new GameObject();
+					SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+					gameObject.name = "rock" + l;
+					gameObject.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer.sprite = sprite;
+					UnityEngine.Object.DontDestroyOnLoad(gameObject);
+					this.rockDefines[l - 1] = gameObject;
 				}
 				else
 				{
@@ -329,17 +329,17 @@ public class LevelWinCondition
 		}
 		if (this.isJailGame)
 		{
-			for (int i = 1; i <= 3; i++) {
-				Sprite sprite33 = ResourcesManager.Instance.loadFromCache("level_JailPanel"+i) as Sprite;
-				if (sprite33 != null)
+			for (int i = 1; i <= maxJailLevel; i++) {
+				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_JailPanel"+i) as Sprite;
+				if (sprite != null)
 				{
-					GameObject gameObject33 = new GameObject();
-					SpriteRenderer spriteRenderer33 = gameObject33.AddComponent<SpriteRenderer>();
-					gameObject33.name = "jail" + i;
-					gameObject33.transform.position = new Vector3(100f, 100f, 100f);
-					spriteRenderer33.sprite = sprite33;
-					UnityEngine.Object.DontDestroyOnLoad(gameObject33);
-					this.jailDefines[i - 1] = gameObject33;
+					GameObject gameObject = new GameObject();
+					SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+					gameObject.name = "jail" + i;
+					gameObject.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer.sprite = sprite;
+					UnityEngine.Object.DontDestroyOnLoad(gameObject);
+					this.jailDefines[i - 1] = gameObject;
 				}
 				else
 				{
@@ -353,21 +353,21 @@ public class LevelWinCondition
 			// treasureDefines[m - 1].
 			for (int m = 1; m <= this.treasureImg.Length - 1; m++)
 			{
-				string text = this.treasureImg[m];
-				Sprite sprite4 = ResourcesManager.Instance.loadFromCache("level_treasures" + m) as Sprite;
-				if (sprite4 != null)
+				string imgName = this.treasureImg[m];
+				Sprite sprite = ResourcesManager.Instance.loadFromCache("level_treasures" + m) as Sprite;
+				if (sprite != null)
 				{
-					GameObject gameObject4 = new GameObject();
-					SpriteRenderer spriteRenderer4 = gameObject4.AddComponent<SpriteRenderer>();
-					gameObject4.name = "treasure" + m;
-					gameObject4.transform.position = new Vector3(100f, 100f, 100f);
-					spriteRenderer4.sprite = sprite4;
-					UnityEngine.Object.DontDestroyOnLoad(gameObject4);
-					this.treasureDefines[m - 1] = gameObject4;
+					GameObject gameObject = new GameObject();
+					SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+					gameObject.name = "treasure" + m;
+					gameObject.transform.position = new Vector3(100f, 100f, 100f);
+					spriteRenderer.sprite = sprite;
+					UnityEngine.Object.DontDestroyOnLoad(gameObject);
+					this.treasureDefines[m - 1] = gameObject;
 				}
 				else
 				{
-					Debug.LogError("can not find the treasure sprite:" + text);
+					Debug.LogError("can not find the treasure sprite:" + imgName);
 				}
 			}
 		}
@@ -377,14 +377,14 @@ public class LevelWinCondition
             // sprite. Keys come from fromXML, so each type appears once.
             foreach(int itemType in digTreasure.Keys)
             {
-                Sprite sprite4 = ResourcesManager.Instance.loadFromCache("level_dig" + itemType) as Sprite;
-                GameObject gameObject4 = new GameObject();
-                SpriteRenderer spriteRenderer4 = gameObject4.AddComponent<SpriteRenderer>();
-                gameObject4.name = "dig" + itemType;
-                gameObject4.transform.position = new Vector3(100f, 100f, 100f);
-                spriteRenderer4.sprite = sprite4;
-                UnityEngine.Object.DontDestroyOnLoad(gameObject4);
-                this.digTreasureDefines.Add(itemType, gameObject4);
+                Sprite sprite = ResourcesManager.Instance.loadFromCache("level_dig" + itemType) as Sprite;
+                GameObject gameObject = new GameObject();
+                SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+                gameObject.name = "dig" + itemType;
+                gameObject.transform.position = new Vector3(100f, 100f, 100f);
+                spriteRenderer.sprite = sprite;
+                UnityEngine.Object.DontDestroyOnLoad(gameObject);
+                this.digTreasureDefines.Add(itemType, gameObject);
             }
         }
 
@@ -430,198 +430,193 @@ public class LevelWinCondition
 		this.isDigGame = false;
 		this.isDomainGame = false;
 
-		XmlNode xmlNode = wcNode.SelectSingleNode("time");
-		if (xmlNode != null)
+		XmlNode timeNode = wcNode.SelectSingleNode("time");
+		if (timeNode != null)
 		{
-			float num = float.Parse(xmlNode.InnerText);
+			float seconds = float.Parse(timeNode.InnerText);
 			// A time, score or move value of zero or less leaves that goal off and keeps its
 			// default value.
-			if (num > 0f)
+			if (seconds > 0f)
 			{
 				this.isTimerGame = true;
-				this.TimeGiven = num;
+				this.TimeGiven = seconds;
 			}
 		}
-		XmlNode xmlNode2 = wcNode.SelectSingleNode("score");
-		if (xmlNode2 != null)
+		XmlNode scoreNode = wcNode.SelectSingleNode("score");
+		if (scoreNode != null)
 		{
-			int num2 = int.Parse(xmlNode2.InnerText);
-			if (num2 > 0)
+			int score = int.Parse(scoreNode.InnerText);
+			if (score > 0)
 			{
 				this.isScoreGame = true;
-				this.scoreToReach = num2;
+				this.scoreToReach = score;
 			}
 		}
-		XmlNode xmlNode3 = wcNode.SelectSingleNode("move");
-		if (xmlNode3 != null)
+		XmlNode moveNode = wcNode.SelectSingleNode("move");
+		if (moveNode != null)
 		{
-			int num3 = int.Parse(xmlNode3.InnerText);
-			if (num3 > 0)
+			int moves = int.Parse(moveNode.InnerText);
+			if (moves > 0)
 			{
 				this.isMaxMovesGame = true;
-				this.allowedMoves = num3;
+				this.allowedMoves = moves;
 			}
 		}
-		XmlNode xmlNode4 = wcNode.SelectSingleNode("clear");
-		if (xmlNode4 != null)
+		XmlNode clearNode = wcNode.SelectSingleNode("clear");
+		if (clearNode != null)
 		{
-			string[] array = xmlNode4.InnerText.Split(";".ToCharArray());
+			string[] fields = clearNode.InnerText.Split(";".ToCharArray());
 			// The clear, water, rock, jail and kill entries need exactly two parts; any other
 			// count turns the goal off without an error.
-			if (array.Length == 2)
+			if (fields.Length == 2)
 			{
 				this.isClearShadedGame = true;
-				this.shadeCount = int.Parse(array[0]);
-				this.maxShade = int.Parse(array[1]);
-				this.shadeDefines = new GameObject[3];
-				for (int i = 1; i <= 3; i++)
+				this.shadeCount = int.Parse(fields[0]);
+				this.maxShade = int.Parse(fields[1]);
+				this.shadeDefines = new GameObject[maxShadedLevel];
+				for (int i = 1; i <= maxShadedLevel; i++)
 				{
 					ResourcesManager.Instance.batchLoadAdd("level_panel7_" + i, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/panel7_" + i, ".png");
 				}
 			}
 		}
-		XmlNode xmlNode5 = wcNode.SelectSingleNode("water");
-		if (xmlNode5 != null)
+		XmlNode waterNode = wcNode.SelectSingleNode("water");
+		if (waterNode != null)
 		{
-			string[] array2 = xmlNode5.InnerText.Split(";".ToCharArray());
-			if (array2.Length == 2)
+			string[] fields = waterNode.InnerText.Split(";".ToCharArray());
+			if (fields.Length == 2)
 			{
 				this.isFindDishGame = true;
-				this.dishCount = int.Parse(array2[0]);
-				this.maxDish = int.Parse(array2[1]);
-				this.dishDefines = new GameObject[3];
-				for (int j = 1; j <= 3; j++)
+				this.dishCount = int.Parse(fields[0]);
+				this.maxDish = int.Parse(fields[1]);
+				this.dishDefines = new GameObject[maxDishLevel];
+				for (int j = 1; j <= maxDishLevel; j++)
 				{
 					ResourcesManager.Instance.batchLoadAdd("level_panel12_" + j, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/panel12_" + j + "/1", ".png");
 				}
 			}
 		}
-		XmlNode xmlNode6 = wcNode.SelectSingleNode("rock");
-		if (xmlNode6 != null)
+		XmlNode rockNode = wcNode.SelectSingleNode("rock");
+		if (rockNode != null)
 		{
-			string[] array3 = xmlNode6.InnerText.Split(";".ToCharArray());
-			if (array3.Length == 2)
+			string[] fields = rockNode.InnerText.Split(";".ToCharArray());
+			if (fields.Length == 2)
 			{
 				this.isClearRockGame = true;
-				this.rockCount = int.Parse(array3[0]);
-				this.maxStrength = int.Parse(array3[1]);
-				this.rockDefines = new GameObject[5];
-				for (int k = 1; k <= 5; k++)
+				this.rockCount = int.Parse(fields[0]);
+				this.maxStrength = int.Parse(fields[1]);
+				this.rockDefines = new GameObject[maxRockLevel];
+				for (int k = 1; k <= maxRockLevel; k++)
 				{
 					ResourcesManager.Instance.batchLoadAdd("level_panel6_" + k, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/panel6_" + k + "/1", ".png");
 				}
 			}
 		}
-		XmlNode xmlNode37 = wcNode.SelectSingleNode("jail");
-		if (xmlNode37 != null)
+		XmlNode jailNode = wcNode.SelectSingleNode("jail");
+		if (jailNode != null)
 		{
-			string[] array37 = xmlNode37.InnerText.Split(";".ToCharArray());
-			if (array37.Length == 2)
+			string[] fields = jailNode.InnerText.Split(";".ToCharArray());
+			if (fields.Length == 2)
 			{
 				this.isJailGame = true;
-				this.JailCount = int.Parse(array37[0]);
-				this.maxJailStrength = int.Parse(array37[1]);
-				this.jailDefines = new GameObject[3];
-				for (int k = 1; k <= 3; k++)
+				this.JailCount = int.Parse(fields[0]);
+				this.maxJailStrength = int.Parse(fields[1]);
+				this.jailDefines = new GameObject[maxJailLevel];
+				for (int k = 1; k <= maxJailLevel; k++)
 				{
 					ResourcesManager.Instance.batchLoadAdd("level_JailPanel"+k, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/JailPanel"+k, ".png");
 				}
 			}
 		}
-		XmlNode xmlNode7 = wcNode.SelectSingleNode("kill");
-		if (xmlNode7 != null)
+		XmlNode killNode = wcNode.SelectSingleNode("kill");
+		if (killNode != null)
 		{
-			string[] array6 = xmlNode7.InnerText.Split(";".ToCharArray());
-			if (array6.Length == 2)
+			string[] fields = killNode.InnerText.Split(";".ToCharArray());
+			if (fields.Length == 2)
 			{
 				this.isKillMonsterGame = true;
-				this.monsterCount = int.Parse(array6[0]);
-				this.monsterID = array6[1];
+				this.monsterCount = int.Parse(fields[0]);
+				this.monsterID = fields[1];
 			}
 		}
-		XmlNode xmlNode8 = wcNode.SelectSingleNode("get");
-		if (xmlNode8 != null)
+		XmlNode getNode = wcNode.SelectSingleNode("get");
+		if (getNode != null)
 		{
-			string[] array7 = xmlNode8.InnerText.Split(";".ToCharArray());
+			string[] fields = getNode.InnerText.Split(";".ToCharArray());
 			// A single value is not enough to turn this goal on. Each part is a count per type, by
 			// index, e.g. "0;5;3" needs five of type 1 and three of type 2.
-			if (array7.Length > 1)
+			if (fields.Length > 1)
 			{
 				this.isGetTypesGame = true;
-				this.numToGet = new int[array7.Length];
-				for (int l = array7.Length - 1; l >= 0; l--)
+				this.numToGet = new int[fields.Length];
+				for (int l = fields.Length - 1; l >= 0; l--)
 				{
-					int num4 = int.Parse(array7[l]);
-					this.numToGet[l] = num4;
+					this.numToGet[l] = int.Parse(fields[l]);
 				}
 			}
 		}
 
-		XmlNode xmlNode9 = wcNode.SelectSingleNode("treasure");
-		if (xmlNode9 != null)
+		XmlNode treasureNode = wcNode.SelectSingleNode("treasure");
+		if (treasureNode != null)
 		{
-			string[] array10 = xmlNode9.InnerText.Split(";".ToCharArray());
+			string[] fields = treasureNode.InnerText.Split(";".ToCharArray());
 			// Five or more parts are needed. Parts 4 and 5 are "x,y|x,y" lists; pairs without
 			// exactly two numbers are skipped. treasureEntry and treasureGoal are only ever added
 			// to, so a second parse adds to the old points.
-			if (array10.Length > 4)
+			if (fields.Length > 4)
 			{
 				this.isTreasureGame = true;
-				for (int l = 0; l < array10.Length; l++)
+				for (int l = 0; l < fields.Length; l++)
 				{
 					switch (l)
 					{
 					case 0:
-						this.numOfTreasures = int.Parse(array10[l]);
+						this.numOfTreasures = int.Parse(fields[l]);
 						break;
 					case 1:
-						this.maxOnScreen = int.Parse(array10[l]);
+						this.maxOnScreen = int.Parse(fields[l]);
 						break;
 					case 2:
-						this.chanceToSpawn = int.Parse(array10[l]);
+						this.chanceToSpawn = int.Parse(fields[l]);
 						break;
 					case 3:
 						// Format "folder,img1,img2,...": the first entry names the folder and the
 						// rest are images, keyed level_treasures1, level_treasures2, and so on.
-						this.treasureImg = array10[l].Split(",".ToCharArray());
-						string treasureType = treasureImg[0];
-						int num5 = this.treasureImg.Length - 1;
-						if (num5 > 0)
+						this.treasureImg = fields[l].Split(",".ToCharArray());
+						string folder = treasureImg[0];
+						int imageCount = this.treasureImg.Length - 1;
+						if (imageCount > 0)
 						{
-							this.treasureDefines = new GameObject[num5];
-							for (int m = 1; m <= num5; m++)
+							this.treasureDefines = new GameObject[imageCount];
+							for (int m = 1; m <= imageCount; m++)
 							{
-								string text = this.treasureImg[m];
-								ResourcesManager.Instance.batchLoadAdd("level_treasures" + m, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/treasures/" + treasureType + "/" + text, ".png");
+								string imgName = this.treasureImg[m];
+								ResourcesManager.Instance.batchLoadAdd("level_treasures" + m, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/treasures/" + folder + "/" + imgName, ".png");
 							}
 						}
 						break;
 					case 4:
 					{
-						string[] array11 = array10[l].Split("|".ToCharArray());
-						string[] array12 = array11;
-						for (int n = 0; n < array12.Length; n++)
+						string[] points = fields[l].Split("|".ToCharArray());
+						for (int n = 0; n < points.Length; n++)
 						{
-							string text2 = array12[n];
-							string[] array13 = text2.Split(",".ToCharArray());
-							if (array13.Length == 2)
+							string[] xy = points[n].Split(",".ToCharArray());
+							if (xy.Length == 2)
 							{
-								this.treasureEntry.Add(new Vector2((float)int.Parse(array13[0]), (float)int.Parse(array13[1])));
+								this.treasureEntry.Add(new Vector2(int.Parse(xy[0]), int.Parse(xy[1])));
 							}
 						}
 						break;
 					}
 					case 5:
 					{
-						string[] array14 = array10[l].Split("|".ToCharArray());
-						string[] array15 = array14;
-						for (int num6 = 0; num6 < array15.Length; num6++)
+						string[] points = fields[l].Split("|".ToCharArray());
+						for (int n = 0; n < points.Length; n++)
 						{
-							string text3 = array15[num6];
-							string[] array16 = text3.Split(",".ToCharArray());
-							if (array16.Length == 2)
+							string[] xy = points[n].Split(",".ToCharArray());
+							if (xy.Length == 2)
 							{
-								this.treasureGoal.Add(new Vector2((float)int.Parse(array16[0]), (float)int.Parse(array16[1])));
+								this.treasureGoal.Add(new Vector2(int.Parse(xy[0]), int.Parse(xy[1])));
 							}
 						}
 						break;
@@ -630,29 +625,29 @@ public class LevelWinCondition
 				}
 			}
 		}
-		XmlNode xmlNode12 = wcNode.SelectSingleNode("sprite");
-		if (xmlNode12 != null)
+		XmlNode spriteNode = wcNode.SelectSingleNode("sprite");
+		if (spriteNode != null)
 		{
 			// "num;chance;life;type": sprites that may enter, percent chance per entry, their life and SpriteType.
-			string[] array20 = xmlNode12.InnerText.Split(";".ToCharArray());
-			if (array20.Length == 4)
+			string[] fields = spriteNode.InnerText.Split(";".ToCharArray());
+			if (fields.Length == 4)
 			{
-				this.numOfSprites = int.Parse(array20[0]);
-				this.chanceToSpawnSprite = int.Parse(array20[1]);
-				this.spawnSpriteLife = int.Parse(array20[2]);
-				this.spawnSpriteType = (SpriteControl.SpriteType)int.Parse(array20[3]);
+				this.numOfSprites = int.Parse(fields[0]);
+				this.chanceToSpawnSprite = int.Parse(fields[1]);
+				this.spawnSpriteLife = int.Parse(fields[2]);
+				this.spawnSpriteType = (SpriteControl.SpriteType)int.Parse(fields[3]);
 			}
 		}
-		XmlNode xmlNode10 = wcNode.SelectSingleNode("boss");
-		if (xmlNode10 != null)
+		XmlNode bossNode = wcNode.SelectSingleNode("boss");
+		if (bossNode != null)
 		{
-			string[] array18 = xmlNode10.InnerText.Split(";".ToCharArray());
+			string[] fields = bossNode.InnerText.Split(";".ToCharArray());
 			// Exactly eight parts are needed; all are kept in bossVals, with the first used as
 			// bossID.
-			if (array18.Length == 8)
+			if (fields.Length == 8)
 			{
 				this.isKillBossGame = true;
-				this.bossVals = array18;
+				this.bossVals = fields;
 				this.bossID = this.bossVals[0];
 			}
 		}
@@ -664,17 +659,17 @@ public class LevelWinCondition
             isDigGame = true;
             // Each entry is "x,y,type" with at least three numbers; an entry with fewer throws.
             // Empty entries from trailing bars are dropped.
-            string[] array23 = digNode.InnerText.Split("|".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            string[] entries = digNode.InnerText.Split("|".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             digTreasure = new System.Collections.Generic.Dictionary<int, int>();
-            digTreasurePositions = new UnityEngine.Vector2[array23.Length];
-            digTreasureType = new int[array23.Length];
-            for (int num27 = 0; num27 < array23.Length; num27++)
+            digTreasurePositions = new UnityEngine.Vector2[entries.Length];
+            digTreasureType = new int[entries.Length];
+            for (int i = 0; i < entries.Length; i++)
             {
-                string[] array27Step1 = array23[num27].Split(",".ToCharArray());
-                this.digTreasurePositions[num27] = new UnityEngine.Vector2((float)int.Parse(array27Step1[0]), (float)int.Parse(array27Step1[1]));
-                int digType = int.Parse(array27Step1[2]);
+                string[] parts = entries[i].Split(",".ToCharArray());
+                this.digTreasurePositions[i] = new UnityEngine.Vector2(int.Parse(parts[0]), int.Parse(parts[1]));
+                int digType = int.Parse(parts[2]);
                 
-                digTreasureType[num27] = digType;
+                digTreasureType[i] = digType;
                 
                 // Counts cells per type and queues each type's sprite only once; type t uses the
                 // panel19_(t+1) folder, e.g. type 0 uses panel19_1.
@@ -685,8 +680,8 @@ public class LevelWinCondition
                 else
                 {
                     digTreasure.Add(digType, 1);
-                    string colorIndex = "panel19_" + (digType + 1);
-                    ResourcesManager.Instance.batchLoadAdd("level_dig" + digType, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + colorIndex + "/1", ".png");
+                    string folder = "panel19_" + (digType + 1);
+                    ResourcesManager.Instance.batchLoadAdd("level_dig" + digType, ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + folder + "/1", ".png");
                 }
             }
             // Created empty here and filled in preCreateGameObject, one template per distinct dig
@@ -696,22 +691,22 @@ public class LevelWinCondition
 
         #endregion
 
-		XmlNode xmlNode11 = wcNode.SelectSingleNode("domain");
-		if (xmlNode11 != null)
+		XmlNode domainNode = wcNode.SelectSingleNode("domain");
+		if (domainNode != null)
 		{
-			string[] array19 = xmlNode11.InnerText.Split(";".ToCharArray());
+			string[] fields = domainNode.InnerText.Split(";".ToCharArray());
 			// Format "count;normal;a;b" with three sprite paths. A count of zero or less leaves
 			// the domain goal off.
-			if (array19.Length == 4)
+			if (fields.Length == 4)
 			{
-				int num8 = int.Parse(array19[0]);
-				if (num8 > 0)
+				int domainCount = int.Parse(fields[0]);
+				if (domainCount > 0)
 				{
 					this.isDomainGame = true;
-					this.needDomain = num8;
-					ResourcesManager.Instance.batchLoadAdd("level_domain_normal", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + array19[1], ".png");
-					ResourcesManager.Instance.batchLoadAdd("level_domain_a", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + array19[2], ".png");
-					ResourcesManager.Instance.batchLoadAdd("level_domain_b", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + array19[3], ".png");
+					this.needDomain = domainCount;
+					ResourcesManager.Instance.batchLoadAdd("level_domain_normal", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + fields[1], ".png");
+					ResourcesManager.Instance.batchLoadAdd("level_domain_a", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + fields[2], ".png");
+					ResourcesManager.Instance.batchLoadAdd("level_domain_b", ResourcesManager.ResourceType.Sprite, "i18n", "i18n", "zh/Sprite/panels/" + fields[3], ".png");
 					
 					// Setting this swaps the shared AI as soon as the XML is parsed.
 					JMFRelay.curAI = new BaseAI();
@@ -765,37 +760,29 @@ public class LevelWinCondition
 
 		if (this.shadeDefines != null)
 		{
-			GameObject[] array2 = this.shadeDefines;
-			for (int i = 0; i < array2.Length; i++)
+			foreach (GameObject item in this.shadeDefines)
 			{
-				GameObject item2 = array2[i];
-				MonoBehaviour.Destroy(item2);
+				MonoBehaviour.Destroy(item);
 			}
 		}
 		if (this.dishDefines != null)
 		{
-			GameObject[] array3 = this.dishDefines;
-			for (int j = 0; j < array3.Length; j++)
+			foreach (GameObject item in this.dishDefines)
 			{
-				GameObject item3 = array3[j];
-				MonoBehaviour.Destroy(item3);
+				MonoBehaviour.Destroy(item);
 			}
 		}
 		if (this.rockDefines != null)
 		{
-			GameObject[] array4 = this.rockDefines;
-			for (int k = 0; k < array4.Length; k++)
+			foreach (GameObject item in this.rockDefines)
 			{
-				GameObject item4 = array4[k];
-				MonoBehaviour.Destroy(item4);
+				MonoBehaviour.Destroy(item);
 			}
 		}
 		if (this.jailDefines != null) {
-			GameObject[] array5 = this.jailDefines;
-			for (int l = 0; l < array5.Length; l++)
+			foreach (GameObject item in this.jailDefines)
 			{
-				GameObject item5 = array5[l];
-				MonoBehaviour.Destroy(item5);
+				MonoBehaviour.Destroy(item);
 			}
 		}
 	}

@@ -208,29 +208,29 @@ public class MonsterControl : MonoBehaviour {
 
         // Only neighbours of the given board are candidates, unlike the boss, which scans the
         // whole board.
-        foreach (Board leftboard in board.allNeighbourBoards)
+        foreach (Board neighbour in board.allNeighbourBoards)
         {
-            if (!leftboard.isFilled)//1.未生成完成
+            if (!neighbour.isFilled)//1.未生成完成
                 continue;
 
-            if (leftboard.frontPanel != null && leftboard.frontPanel.pndDef is BoxPanel && leftboard.frontPanel.durability < 2)
+            if (neighbour.frontPanel != null && neighbour.frontPanel.pndDef is BoxPanel && neighbour.frontPanel.durability < 2)
             {
-                intensity = Mathf.Max(1, leftboard.frontPanel.durability + 1);
+                intensity = Mathf.Max(1, neighbour.frontPanel.durability + 1);
             }
 
-            if (leftboard.frontPanel == null || intensity > 0)
+            if (neighbour.frontPanel == null || intensity > 0)
             {
-                lstCanEffect.Add(leftboard);
+                lstCanEffect.Add(neighbour);
                 lstStrength.Add(intensity);
             }
             intensity = 0;
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
             return false;//1.没找到可作用的目标
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
 
         Board effBoard = lstCanEffect[rnd];
         effBoard.mustWait = true;
@@ -264,29 +264,29 @@ public class MonsterControl : MonoBehaviour {
 
         int intensity = 0;
 
-        foreach (Board leftboard in board.allNeighbourBoards)
+        foreach (Board neighbour in board.allNeighbourBoards)
         {
-            if (!leftboard.isFilled)//1.未生成完成
+            if (!neighbour.isFilled)//1.未生成完成
                 continue;
 
-            if (leftboard.frontPanel != null && leftboard.frontPanel.pndDef is FrostPanel && leftboard.frontPanel.durability < 2)
+            if (neighbour.frontPanel != null && neighbour.frontPanel.pndDef is FrostPanel && neighbour.frontPanel.durability < 2)
             {
-                intensity = Mathf.Max(1, leftboard.frontPanel.durability + 1);
+                intensity = Mathf.Max(1, neighbour.frontPanel.durability + 1);
             }
 
-            if (leftboard.frontPanel == null || intensity > 0)
+            if (neighbour.frontPanel == null || intensity > 0)
             {
-                lstCanEffect.Add(leftboard);
+                lstCanEffect.Add(neighbour);
                 lstStrength.Add(intensity);
             }
             intensity = 0;
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
             return false;//1.没找到可作用的目标
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
 
         Board effBoard = lstCanEffect[rnd];
         effBoard.mustWait = true;
@@ -320,26 +320,26 @@ public class MonsterControl : MonoBehaviour {
 
         int intensity = 0;
 
-        foreach (Board leftboard in board.allNeighbourBoards)
+        foreach (Board neighbour in board.allNeighbourBoards)
         {
-            if (leftboard.backPanel != null && leftboard.backPanel.pndDef is FirePanel && leftboard.backPanel.durability < 2)
+            if (neighbour.backPanel != null && neighbour.backPanel.pndDef is FirePanel && neighbour.backPanel.durability < 2)
             {
-                intensity = Mathf.Max(1, leftboard.backPanel.durability + 1);
+                intensity = Mathf.Max(1, neighbour.backPanel.durability + 1);
             }
 
-            if (leftboard.backPanel == null || intensity > 0)
+            if (neighbour.backPanel == null || intensity > 0)
             {
-                lstCanEffect.Add(leftboard);
+                lstCanEffect.Add(neighbour);
                 lstStrength.Add(intensity);
             }
             intensity = 0;
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
             return false;//1.没找到可作用的目标
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
 
         // Fire and poison from a monster apply at once, with no projectile and no mustWait, unlike
         // box and frost.
@@ -357,19 +357,19 @@ public class MonsterControl : MonoBehaviour {
     {
         List<Board> lstCanEffect = new List<Board>();
 
-        foreach (Board leftboard in board.allNeighbourBoards)
+        foreach (Board neighbour in board.allNeighbourBoards)
         {
-            if (leftboard.isFilled && leftboard.piece.state != GamePiece.PieceState.Poisoned)
+            if (neighbour.isFilled && neighbour.piece.state != GamePiece.PieceState.Poisoned)
             {
-                lstCanEffect.Add(leftboard);
+                lstCanEffect.Add(neighbour);
             }
         }
 
-        int cComboRefs = lstCanEffect.Count;
-        if (cComboRefs <= 0)
+        int targetCount = lstCanEffect.Count;
+        if (targetCount <= 0)
             return false;//1.没找到可作用的目标
 
-        int rnd = Random.Range(0, cComboRefs);
+        int rnd = Random.Range(0, targetCount);
 
 
         JMFUtils.gm.animScript.doAnim(animType.CONVERTSPEC, lstCanEffect[rnd].arrayRef);

@@ -139,16 +139,16 @@ public class ClientPanelScript : MonoBehaviour
     public void unlockPet()
     {
         Debug.Log("解锁宠物：" + petIndex);
-        int num = getUnlockGold(petIndex);
+        int unlockGold = getUnlockGold(petIndex);
 
-        if (Game.Instance.gold.value < num)
+        if (Game.Instance.gold.value < unlockGold)
         {
             GameObject tobj = GameObject.Find("PopupPanel");
             tobj.GetComponent<PopUpPanelScript>().show("StorePanel");
         }
         else
         {
-            Game.Instance.gold.change(-num);
+            Game.Instance.gold.change(-unlockGold);
             Game.Instance.life.value = Game.Instance.maxlife.value;//恢复满血
             transform.Find("BottomPanel/Pets/Content/UserHead" + (petIndex + 1) + "/lock").gameObject.SetActive(false);
             Game.Instance.pets[petIndex].locked.value = 0;            
@@ -158,7 +158,7 @@ public class ClientPanelScript : MonoBehaviour
 
     private int getUnlockGold(int index)
     {
-        int num = 0;
+        int gold = 0;
         //0 卫宁 = null
         switch (index)
         {
@@ -166,36 +166,36 @@ public class ClientPanelScript : MonoBehaviour
                 break;
             //1 艾珂 = 100xp
             case 1:
-                num = 100;
+                gold = 100;
                 break;
             //2 蝎子 = 3200xp
             case 2:
-                num = 3200;
+                gold = 3200;
                 break;
             //3 阿林 = 3600xp
             case 3:
-                num = 3600;
+                gold = 3600;
                 break;
             //4 阿匹 = 6000xp
             case 4:
-                num = 6000;
+                gold = 6000;
                 break;
             //5 卡卡 = 6400xp
             case 5:
-                num = 6400;
+                gold = 6400;
                 break;
             //6 卡密 = 8500xp
             case 6:
-                num = 8500;
+                gold = 8500;
                 break;
             //7 妮塔 = 9000xp
             case 7:
-                num = 9000;
+                gold = 9000;
                 break;
         }
         HnAudioPlayer.instance.playSoundBtnClick();
 
-        return num;
+        return gold;
     }
 
     private void getAllStar()

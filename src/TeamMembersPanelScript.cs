@@ -67,27 +67,27 @@ public class TeamMembersPanelScript : MonoBehaviour
 
 	private void createObj (GameObject objPrefer, List<ZDDataManager.TeamMember> data, int index)
 	{
-		int num = data.Count;
+		int count = data.Count;
 		Transform content = this.transform.FindChild ("Panel" + index + "/ScrollView/Content");
 		RectTransform rect = content.GetComponent<RectTransform>();
-		float height = Mathf.Max (content.parent.GetComponent<RectTransform>().rect.height, num * ZDMemberListItemScript.interval);
+		float height = Mathf.Max (content.parent.GetComponent<RectTransform>().rect.height, count * ZDMemberListItemScript.interval);
 		rect.offsetMin = new Vector2 (0, -height / 2.0f);
 		rect.offsetMax = new Vector2 (0, -height / 2.0f);
 		rect.sizeDelta = new Vector2 (0, height);
 
-		for(int i = 0; i < num; i ++) 
+		for(int i = 0; i < count; i ++) 
 		{
-			ZDDataManager.TeamMember friend = data[i];
+			ZDDataManager.TeamMember member = data[i];
 			
-			GameObject listItem = (GameObject)Instantiate (objPrefer);
-			listItem.name = "season_" + friend.pid;
-			RectTransform rectLine = listItem.GetComponent<RectTransform> ();
+			GameObject item = (GameObject)Instantiate (objPrefer);
+			item.name = "season_" + member.pid;
+			RectTransform rectLine = item.GetComponent<RectTransform> ();
 			rectLine.offsetMin = -i * new Vector2 (0, ZDMemberListItemScript.interval);
 			rectLine.offsetMax = -i * new Vector2 (0, ZDMemberListItemScript.interval);
-			listItem.transform.SetParent (content, false);
+			item.transform.SetParent (content, false);
 
 			// 根据item类中的init方法设置按键的事件监听
-			listItem.GetComponent<ZDMemberListItemScript> ().init (friend);
+			item.GetComponent<ZDMemberListItemScript> ().init (member);
 		}
 	}
 

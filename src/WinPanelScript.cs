@@ -187,19 +187,19 @@ public class WinPanelScript : MonoBehaviour {
             {
                 (transform.FindChild("highscore")).GetComponent<Text>().text = "恭喜您首次通关！";
 
-                var tmpS = Game.Instance.scores[scoreTag];
+                var panelScores = Game.Instance.scores[scoreTag];
                 // The array grows by one and the new score is appended, which assumes the level is
                 // exactly one past the last stored one.
-                EncryptValue[] aS = new EncryptValue[tmpS.Length + 1];
+                EncryptValue[] newScores = new EncryptValue[panelScores.Length + 1];
 
-                for (int i = 0; i < tmpS.Length; i++)
+                for (int i = 0; i < panelScores.Length; i++)
                 {
-                    aS[i] = tmpS[i];
+                    newScores[i] = panelScores[i];
                 }
 
-                aS[tmpS.Length] = encryptScore;
+                newScores[panelScores.Length] = encryptScore;
 
-                Game.Instance.scores[scoreTag] = aS;
+                Game.Instance.scores[scoreTag] = newScores;
                 // The current level moves to the next one only on this first clear, and only for
                 // panels up to 20.
                 if (MainScript.panelIndex <= 20)

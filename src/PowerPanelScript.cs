@@ -267,7 +267,7 @@ public class PowerPanelScript : MonoBehaviour {
 	void showOnline(){
 		Sprite powesprite = null;
 		if(Game.Instance.isVipStatus()){
-			DateTime endTime = new DateTime(((long)Game.Instance.vipPowerEndTime + 62135625600000) * 10000);
+			DateTime endTime = new DateTime((Game.Instance.vipPowerEndTime + 62135625600000) * 10000);
 			lifeTipTrans.GetComponent<Text>().text = "无限体力截止时间：" + endTime.ToString();
 			
 			lifeTipTrans.GetComponent<Text>().fontSize = 23;

@@ -23,17 +23,17 @@ public class ToolPanelScript : MonoBehaviour {
 			popNums = new Text[Game.Instance.pops.Length];
 			
 			for(int i=0;i<popIcon.Length;i++) {
-				Image obj = this.transform.FindChild("powerbar/"+i).GetComponent<Image>();
-				popIcon[i] = obj;
+				Image icon = this.transform.FindChild("powerbar/"+i).GetComponent<Image>();
+				popIcon[i] = icon;
 				
-				Text txt = obj.transform.parent.FindChild("num/"+i).GetComponent<Text>();
+				Text txt = icon.transform.parent.FindChild("num/"+i).GetComponent<Text>();
 				
 				if(pet.adds[i].value!=-1){
 					txt.text = Game.Instance.pops[i].value.ToString();
 					popNums[i] = txt;
 				}else {
 					//change to darkgray color
-					obj.color = Color.gray;
+					icon.color = Color.gray;
 					txt.text = string.Empty;
 					popNums[i] = null;
 				}

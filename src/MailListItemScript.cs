@@ -21,13 +21,13 @@ public class MailListItemScript : MonoBehaviour, IPointerClickHandler
         this.transform.FindChild("Type").GetComponent<Text>().text = MailPanelScript.getMailTypeDesc(data.type);
 
         gives = new int[8];
-        string[] tmp = data.gift.Split(',');
-        if (tmp!=null&&tmp.Length>0)
+        string[] giftCounts = data.gift.Split(',');
+        if (giftCounts!=null&&giftCounts.Length>0)
         {
-            for (int i=0;i<tmp.Length && i<gives.Length;i++)
+            for (int i=0;i<giftCounts.Length && i<gives.Length;i++)
             {
                 int value;
-                if (tmp[i] != string.Empty && int.TryParse(tmp[i], out value))
+                if (giftCounts[i] != string.Empty && int.TryParse(giftCounts[i], out value))
                 {
                     gives[i] = value;
                 }
@@ -298,11 +298,11 @@ public class MailListItemScript : MonoBehaviour, IPointerClickHandler
                 string link = SharePanelScript.getUrl(3, data.id);
 
                 Texture2D logoTexture = ResourcesManager.Instance.loadFromCache("moneyShareLogo") as Texture2D;
-                Texture2D texture2d = new Texture2D(logoTexture.width, logoTexture.height, TextureFormat.RGB24, false);
-                texture2d.SetPixels(0, 0, logoTexture.width, logoTexture.height, logoTexture.GetPixels());
-                texture2d.Apply();
-                byte[] tagThumb = texture2d.EncodeToPNG();
-                Destroy(texture2d);
+                Texture2D thumbTexture = new Texture2D(logoTexture.width, logoTexture.height, TextureFormat.RGB24, false);
+                thumbTexture.SetPixels(0, 0, logoTexture.width, logoTexture.height, logoTexture.GetPixels());
+                thumbTexture.Apply();
+                byte[] tagThumb = thumbTexture.EncodeToPNG();
+                Destroy(thumbTexture);
 
                 AndroidPluginManager.Instance.wxShareUrl(true, description, tagName, link, tagThumb);
             };

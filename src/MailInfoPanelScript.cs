@@ -19,9 +19,9 @@ public class MailInfoPanelScript : MonoBehaviour
         sizes = new List<Vector2>();
         for (int i = 0; i < givesMaxCount; i++)
         {
-            RectTransform tmpRtf = transform.FindChild("Gift/Present" + i) as RectTransform;
-            offsets.Add(new Vector2(tmpRtf.offsetMin.x + tmpRtf.sizeDelta.x / 2, tmpRtf.offsetMin.y + tmpRtf.sizeDelta.y / 2));
-            sizes.Add(new Vector2(tmpRtf.sizeDelta.x, tmpRtf.sizeDelta.y));
+            RectTransform presentRect = transform.FindChild("Gift/Present" + i) as RectTransform;
+            offsets.Add(new Vector2(presentRect.offsetMin.x + presentRect.sizeDelta.x / 2, presentRect.offsetMin.y + presentRect.sizeDelta.y / 2));
+            sizes.Add(new Vector2(presentRect.sizeDelta.x, presentRect.sizeDelta.y));
         }
     }
 
@@ -67,11 +67,11 @@ public class MailInfoPanelScript : MonoBehaviour
         
         if (isGetType)
         {
-            string[] tmp=mailData.gift.Split(',');
-            for (int i = 0; i < tmp.Length && i < gives.Length; i++)
+            string[] giftCounts=mailData.gift.Split(',');
+            for (int i = 0; i < giftCounts.Length && i < gives.Length; i++)
             {
                 int value;
-                if (tmp[i] != string.Empty && int.TryParse(tmp[i], out value))
+                if (giftCounts[i] != string.Empty && int.TryParse(giftCounts[i], out value))
                 {
                     gives[i] = value;
                 }
@@ -80,7 +80,7 @@ public class MailInfoPanelScript : MonoBehaviour
                     gives[i] = 0;
                 }
             }
-            for (int i = tmp.Length; i < gives.Length; i++)
+            for (int i = giftCounts.Length; i < gives.Length; i++)
             {
                 gives[i] = 0;
             }
@@ -128,7 +128,7 @@ public class MailInfoPanelScript : MonoBehaviour
 
     private void changePos(int index)
     {
-        Transform tmpParent = this.transform.FindChild("Gift/Present"+index);
+        Transform present = this.transform.FindChild("Gift/Present"+index);
         int moveNum = 0;
         for (int i = 0; i < index; i++)
         {
@@ -137,8 +137,8 @@ public class MailInfoPanelScript : MonoBehaviour
                 moveNum++;
             }
         }
-        RectTransform tmpRtf = tmpParent.GetComponent<RectTransform>();
-        tmpRtf.offsetMin=tmpRtf.offsetMax=new Vector2(offsets[index].x-60*moveNum,offsets[index].y);
-        tmpRtf.sizeDelta = new Vector2(sizes[index].x, sizes[index].y);
+        RectTransform presentRect = present.GetComponent<RectTransform>();
+        presentRect.offsetMin=presentRect.offsetMax=new Vector2(offsets[index].x-60*moveNum,offsets[index].y);
+        presentRect.sizeDelta = new Vector2(sizes[index].x, sizes[index].y);
     }
 }

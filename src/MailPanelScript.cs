@@ -100,19 +100,19 @@ public class MailPanelScript : MonoBehaviour {
 
         int count = MailDataManager.Instance.mails.Count;
         Transform content = this.transform.FindChild("ScrollView/Content");
-        RectTransform textRect = content.GetComponent<RectTransform>();
-        float textRectHeight = Mathf.Max(content.parent.GetComponent<RectTransform>().rect.height, count * interval);
-        textRect.offsetMin = new Vector2(0, -textRectHeight/2);
-        textRect.offsetMax = new Vector2(0, -textRectHeight / 2);
-        textRect.sizeDelta = new Vector2(0, textRectHeight);
+        RectTransform contentRect = content.GetComponent<RectTransform>();
+        float contentHeight = Mathf.Max(content.parent.GetComponent<RectTransform>().rect.height, count * interval);
+        contentRect.offsetMin = new Vector2(0, -contentHeight/2);
+        contentRect.offsetMax = new Vector2(0, -contentHeight / 2);
+        contentRect.sizeDelta = new Vector2(0, contentHeight);
 
         for (int i = 0; i < count; i++)
         {
-            MailDataManager.MailData tmpData = MailDataManager.Instance.mails[i];
+            MailDataManager.MailData mail = MailDataManager.Instance.mails[i];
             GameObject item = Instantiate(this.mailItem) as GameObject;
-            item.name = "mail_" + tmpData.id;
+            item.name = "mail_" + mail.id;
             MailListItemScript script = item.GetComponent<MailListItemScript>();
-            script.init(i + 1, tmpData);
+            script.init(i + 1, mail);
             RectTransform rt = item.GetComponent<RectTransform>();
             rt.offsetMin = -i * new Vector2(0, interval);
             rt.offsetMax = -i * new Vector2(0, interval);

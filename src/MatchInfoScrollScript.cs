@@ -24,9 +24,9 @@ public class MatchInfoScrollScript : MonoBehaviour
             ZDDataManager.rollRefreshed = false;
             index = 0;
             this.content.Clear();
-            foreach (string i in ZDDataManager.rollInfos.Values)
+            foreach (string info in ZDDataManager.rollInfos.Values)
             {
-                this.content.Add(i);
+                this.content.Add(info);
             }
         }
 
@@ -42,8 +42,7 @@ public class MatchInfoScrollScript : MonoBehaviour
             txt.rectTransform.offsetMin = txt.rectTransform.offsetMax = new Vector2(0, 0);
             txt.rectTransform.sizeDelta = new Vector2(txt.text.Length * 50, 60);
 
-            GameObject tmp = txt.gameObject;
-            LeanTween.moveLocalX(tmp, -(txt.rectTransform.parent as RectTransform).rect.width - txt.rectTransform.sizeDelta.x, 10).setOnComplete(() =>
+            LeanTween.moveLocalX(txt.gameObject, -(txt.rectTransform.parent as RectTransform).rect.width - txt.rectTransform.sizeDelta.x, 10).setOnComplete(() =>
             {
                 rolling = false; 
             });

@@ -36,27 +36,27 @@ public class PetPanelScript : MonoBehaviour {
 
 	public void selectPet() {
 		Debug.Log ("+++++++++++++++++++++++++++");
-		Pet[] tmpPS = new Pet[8];
-		tmpPS[0] = new Pet(0,true, 0, 1, 0,new int[]{10,16,9,12,8,5});
-		tmpPS[1] = new Pet(1,true, 1, 1, 0,new int[]{11,13,12,11,7,6});
-		tmpPS[2] = new Pet(2,true, 2, 1, 0,new int[]{35,28,40,32,25,20});
-		tmpPS[3] = new Pet(3,true, 3, 1, 0,new int[]{32,42,34,30,26,16});
-		tmpPS[4] = new Pet(4,true, 4, 1, 0,new int[]{47,60,46,54,53,40});
-		tmpPS[5] = new Pet(5,true, 5, 1, 0,new int[]{54,51,53,52,47,43});
-		tmpPS[6] = new Pet(6,true, 6, 1, 0,new int[]{78,75,72,80,50,65});
-		tmpPS[7] = new Pet(7,true, 7, 1, 0,new int[]{72,72,75,76,65,60});
+		Pet[] defaultPets = new Pet[8];
+		defaultPets[0] = new Pet(0,true, 0, 1, 0,new int[]{10,16,9,12,8,5});
+		defaultPets[1] = new Pet(1,true, 1, 1, 0,new int[]{11,13,12,11,7,6});
+		defaultPets[2] = new Pet(2,true, 2, 1, 0,new int[]{35,28,40,32,25,20});
+		defaultPets[3] = new Pet(3,true, 3, 1, 0,new int[]{32,42,34,30,26,16});
+		defaultPets[4] = new Pet(4,true, 4, 1, 0,new int[]{47,60,46,54,53,40});
+		defaultPets[5] = new Pet(5,true, 5, 1, 0,new int[]{54,51,53,52,47,43});
+		defaultPets[6] = new Pet(6,true, 6, 1, 0,new int[]{78,75,72,80,50,65});
+		defaultPets[7] = new Pet(7,true, 7, 1, 0,new int[]{72,72,75,76,65,60});
 		
-		Game.Instance.pets = new Pet[tmpPS.Length];
+		Game.Instance.pets = new Pet[defaultPets.Length];
 		//调换0，1位置的精灵，第一只精灵必须是队员选择的
 		if (selectedPet == 0) {
-			Game.Instance.pets[0] = tmpPS[0];
-			Game.Instance.pets[1] = tmpPS[1];
+			Game.Instance.pets[0] = defaultPets[0];
+			Game.Instance.pets[1] = defaultPets[1];
 		} else {
-			Game.Instance.pets[0] = tmpPS[1];
-			Game.Instance.pets[1] = tmpPS[0];
+			Game.Instance.pets[0] = defaultPets[1];
+			Game.Instance.pets[1] = defaultPets[0];
 		}
-		for (int i = 2; i < tmpPS.Length; i++) {
-			Game.Instance.pets[i] = tmpPS[i];
+		for (int i = 2; i < defaultPets.Length; i++) {
+			Game.Instance.pets[i] = defaultPets[i];
 		}
 		
 		Game.Instance.pets[0].locked.value = 0;

@@ -19,8 +19,8 @@ public class LoadingPanelScript : MonoBehaviour
 	{
 		if (GameObject.Find("PopupPanel").GetComponent<PopUpPanelScript>().showObjs.Count > 0)
 		{
-			LoadingPanelScript component = GameObject.Find("PopupPanel").GetComponent<PopUpPanelScript>().showObjs.Peek().GetComponent<LoadingPanelScript>();
-			if (component != null)
+			LoadingPanelScript loadingPanel = GameObject.Find("PopupPanel").GetComponent<PopUpPanelScript>().showObjs.Peek().GetComponent<LoadingPanelScript>();
+			if (loadingPanel != null)
 			{
 				GameObject.Find("PopupPanel").GetComponent<PopUpPanelScript>().hideCurrent(null);
 			}

@@ -368,9 +368,9 @@ public class PopUpPanelScript : MonoBehaviour {
 	}
 
 	public void setSiblingIndex(GameObject obj, string name){
-		GameObject parent = getObjByName (name);
-		if (parent != null) {
-			obj.transform.SetSiblingIndex (parent.transform.GetSiblingIndex ());
+		GameObject panel = getObjByName (name);
+		if (panel != null) {
+			obj.transform.SetSiblingIndex (panel.transform.GetSiblingIndex ());
 		}
 	}
 

@@ -81,9 +81,9 @@ public class TreasurePanelScript2 : MonoBehaviour {
 		
 		List<int> gears = new List<int>();  // 发给第三个箱子的装备（最多4个装备）
 		
-		bool isGoodNumSame = false;   // 道具数量是否不一致
+		bool goodNumsDiffer = false;   // 道具数量是否不一致
 		int goodnum = -1;
-		bool isGearNumSame = false;		// 装备数量是否不一致
+		bool gearNumsDiffer = false;		// 装备数量是否不一致
 		int gearnum = -1;
 
 		for (int i = 0; i < 11; i++){  // 共11种物品，逐项检查
@@ -94,7 +94,7 @@ public class TreasurePanelScript2 : MonoBehaviour {
 					if(goodnum == -1){
 						goodnum = gives[i];
 					}else if(goodnum != gives[i]){
-						isGoodNumSame = true;
+						goodNumsDiffer = true;
 					}
 					
 					goods.Add(i);
@@ -102,7 +102,7 @@ public class TreasurePanelScript2 : MonoBehaviour {
 					if(gearnum == -1){
 						gearnum = gives[i];
 					}else if(gearnum != gives[i]){
-						isGearNumSame = true;
+						gearNumsDiffer = true;
 					}
 					
 					gears.Add(i);
@@ -118,7 +118,7 @@ public class TreasurePanelScript2 : MonoBehaviour {
 		}
 		
 		if(goods.Count > 0){  // 道具处理
-			if(isGoodNumSame || goods.Count == 1){
+			if(goodNumsDiffer || goods.Count == 1){
 				createGood(2, goods[0], 80.0f, new Vector2(0.0f, 25.0f));
 			}else{
 				
@@ -141,7 +141,7 @@ public class TreasurePanelScript2 : MonoBehaviour {
 		
 		if(gears.Count > 0){ // 装备处理
 			
-			if(isGearNumSame || gears.Count == 1){
+			if(gearNumsDiffer || gears.Count == 1){
 				createGood(3, gears[0], 80.0f, new Vector2(0.0f, 25.0f));
 			}else{
 				

@@ -109,8 +109,8 @@ public class SharePanelScript : MonoBehaviour {
         // logo on a 1080-wide screen becomes 1080×150.
         if (texLogo.width != width) {
             float ratio = (float)width / texLogo.width;
-            float height2 = texLogo.height * ratio;
-            texLogo = ScaleTexture(texLogo, width, Mathf.RoundToInt(height2));
+            float logoHeight = texLogo.height * ratio;
+            texLogo = ScaleTexture(texLogo, width, Mathf.RoundToInt(logoHeight));
         }
 
         // A logo taller than the screen would overflow SetPixels.
@@ -127,7 +127,7 @@ public class SharePanelScript : MonoBehaviour {
         Texture2D result = new Texture2D(targetWidth, targetHeight, source.format, false);
         for (int i = 0; i < result.height; ++i) {
             for (int j = 0; j < result.width; ++j) {
-                Color newColor = source.GetPixelBilinear((float)j / (float)result.width, (float)i / (float)result.height);
+                Color newColor = source.GetPixelBilinear((float)j / result.width, (float)i / result.height);
                 result.SetPixel(j, i, newColor);
             }
         }

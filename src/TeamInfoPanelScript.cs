@@ -292,8 +292,8 @@ public class TeamInfoPanelScript : MonoBehaviour
 
 	public void joinTeam ()
 	{
-		var cIF = transform.FindChild ("inputPassword").GetComponent<InputField> ();
-		ZDDataManager.Instance.joinOrLeaveZhandui_s404 (teamData.teamID, cIF.text, (succ, info) => {
+		var passwordField = transform.FindChild ("inputPassword").GetComponent<InputField> ();
+		ZDDataManager.Instance.joinOrLeaveZhandui_s404 (teamData.teamID, passwordField.text, (succ, info) => {
 			if (succ) {
 				ShowTip ("成功加入战队", 1.0f, Color.red);
 				Game.Instance.save ();

@@ -12,10 +12,10 @@ public class ZDMemberListItemScript : MonoBehaviour {
     /// Row height for member lists. It is static, so every row uses the same value.
     /// </summary>
     public static float interval = 120;
-    TeamMembersPanelScript tmems;
+    TeamMembersPanelScript membersPanel;
     public void init(ZDDataManager.TeamMember data) {
         // The panel is found through the root, so the row must be parented before init is called.
-        tmems = transform.root.GetComponentInChildren<TeamMembersPanelScript>();
+        membersPanel = transform.root.GetComponentInChildren<TeamMembersPanelScript>();
         this.data = data;
         transform.FindChild("Num").GetComponent<Text>().text = data.num.ToString();
         transform.FindChild("head").GetComponent<Image>().sprite = ResourcesManager.Instance.loadFromCache("pet" + data.headImg) as Sprite;
@@ -33,10 +33,10 @@ public class ZDMemberListItemScript : MonoBehaviour {
     }
 
     public void invite() {
-        tmems.inviteFriend(this);
+        membersPanel.inviteFriend(this);
     }
 
     public void delete() {
-        tmems.removeMember(this);
+        membersPanel.removeMember(this);
     }
 }

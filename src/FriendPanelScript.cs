@@ -208,22 +208,21 @@ public class FriendPanelScript : MonoBehaviour {
 		clearItems(1);
 		clearItems(2);
 		
-		List<FriendDataManager.FriendData> fos = FriendDataManager.Instance.friends;
+		List<FriendDataManager.FriendData> friends = FriendDataManager.Instance.friends;
 		
 		if(FriendDataManager.Instance.lastCacheTime!=-1&&FriendDataManager.Instance.nearByIDs.Count>0){
-			List<FriendDataManager.FriendData> nr = new List<FriendDataManager.FriendData>();
+			List<FriendDataManager.FriendData> nearby = new List<FriendDataManager.FriendData>();
 			foreach(FriendDataManager.FriendData fd in FriendDataManager.Instance.cacheNearby.Values){
 				if(FriendDataManager.Instance.friendIDs.Contains(fd.pid)||FriendDataManager.Instance.invited(fd.pid))continue;
-				nr.Add(fd);
+				nearby.Add(fd);
 			}
-			while(nr.Count>30){
-				int r = Random.Range(0,nr.Count);
-				nr.RemoveAt(r);
+			while(nearby.Count>30){
+				nearby.RemoveAt(Random.Range(0,nearby.Count));
 			}
-			createObj(friendItem,nr,0);
+			createObj(friendItem,nearby,0);
 		}
-		createObj(friendItem,fos,1);
-		createObj(friendItem,fos,2);
+		createObj(friendItem,friends,1);
+		createObj(friendItem,friends,2);
 	}
 	
 	private void initData(){

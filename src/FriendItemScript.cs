@@ -65,10 +65,10 @@ public class FriendItemScript : MonoBehaviour {
                         txtTip.gameObject.SetActive(false);
 					}
 				}else{
-					long t0 = FriendDataManager.Instance.cachePowerRequest[id];//s
-					long t1 = (t0+10800)*10000000;//100ns
-					long t2 = System.DateTime.Now.Ticks;//100ns
-					System.TimeSpan ts = new System.TimeSpan(t1-t2);
+					long sentTime = FriendDataManager.Instance.cachePowerRequest[id];//s
+					long endTicks = (sentTime+10800)*10000000;//100ns
+					long nowTicks = System.DateTime.Now.Ticks;//100ns
+					System.TimeSpan ts = new System.TimeSpan(endTicks-nowTicks);
 
 					txtRemain.gameObject.SetActive(true);
 					txtRemain.text = ts.Hours+":"+ts.Minutes+":"+ts.Seconds;
@@ -89,10 +89,10 @@ public class FriendItemScript : MonoBehaviour {
                     txtTip.gameObject.SetActive(false);
 				}else{
 					btn.interactable = false;
-					long t0 = FriendDataManager.Instance.cacheInvite[id];
-					long t1 = (t0+86400)*10000000;
-					long t2 = System.DateTime.Now.Ticks;
-					System.TimeSpan ts = new System.TimeSpan(t1-t2);
+					long sentTime = FriendDataManager.Instance.cacheInvite[id];
+					long endTicks = (sentTime+86400)*10000000;
+					long nowTicks = System.DateTime.Now.Ticks;
+					System.TimeSpan ts = new System.TimeSpan(endTicks-nowTicks);
 					
 					txtRemain.gameObject.SetActive(true);
 					txtRemain.text = ts.Hours+":"+ts.Minutes+":"+ts.Seconds;

@@ -57,8 +57,8 @@ public class ToolItem : MonoBehaviour {
         else
         {
             Game.Instance.gold.change(-needNum);
-            Item i = Game.Instance.items[id];
-            i.number.change(getNum);
+            Item item = Game.Instance.items[id];
+            item.number.change(getNum);
 
             // Every GameToolsScript is reset so the tool bar shows the new item count.
             foreach (var s in GameObject.FindObjectsOfType<GameToolsScript>() )

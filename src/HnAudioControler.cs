@@ -199,15 +199,15 @@ public class HnAudioControler : MonoBehaviour
         float end = fadeType == Fade.In ? maxVolume : 0;
         if (timer > 0)
         {
-            float i = 0;
+            float elapsed = 0;
             // Steps every two physics ticks. With Unity's default 0.02 s fixedDeltaTime that is
             // 0.04 s, so a 1 s fade takes about 25 steps. Lerp clamps at 1, so the last step lands
             // on end.
             float changetime = 2 * Time.fixedDeltaTime;
-            while (i <= timer)
+            while (elapsed <= timer)
             {
-                i += changetime;
-                bgMusicSource.volume = Mathf.Lerp(start, end, i / timer);
+                elapsed += changetime;
+                bgMusicSource.volume = Mathf.Lerp(start, end, elapsed / timer);
                 yield return new WaitForSeconds(changetime);
 
             }

@@ -127,10 +127,10 @@ public class TreasurePanelScript2 : MonoBehaviour {
 					
 					Vector2 offset = new Vector2(-50.0f, 55.0f);
 					
-					Vector2 offSet2 = offset + new Vector2(50.0f * (i % 3), -1.0f * 55.0f * (i / 3));
+					Vector2 iconOffset = offset + new Vector2(50.0f * (i % 3), -1.0f * 55.0f * (i / 3));
 					
 					
-					createGood(2, goods[i], 50.0f, offSet2);
+					createGood(2, goods[i], 50.0f, iconOffset);
 				}
 				
 				
@@ -150,10 +150,10 @@ public class TreasurePanelScript2 : MonoBehaviour {
 					
 					Vector2 offset = new Vector2(-30.0f, 60.0f);
 					
-					Vector2 offSet2 = offset + new Vector2(60.0f * (i % 2), -1.0f * 60.0f * (i / 2));
+					Vector2 iconOffset = offset + new Vector2(60.0f * (i % 2), -1.0f * 60.0f * (i / 2));
 					
 					
-					createGood(3, gears[i], 60.0f, offSet2);
+					createGood(3, gears[i], 60.0f, iconOffset);
 				}
 				
 				

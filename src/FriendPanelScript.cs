@@ -261,8 +261,8 @@ public class FriendPanelScript : MonoBehaviour {
 		WWWForm wf = new WWWForm();
 		wf.AddField("a","s300");
 		wf.AddField("p",Game.Instance.pid);
-		string sstr = CommonUtils.md5Digest("s300"+Game.Instance.pid);
-		wf.AddField("c",sstr);
+		string md5 = CommonUtils.md5Digest("s300"+Game.Instance.pid);
+		wf.AddField("c",md5);
 		
 		StartCoroutine(getFriendsInfo_s300_request(wf));
 	}
@@ -307,8 +307,8 @@ public class FriendPanelScript : MonoBehaviour {
 		wf.AddField("p",Game.Instance.pid);
 		wf.AddField("r",Game.Instance.pname);
 		wf.AddField("s",item.id);
-		string sstr = CommonUtils.md5Digest("s301"+Game.Instance.pid);
-		wf.AddField("c",sstr);
+		string md5 = CommonUtils.md5Digest("s301"+Game.Instance.pid);
+		wf.AddField("c",md5);
 		
 		StartCoroutine(inviteFriend_s301_request(wf,item));
 	}
@@ -351,8 +351,8 @@ public class FriendPanelScript : MonoBehaviour {
 		wf.AddField("p",Game.Instance.pid);
 		wf.AddField("r",Game.Instance.pname);
 		wf.AddField("s",item.id);
-		string sstr = CommonUtils.md5Digest("s303"+Game.Instance.pid+item.id);
-		wf.AddField("c",sstr);
+		string md5 = CommonUtils.md5Digest("s303"+Game.Instance.pid+item.id);
+		wf.AddField("c",md5);
 		
 		StartCoroutine(deleteFriend_s303_request(wf,item));
 	}
@@ -400,8 +400,8 @@ public class FriendPanelScript : MonoBehaviour {
 		wf.AddField("p",Game.Instance.pid);
 		wf.AddField("r",Game.Instance.pname);
 		wf.AddField("s",item.id);
-		string sstr = CommonUtils.md5Digest("s304"+Game.Instance.pid+item.id);
-		wf.AddField("c",sstr);
+		string md5 = CommonUtils.md5Digest("s304"+Game.Instance.pid+item.id);
+		wf.AddField("c",md5);
 		
 		StartCoroutine(requestLife_s304_request(wf,item));
 	}
@@ -446,8 +446,8 @@ public class FriendPanelScript : MonoBehaviour {
 		wf.AddField("p",Game.Instance.pid);
 		wf.AddField("r",jingdu);
 		wf.AddField("s",weidu);
-		string sstr = CommonUtils.md5Digest("s306"+Game.Instance.pid);
-		wf.AddField("c",sstr);
+		string md5 = CommonUtils.md5Digest("s306"+Game.Instance.pid);
+		wf.AddField("c",md5);
 		StartCoroutine(findByJW_s306_request(wf));
 	}
 	private IEnumerator findByJW_s306_request(WWWForm form){
@@ -486,8 +486,8 @@ public class FriendPanelScript : MonoBehaviour {
 		wf.AddField("a","s307");
 		wf.AddField("p",Game.Instance.pid);
 		wf.AddField("r",findpid);
-		string sstr = CommonUtils.md5Digest("s307"+Game.Instance.pid);
-		wf.AddField("c",sstr);
+		string md5 = CommonUtils.md5Digest("s307"+Game.Instance.pid);
+		wf.AddField("c",md5);
 		StartCoroutine(findPlayer_s307_request(wf));
 	}
 	private IEnumerator findPlayer_s307_request(WWWForm form){

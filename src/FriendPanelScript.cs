@@ -208,22 +208,21 @@ public class FriendPanelScript : MonoBehaviour {
 		clearItems(1);
 		clearItems(2);
 		
-		List<FriendDataManager.FriendData> fos = FriendDataManager.Instance.friends;
+		List<FriendDataManager.FriendData> friends = FriendDataManager.Instance.friends;
 		
 		if(FriendDataManager.Instance.lastCacheTime!=-1&&FriendDataManager.Instance.nearByIDs.Count>0){
-			List<FriendDataManager.FriendData> nr = new List<FriendDataManager.FriendData>();
+			List<FriendDataManager.FriendData> nearby = new List<FriendDataManager.FriendData>();
 			foreach(FriendDataManager.FriendData fd in FriendDataManager.Instance.cacheNearby.Values){
 				if(FriendDataManager.Instance.friendIDs.Contains(fd.pid)||FriendDataManager.Instance.invited(fd.pid))continue;
-				nr.Add(fd);
+				nearby.Add(fd);
 			}
-			while(nr.Count>30){
-				int r = Random.Range(0,nr.Count);
-				nr.RemoveAt(r);
+			while(nearby.Count>30){
+				nearby.RemoveAt(Random.Range(0,nearby.Count));
 			}
-			createObj(friendItem,nr,0);
+			createObj(friendItem,nearby,0);
 		}
-		createObj(friendItem,fos,1);
-		createObj(friendItem,fos,2);
+		createObj(friendItem,friends,1);
+		createObj(friendItem,friends,2);
 	}
 	
 	private void initData(){
@@ -262,8 +261,8 @@ public class FriendPanelScript : MonoBehaviour {
 		WWWForm wf = new WWWForm();
 		wf.AddField("a","s300");
 		wf.AddField("p",Game.Instance.pid);
-		string sstr = CommonUtils.md5Digest("s300"+Game.Instance.pid);
-		wf.AddField("c",sstr);
+		string md5 = CommonUtils.md5Digest("s300"+Game.Instance.pid);
+		wf.AddField("c",md5);
 		
 		StartCoroutine(getFriendsInfo_s300_request(wf));
 	}
@@ -308,8 +307,8 @@ public class FriendPanelScript : MonoBehaviour {
 		wf.AddField("p",Game.Instance.pid);
 		wf.AddField("r",Game.Instance.pname);
 		wf.AddField("s",item.id);
-		string sstr = CommonUtils.md5Digest("s301"+Game.Instance.pid);
-		wf.AddField("c",sstr);
+		string md5 = CommonUtils.md5Digest("s301"+Game.Instance.pid);
+		wf.AddField("c",md5);
 		
 		StartCoroutine(inviteFriend_s301_request(wf,item));
 	}
@@ -352,8 +351,8 @@ public class FriendPanelScript : MonoBehaviour {
 		wf.AddField("p",Game.Instance.pid);
 		wf.AddField("r",Game.Instance.pname);
 		wf.AddField("s",item.id);
-		string sstr = CommonUtils.md5Digest("s303"+Game.Instance.pid+item.id);
-		wf.AddField("c",sstr);
+		string md5 = CommonUtils.md5Digest("s303"+Game.Instance.pid+item.id);
+		wf.AddField("c",md5);
 		
 		StartCoroutine(deleteFriend_s303_request(wf,item));
 	}
@@ -401,8 +400,8 @@ public class FriendPanelScript : MonoBehaviour {
 		wf.AddField("p",Game.Instance.pid);
 		wf.AddField("r",Game.Instance.pname);
 		wf.AddField("s",item.id);
-		string sstr = CommonUtils.md5Digest("s304"+Game.Instance.pid+item.id);
-		wf.AddField("c",sstr);
+		string md5 = CommonUtils.md5Digest("s304"+Game.Instance.pid+item.id);
+		wf.AddField("c",md5);
 		
 		StartCoroutine(requestLife_s304_request(wf,item));
 	}
@@ -447,8 +446,8 @@ public class FriendPanelScript : MonoBehaviour {
 		wf.AddField("p",Game.Instance.pid);
 		wf.AddField("r",jingdu);
 		wf.AddField("s",weidu);
-		string sstr = CommonUtils.md5Digest("s306"+Game.Instance.pid);
-		wf.AddField("c",sstr);
+		string md5 = CommonUtils.md5Digest("s306"+Game.Instance.pid);
+		wf.AddField("c",md5);
 		StartCoroutine(findByJW_s306_request(wf));
 	}
 	private IEnumerator findByJW_s306_request(WWWForm form){
@@ -487,8 +486,8 @@ public class FriendPanelScript : MonoBehaviour {
 		wf.AddField("a","s307");
 		wf.AddField("p",Game.Instance.pid);
 		wf.AddField("r",findpid);
-		string sstr = CommonUtils.md5Digest("s307"+Game.Instance.pid);
-		wf.AddField("c",sstr);
+		string md5 = CommonUtils.md5Digest("s307"+Game.Instance.pid);
+		wf.AddField("c",md5);
 		StartCoroutine(findPlayer_s307_request(wf));
 	}
 	private IEnumerator findPlayer_s307_request(WWWForm form){
